@@ -22,7 +22,7 @@ public class HistoryPopup : MonoBehaviour {
 
         historyItems.Clear();
         
-        if (gameType == CASINOGameType.Xocdia) {     
+        if (gameType == CASINOGameType.XOCDIA) {     
             foreach (var his in history) {
                 var item = Instantiate(itemPrefab);
                 item.transform.SetParent(historyPanel, false);

@@ -910,14 +910,14 @@ public class TemplateWarpClient : MonoBehaviour
             // payload type and a 4-byte size. For example, a 20-byte payload needs 29 readable
             // bytes. If fewer have arrived, nothing is consumed and the bytes wait in currentData
             // for the next chunk.
-            if (payLoadSize + 9 <= readableSize)
+            if (payLoadSize + 9 <= readableSize - readedCount)
             {
                 var payLoadBytes = reader.ReadBytes(payLoadSize);
                 OnResponse(requestType, resultCode, payLoadBytes);
                 readedCount = readedCount + payLoadSize + 9;
                 if (readableSize - readedCount > 9)
                 {
-                    ResponseData(reader);
+                    StartCoroutine(ResponseData(reader));
                 }
             }
 
@@ -932,14 +932,14 @@ public class TemplateWarpClient : MonoBehaviour
             var readableSize = (int)reader.BaseStream.Length;
             // A notification header is 8 bytes, one less than a response because it has no result
             // code. For example, a 20-byte payload needs 28 readable bytes.
-            if (payLoadSize + 8 <= readableSize)
+            if (payLoadSize + 8 <= readableSize - readedCount)
             {
                 var payLoadBytes = reader.ReadBytes(payLoadSize);
                 OnNotify(notifyType, payLoadBytes);
                 readedCount = readedCount + payLoadSize + 8;
                 if (readableSize - readedCount > 8)
                 {
-                    ResponseData(reader);
+                    StartCoroutine(ResponseData(reader));
                 }
             }
         }
@@ -976,12 +976,12 @@ public class TemplateWarpClient : MonoBehaviour
             // Any incoming notification counts as traffic and delays the next keep-alive.
             tcpLastSendTime = Time.time;//reser time to send keep alive
 
-            if (notifyType == (byte)WarpNotifyTypeCode.UPDATED_MONEY_NOTIFICATION) //ok
+            if (notifyType == (byte)WarpNotifyTypeCode.UPDATE_MONEY) //ok
             {
                 UpdatedMoneyData dataObject = ZenMessagePack.DeserializeObject<UpdatedMoneyData>(payLoadBytes);
                 onUpdatedMoneyDone(dataObject);
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.ACTION_KOIN_PN && onActionsInLobbyDone != null)
+            else if (notifyType == (byte)WarpNotifyTypeCode.ACTIONS_IN_LOBBY && onActionsInLobbyDone != null)
             {
                 SlotJacpot dataObject = ZenMessagePack.DeserializeObject<SlotJacpot>(payLoadBytes);
                 onActionsInLobbyDone(dataObject);
@@ -991,12 +991,12 @@ public class TemplateWarpClient : MonoBehaviour
                 GeneralMessage dataObject = ZenMessagePack.DeserializeObject<GeneralMessage>(payLoadBytes);
                 onGeneralMessageNotificationDone(dataObject);
             }
-            if (notifyType == (byte)WarpNotifyTypeCode.LIENG_NOTIFY_ON_CHICKEN_BET && onTaiXiuNotifyDone != null)
+            if (notifyType == (byte)WarpNotifyTypeCode.TAI_XIU && onTaiXiuNotifyDone != null)
             {
                 TaiXiuData dataObject = ZenMessagePack.DeserializeObject<TaiXiuData>(payLoadBytes);
                 onTaiXiuNotifyDone(dataObject);
             }
-            if (notifyType == (byte)WarpNotifyTypeCode.SYSTEM_MESSAGE_NOTIFICATION)
+            if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_HEADLINE_MESSAGE)
             {
                 if (onNewHeadLine != null)
                 {
@@ -1147,7 +1147,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnWhiteWin(whiteWinData);
                 }
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.CHAT)
+            else if (notifyType == (byte)WarpNotifyTypeCode.CHAT_NOTIFICATION)
             {
                 if (OnChat != null)
                 {
@@ -1155,7 +1155,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnChat(rootChat);
                 }
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_WORLD_MESSAGE)
+            else if (notifyType == (byte)WarpNotifyTypeCode.WORLD_CHAT_NOTIFICATION)
             {
                 if (OnWorldChat != null)
                 {
@@ -1163,7 +1163,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnWorldChat(rootWorldChat);
                 }
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_MESSAGE_TO_ALL)
+            else if (notifyType == (byte)WarpNotifyTypeCode.NEW_CHAT_NOTIFICATION)
             {
                 if (OnHeadline != null)
                 {
@@ -1507,7 +1507,7 @@ public class TemplateWarpClient : MonoBehaviour
         }
         #region Response for requests
 
-        if (requestType == (byte)WarpRequestTypeCode.LOGIN)
+        if (requestType == (byte)WarpRequestTypeCode.AUTH)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             status = resultCode;
@@ -1536,7 +1536,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onLoginDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.LOGOUT)
+        else if (requestType == (byte)WarpRequestTypeCode.SIGNOUT)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onSignOutDone != null)
@@ -1567,7 +1567,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetUserInfoDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.UPDATE_USER_AVATAR)
+        else if (requestType == (byte)WarpRequestTypeCode.UPDATE_AVATAR)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             if (onUpdateAvatarDone != null)
@@ -1576,7 +1576,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onUpdateAvatarDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.CLAIM_BONUS)
+        else if (requestType == (byte)WarpRequestTypeCode.CLAIM_REWARD)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             if (onClaimRewardDone != null)
@@ -1585,7 +1585,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onClaimRewardDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_LOBBY_CONFIGURE)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_CONFIG)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             // Unlike the other handlers, a failed config response doesn't reach onGetConfigDone at
@@ -1687,7 +1687,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onJoinRoomDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_ROOM_SLOT)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_ROOMS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             if (onGetRoomsDone != null)
@@ -1705,7 +1705,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetRoomsDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.KEEP_ALIVE)
+        else if (requestType == (byte)WarpRequestTypeCode.SEND_KEEP_ALIVE)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             countPendingKeepAlives = 0;
@@ -1747,7 +1747,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetUserAchievementDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.ADD_FRIEND)
+        else if (requestType == (byte)WarpRequestTypeCode.ADD_FRIENDS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onAddFriendsDone != null)
@@ -1774,7 +1774,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetFriendsDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.SEND_MESSEGE)
+        else if (requestType == (byte)WarpRequestTypeCode.SEND_MESSAGE)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onSentMessageDone != null)
@@ -1783,7 +1783,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onSentMessageDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_MESSAGE)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_MESSAGES)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGetMessagesDone != null)
@@ -1801,7 +1801,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetMessagesDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.CHANGE_PASSWORD)
+        else if (requestType == (byte)WarpRequestTypeCode.CHANGE_PASS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onChangePasswordDone != null)
@@ -1810,7 +1810,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onChangePasswordDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.UPDATE_USER_INFO)
+        else if (requestType == (byte)WarpRequestTypeCode.UPDATE_INFO)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             if (onUpdateUserInfoDone != null)
@@ -1846,7 +1846,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onReadMessageDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.DELETE_MESSAGE)
+        else if (requestType == (byte)WarpRequestTypeCode.DELETE_MESSAGES)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onDeleteMessagesDone != null)
@@ -1873,7 +1873,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetSystemMessageDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)(WarpRequestTypeCode.GET_CARD))
+        else if (requestType == (byte)(WarpRequestTypeCode.CARD_TOPUP))
         {
             StopTimeOut((WarpRequestTypeCode)(requestType));
             if (onCardTopupDone != null)
@@ -1901,7 +1901,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
         //GET_LEADING_BOARD
-        else if (requestType == (byte)WarpRequestTypeCode.GET_LEADING_BOARD)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_TOP_ALLLEVEL)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onTopUserDone != null)
@@ -1920,7 +1920,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
         //GetCashoutHistory
-        else if (requestType == (byte)(WarpRequestTypeCode.GET_CASHOUT_HISTORY))
+        else if (requestType == (byte)(WarpRequestTypeCode.CASHOUT_HISTORY))
         {
             StopTimeOut((WarpRequestTypeCode)(requestType));
             if (onCashoutHistoryDone != null)
@@ -1977,7 +1977,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
         //CLAIM_DAILY_BONUS
-        else if (requestType == (byte)WarpRequestTypeCode.CLAIM_DAILY_BONUS)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_DAILY_BONUS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGetDailyBonusDone != null)
@@ -1996,7 +1996,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetDailyBonusDone(status,dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.CLAIM_DAILY_MISSION_REWARD)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_ACHIEVEMENT_BONUS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGetAchievementBonusDone != null)
@@ -2016,7 +2016,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
         //GET_NUMBER_MESSAGE
-        else if (requestType == (byte)WarpRequestTypeCode.GET_NUMBER_MESSAGE)
+        else if (requestType == (byte)WarpRequestTypeCode.GET_USER_MESSAGE_COUNT)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onUserMessageCountDone != null)
@@ -2036,7 +2036,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
         //GET_CURR_DAILY_BONUS
-        else if (requestType == (byte)WarpRequestTypeCode.GET_CURR_DAILY_BONUS)
+        else if (requestType == (byte)WarpRequestTypeCode.CURRENT_DAILY_LOGIN)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGetCurrentDailyLoginDone != null)
@@ -2056,7 +2056,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
 
-        else if (requestType == (byte)WarpRequestTypeCode.GET_PROMOTION_CONFIG)
+        else if (requestType == (byte)WarpRequestTypeCode.PROMOTION_CONFIGURE)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGetPromotionConfigureDone != null)
@@ -2084,7 +2084,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onFeedbackDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.SEND_IAP_READEEM)
+        else if (requestType == (byte)WarpRequestTypeCode.IAP_TOPUP)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onIAPTopupDone != null)
@@ -2102,7 +2102,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onDeleteFriendDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_LEADERBOARD)
+        else if (requestType == (byte)WarpRequestTypeCode.TOP_LEVEL_BY_GAME)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onTopUserDone != null)
@@ -2138,7 +2138,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onConvertGoldToCoinDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.CASH_OUT)
+        else if (requestType == (byte)WarpRequestTypeCode.CASHOUT)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onCashOutDone != null)
@@ -2156,7 +2156,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onCashOutDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_TOP_RICH)
+        else if (requestType == (byte)WarpRequestTypeCode.TOP_GOLD)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onTopUserDone != null)
@@ -2174,7 +2174,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onTopUserDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_CASHOUT)
+        else if (requestType == (byte)WarpRequestTypeCode.REWARD_LIST)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onRewardListDone != null)
@@ -2192,7 +2192,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onRewardListDone(status, dataObject);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GET_GAME)
+        else if (requestType == (byte)WarpRequestTypeCode.LIST_GAMES)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onListGameDone != null)
@@ -2220,7 +2220,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onSubGameDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.UN_SUBSCRIBE_GAME)
+        else if (requestType == (byte)WarpRequestTypeCode.UNSUBSCRIBE_GAME)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onUnsubGameDone != null)
@@ -2229,7 +2229,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onUnsubGameDone(status);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.NOTIFY_GAME_STARTED)
+        else if (requestType == (byte)WarpRequestTypeCode.TAI_XIU)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onTaiXiuRequestDone != null)
@@ -2241,7 +2241,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onTaiXiuRequestDone(status, dataObject, payLoad);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.TRANSFER)
+        else if (requestType == (byte)WarpRequestTypeCode.TRANSFER_GOLD)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onTransferGoldDone != null)
@@ -2259,7 +2259,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onTransferGoldDone(status, userData);
             }
         }
-        else if (requestType == (byte)WarpRequestTypeCode.GIFTCODE)
+        else if (requestType == (byte)WarpRequestTypeCode.GIFT_CODE)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onGiftCodeDone != null)
@@ -2309,7 +2309,7 @@ public class TemplateWarpClient : MonoBehaviour
         // This is a separate if rather than else-if, so peer-property responses are checked even
         // after an earlier branch matched. Game replies are routed by the type field inside the
         // payload, not by the request type.
-        if (requestType == (byte)WarpRequestTypeCode.UPDATE_PEER_PROPERTIES)
+        if (requestType == (byte)WarpRequestTypeCode.UPDATE_PEERS)
         {
             if (resultCode == 0)
             {

@@ -630,12 +630,12 @@ public class XocdiaUIController : MonoBehaviour
 
             foreach (ChipSprite chip in doors[i].chipOnArea)
             {
-                chip.SetPosition(hostTransform.position, true, speed_time: 0, delay: true);
+                chip.SetPosition(hostTransform.position, true, delay: 0, destroyOnComplete: true);
             }
 
             foreach (var chip in doors[i].chipOnColumn)
             {
-                chip.SetPosition(hostTransform.position, true, speed_time: 0, delay: true);
+                chip.SetPosition(hostTransform.position, true, delay: 0, destroyOnComplete: true);
             }
             doors[i].Reset();
         }
@@ -656,8 +656,8 @@ public class XocdiaUIController : MonoBehaviour
                     // apart (0 to 0.4 s). Other chips fly to anotherTransform in a cycle of
                     // fifteen steps (0 to 1.4 s). index counts every chip on the door, owned or
                     // not.
-                    chip.SetPosition(chip.isOwner ? chipTypeImg.transform.position : anotherTransform.position, true, speed_time: (chip.isOwner ? userIndex % 5 : index % 15) * 0.1f,
-                        delay: true);
+                    chip.SetPosition(chip.isOwner ? chipTypeImg.transform.position : anotherTransform.position, true, delay: (chip.isOwner ? userIndex % 5 : index % 15) * 0.1f,
+                        destroyOnComplete: true);
                     index++;
                     if (chip.isOwner)
                     {
@@ -667,8 +667,8 @@ public class XocdiaUIController : MonoBehaviour
 
                 foreach (var chip in doors[i].chipOnColumn)
                 {
-                    chip.SetPosition(chip.isOwner ? chipTypeImg.transform.position : anotherTransform.position, true, speed_time: (chip.isOwner ? userIndex % 5 : index % 15) * 0.1f,
-                        delay: true);
+                    chip.SetPosition(chip.isOwner ? chipTypeImg.transform.position : anotherTransform.position, true, delay: (chip.isOwner ? userIndex % 5 : index % 15) * 0.1f,
+                        destroyOnComplete: true);
                     index++;
                     if (chip.isOwner)
                     {

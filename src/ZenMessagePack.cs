@@ -63,7 +63,7 @@ public class ZenDictionary : JSONObject
 
 public static class ZenMessagePack
 {
-	public static T DeserializeObject<T>(byte[] payLoadBytes, int payloadType)
+	public static T DeserializeObject<T>(byte[] payLoadBytes, int payloadType = 3)
 	{
 		// Type 2 is UTF-8 JSON text and type 3 is MessagePack; any other value returns default(T).
 		if (payloadType == 2)

@@ -1,4 +1,3 @@
-using SimpleJSON;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -122,4 +122,9 @@ public class _PopupMessage : MonoBehaviour
             }
         });
     }
+
+    public void Hide()
+    {
+        Hide(null, false);
+    }
 }

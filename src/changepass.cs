@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using msgpack;
 using System;
 using System.Collections;
 using System.Collections.Generic;

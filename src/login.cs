@@ -5,8 +5,6 @@ using DG.Tweening;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using msgpack;
-using msgpack.Linq;
 using System;
 using Facebook.Unity;
 
@@ -44,7 +42,7 @@ public class login : MonoBehaviour
 
 	//private
     private string LastResponse;
-	private int loginType = (int)LOGIN_TYPE.USERNAME_PASSWORD;
+	private int loginType = (int)LoginType.USER_PASS;
     private InputField currentSelect;
     private List<InputField> listInput;
 
@@ -263,17 +261,17 @@ public class login : MonoBehaviour
     private void AutoLogin()
     {
         saveLogin.isOn = PlayerPrefs.GetInt ("saveLogin", 1) == 1 ? true : false;
-        loginType = PlayerPrefs.GetInt("loginType", (int)LOGIN_TYPE.NONE);
-        if (loginType != (int)LOGIN_TYPE.NONE && Global._G.firstLogin == true) {
-            if (loginType == (int)LOGIN_TYPE.USERNAME_PASSWORD)
+        loginType = PlayerPrefs.GetInt("loginType", (int)LoginType.NONE);
+        if (loginType != (int)LoginType.NONE && Global._G.firstLogin == true) {
+            if (loginType == (int)LoginType.USER_PASS)
             {
                 // login normal
                 var _params = new loginRequest();
                 _params.username = PlayerPrefs.GetString("username", string.Empty);
                 _params.password = PlayerPrefs.GetString("password", string.Empty);
-                TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.USERNAME_PASSWORD);
+                TemplateWarpRequestBuilder.login(_params, (int)LoginType.USER_PASS);
             }
-            else if (loginType == (int)LOGIN_TYPE.FACEBOOK)
+            else if (loginType == (int)LoginType.FACEBOOK)
             {
                 // login with facebook
                 var _params = new loginRequest();
@@ -281,13 +279,13 @@ public class login : MonoBehaviour
                 _params.fbToken = PlayerPrefs.GetString("fbAccessToken", string.Empty);
                 userFBId = _params.fbId;
                 fbAccessToken = _params.fbToken;
-                TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.FACEBOOK);
+                TemplateWarpRequestBuilder.login(_params, (int)LoginType.FACEBOOK);
             }
-            else if (loginType == (int)LOGIN_TYPE.QUICK_PLAY)
+            else if (loginType == (int)LoginType.QUICK_LOGIN)
             {
                 // login with QUICK_PLAY
                 var _params = new loginRequest();
-                TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.QUICK_PLAY);
+                TemplateWarpRequestBuilder.login(_params, (int)LoginType.QUICK_LOGIN);
             }
             UIHelper.Loading(true);
             UIHelper.Toast("Đang tự động đăng nhập", -130);
@@ -369,14 +367,14 @@ public class login : MonoBehaviour
             PlayerPrefs.Save();
             if (saveLogin.isOn)
             {
-                if (loginType == (int)LOGIN_TYPE.USERNAME_PASSWORD)
+                if (loginType == (int)LoginType.USER_PASS)
                 {//Login user default
                     PlayerPrefs.SetString("username", textLoginUsername.text);
                     PlayerPrefs.SetString("password", textLoginPassword.text);
                     PlayerPrefs.DeleteKey("userFBId");
                     PlayerPrefs.DeleteKey("fbAccessToken");
                 }
-                else if (loginType == (int)LOGIN_TYPE.FACEBOOK)
+                else if (loginType == (int)LoginType.FACEBOOK)
                 {//Login user fb
                     PlayerPrefs.SetString("userFBId", userFBId);
                     PlayerPrefs.SetString("fbAccessToken", fbAccessToken);
@@ -437,8 +435,8 @@ public class login : MonoBehaviour
                 var _params = new loginRequest();
                 _params.username = Global._G.user.userName;
                 _params.password = Global._G.user.password;
-                TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.USERNAME_PASSWORD);
-                loginType = (int)LOGIN_TYPE.USERNAME_PASSWORD;
+                TemplateWarpRequestBuilder.login(_params, (int)LoginType.USER_PASS);
+                loginType = (int)LoginType.USER_PASS;
             });
 
         }
@@ -505,8 +503,8 @@ public class login : MonoBehaviour
             var _params = new loginRequest();
             _params.username = textLoginUsername.text;
             _params.password = textLoginPassword.text;
-            TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.USERNAME_PASSWORD);
-            loginType = (int)LOGIN_TYPE.USERNAME_PASSWORD;
+            TemplateWarpRequestBuilder.login(_params, (int)LoginType.USER_PASS);
+            loginType = (int)LoginType.USER_PASS;
             UIHelper.Loading(true);
             UIHelper.Toast("Đang đăng nhập", -130);
         }
@@ -593,8 +591,8 @@ public class login : MonoBehaviour
             return;
         }
         var _params = new loginRequest();
-        TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.QUICK_PLAY);
-        loginType = (int)LOGIN_TYPE.QUICK_PLAY;
+        TemplateWarpRequestBuilder.login(_params, (int)LoginType.QUICK_LOGIN);
+        loginType = (int)LoginType.QUICK_LOGIN;
         UIHelper.Loading(true);
         UIHelper.Toast("Đang đăng nhập", -130);
     }
@@ -683,8 +681,8 @@ public class login : MonoBehaviour
             _params.fbToken = Facebook.Unity.AccessToken.CurrentAccessToken.TokenString;
             userFBId = _params.fbId;
             fbAccessToken = _params.fbToken;
-            TemplateWarpRequestBuilder.login(_params, (int)LOGIN_TYPE.FACEBOOK);
-            loginType = (int)LOGIN_TYPE.FACEBOOK;
+            TemplateWarpRequestBuilder.login(_params, (int)LoginType.FACEBOOK);
+            loginType = (int)LoginType.FACEBOOK;
             UIHelper.Loading(true);
             UIHelper.Toast("Đang đăng nhập", -130);
         }
@@ -778,12 +776,12 @@ public class login : MonoBehaviour
 				if (temp[0] == "un") {
 					Debug.Log(temp[1]);
 					// if username or userfb then set
-					int loginType = PlayerPrefs.GetInt("loginType", (int)LOGIN_TYPE.NONE);
-					if (loginType == (int)LOGIN_TYPE.USERNAME_PASSWORD)
+					int loginType = PlayerPrefs.GetInt("loginType", (int)LoginType.NONE);
+					if (loginType == (int)LoginType.USER_PASS)
 					{
 						PlayerPrefs.SetString("username", temp[1]);
 					}
-					else if (loginType == (int)LOGIN_TYPE.FACEBOOK)
+					else if (loginType == (int)LoginType.FACEBOOK)
 					{
 						PlayerPrefs.SetString("userFBId", temp[1]);
 					}
@@ -792,12 +790,12 @@ public class login : MonoBehaviour
 				if (temp[0] == "pw") {
 					Debug.Log(temp[1]);
 					// if password or token then set
-					int loginType = PlayerPrefs.GetInt("loginType", (int)LOGIN_TYPE.NONE);
-					if (loginType == (int)LOGIN_TYPE.USERNAME_PASSWORD)
+					int loginType = PlayerPrefs.GetInt("loginType", (int)LoginType.NONE);
+					if (loginType == (int)LoginType.USER_PASS)
 					{
 						PlayerPrefs.SetString("password", temp[1]);
 					}
-					else if (loginType == (int)LOGIN_TYPE.FACEBOOK)
+					else if (loginType == (int)LoginType.FACEBOOK)
 					{
 						PlayerPrefs.SetString("fbAccessToken", temp[1]);
 					}

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Base.Define;
 
 public class popup_userInfo : MonoBehaviour {
 
@@ -632,7 +631,7 @@ public class popup_userInfo : MonoBehaviour {
     /// Must run after displayInfo, because it reads userInfo to decide between own-profile and
     /// other-player layouts.
     /// </summary>
-    public void displayType(bool isIngame, bool isOwner) {
+    public void displayType(bool isIngame, bool isOwner = false) {
         isInGame = isIngame;
         btnUpdate.gameObject.SetActive(false);
         btnChangePass.gameObject.SetActive(false);

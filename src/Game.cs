@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Game
+{
+    public int id;
+    public string name;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class Reward
+{
+    public int gold;
+    public int koin;
+}

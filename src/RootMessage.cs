@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class RootMessage
+{
+    public List<Message> messages;
+    public Message message;
+}

@@ -1,0 +1,14 @@
+public class TLMN_GameManager : CardGameManager
+{
+    public override void AddListener()
+    {
+    }
+
+    public override void RemoveListener()
+    {
+    }
+
+    public override void OnGotoScene(string sceneName)
+    {
+    }
+}

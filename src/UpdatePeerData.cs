@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+[Serializable]
+public class UpdatePeerData
+{
+    public int type;
+    public List<UserData> users;
+}

@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class UpdatedMoneyData
+{
+    public int type;
+    public int chipType;
+    public long change;
+    public long total;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class changepassRequest
+{
+    public string oldPassword;
+    public string newPassword;
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class claimRequest
+{
+    public int type;
+    public string value;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class popup_cashout : MonoBehaviour
+{
+    public void OnShow()
+    {
+    }
+}

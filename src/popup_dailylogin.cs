@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class popup_dailylogin : MonoBehaviour
+{
+    public void OnShow()
+    {
+    }
+}
