@@ -22,7 +22,8 @@ namespace UnityEngine
 
         /// <summary>
         /// The topmost active object called name, or whose path ends with the given a/b/c path, that
-        /// satisfies the filter; the last drawn (last root, last child) comes first.
+        /// satisfies the filter; the last drawn (last root, last child) comes first. "NAME[i]" picks the
+        /// i-th such object in the order show lists them.
         /// </summary>
         public static GameObject Find(string nameOrPath, Func<GameObject, bool> filter = null)
         {
@@ -30,6 +31,15 @@ namespace UnityEngine
             {
                 GameObject found = FindIn(roots[i], nameOrPath, filter);
                 if (found != null) return found;
+            }
+            int open = nameOrPath.LastIndexOf('[');
+            int index;
+            if (open > 0 && nameOrPath.EndsWith("]") && int.TryParse(nameOrPath.Substring(open + 1, nameOrPath.Length - open - 2), out index))
+            {
+                string name = nameOrPath.Substring(0, open);
+                return roots.ToList().SelectMany(Descendants)
+                    .Where(g => g.activeInHierarchy && (name.Contains("/") ? ("/" + PathOf(g)).EndsWith("/" + name, StringComparison.Ordinal) : g.name == name) && (filter == null || filter(g)))
+                    .ElementAtOrDefault(index);
             }
             return null;
         }
@@ -100,7 +110,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One "path: value" line for each active Text, InputField and Toggle under the named object, or on
-        /// the whole screen; empty Texts are left out.
+        /// the whole screen, and for each Image showing a sprite ("&lt;sprite name&gt;"); empty Texts are left out.
         /// </summary>
         public static List<string> Show(string nameOrPath = null)
         {
@@ -117,6 +127,7 @@ namespace UnityEngine
                         if (c is Text && ((Text)c).enabled && !string.IsNullOrEmpty(((Text)c).text)) value = ((Text)c).text;
                         else if (c is InputField) value = "[" + ((InputField)c).text + "]";
                         else if (c is Toggle) value = ((Toggle)c).isOn ? "(on)" : "(off)";
+                        else if (c is Image && ((Image)c).sprite != null) value = "<" + ((Image)c).sprite.name + ">";
                         if (value != null) lines.Add(PathOf(go) + ": " + value.Replace("\n", "\\n"));
                     }
                 }

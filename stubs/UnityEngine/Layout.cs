@@ -9,7 +9,8 @@
 // "prefab:<name>"; for an event (onClick, onValueChanged), one or more calls
 // "<path>#<Component type>.<Method>(<literal args>)" - without parentheses the event's own value is passed.
 // As in Unity, every inspector field of an object type left null, and every null slot of an array its
-// initializer sized, gets a blank child object carrying that type, named after the field.
+// initializer sized, gets a blank child object carrying that type, named after the field; a field the
+// layout sets to null stays empty (Unity's "None").
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,6 +34,7 @@ namespace UnityEngine
             public readonly Dictionary<string, GameObject> paths = new Dictionary<string, GameObject>();
             public readonly List<KeyValuePair<Component, JsonElement>> components = new List<KeyValuePair<Component, JsonElement>>();
             public readonly List<Component> added = new List<Component>();
+            public readonly HashSet<string> setToNone = new HashSet<string>();
         }
 
         internal static void BuildScene(string name)
@@ -141,12 +143,13 @@ namespace UnityEngine
                         events.Add(new KeyValuePair<MemberInfo, KeyValuePair<Component, JsonElement>>(member, new KeyValuePair<Component, JsonElement>(entry.Key, prop.Value)));
                         continue;
                     }
+                    if (prop.Value.ValueKind == JsonValueKind.Null) build.setToNone.Add(entry.Key.GetHashCode() + ":" + prop.Name);
                     object value = Convert(prop.Value, valueType, build);
                     if (member is FieldInfo) ((FieldInfo)member).SetValue(entry.Key, value);
                     else ((PropertyInfo)member).SetValue(entry.Key, value);
                 }
             }
-            foreach (Component c in build.added) Fill(c, new HashSet<Type>());
+            foreach (Component c in build.added) Fill(c, new HashSet<Type>(), build.setToNone);
             foreach (KeyValuePair<MemberInfo, KeyValuePair<Component, JsonElement>> e in events)
             {
                 Component owner = e.Value.Key;
@@ -239,11 +242,12 @@ namespace UnityEngine
         /// Gives each null inspector field of an object type a blank child named after the field; a script
         /// placed this way is filled the same way.
         /// </summary>
-        static void Fill(Component c, HashSet<Type> chain)
+        static void Fill(Component c, HashSet<Type> chain, HashSet<string> setToNone)
         {
             chain.Add(c.GetType());
             foreach (FieldInfo field in SerializedFields(c.GetType(), true))
             {
+                if (setToNone.Contains(c.GetHashCode() + ":" + field.Name)) continue;
                 Type ft = field.FieldType;
                 if (ft.IsArray && typeof(Object).IsAssignableFrom(ft.GetElementType()))
                 {
@@ -275,7 +279,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = go;
             go.components.Add(c);
-            Fill(c, chain);
+            Fill(c, chain, new HashSet<string>());
             return c;
         }
 

@@ -32,6 +32,38 @@ namespace Game.Tests
             EngineSettings.hostMap["ipinfo.io"] = "127.0.0.1:" + server.httpPort;
         }
 
+        /// <summary>
+        /// Loads Main and waits for the version configuration to arrive, as a player waits for the login screen.
+        /// </summary>
+        public void Start()
+        {
+            PlayerLoop.LoadScene("Main");
+            Until(() => Global._G.hotline != "N/A", 10f, "the version configuration");
+            Step();
+        }
+
+        /// <summary>
+        /// Quits and starts the game again, keeping the saved preferences, as a player reopening it.
+        /// </summary>
+        public void Restart()
+        {
+            string prefs = EngineSettings.prefsPath;
+            PlayerLoop.Quit();
+            Reset();
+            EngineSettings.prefsPath = prefs;
+            Start();
+        }
+
+        public void LogIn(string userName, string password)
+        {
+            Click("btnShowLogin");
+            Type("textLoginUsername", userName);
+            Type("textLoginPassword", password);
+            Click("btn_login");
+            Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "list_game" && Global._G.user.userName == userName, 10f, "the lobby");
+            Until(() => PlayerLoop.Show().Any(l => l.StartsWith("Canvas/hudGroup/gold: ")), 5f, "the lobby's header");
+        }
+
         public static void Reset()
         {
             PlayerLoop.Reset();
