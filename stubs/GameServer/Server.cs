@@ -42,6 +42,9 @@ namespace GameServer
         public int id;
         public Account account;
         public Connection connection;
+        public int lobbyId;
+        public string lobbyName = string.Empty;
+        public GameRoom room;
 
         public void Notify(WarpNotifyTypeCode code, object payload) { Notify((int)code, payload); }
 
