@@ -95,11 +95,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Runs frames until the condition holds; fails after the given seconds of game time.
+        /// Runs frames until the condition holds; fails after the given seconds of game time, and no sooner
+        /// than five seconds of real time, since the server and HTTP answer in real time.
         /// </summary>
         public void Until(Func<bool> condition, float seconds = 15f, string what = null)
         {
-            for (float t = 0; t < seconds; t += Frame)
+            System.Diagnostics.Stopwatch real = System.Diagnostics.Stopwatch.StartNew();
+            for (float t = 0; t < seconds || real.Elapsed.TotalSeconds < 5; t += Frame)
             {
                 if (condition()) return;
                 Step();
