@@ -1,9 +1,12 @@
+using System;
+
 /// <summary>
-/// The HTTP API's addresses, all under one base address (this machine unless set otherwise).
+/// The HTTP API's addresses, all under one base address (this machine, port 8080, unless the
+/// GAME_HTTP_URL setting says otherwise).
 /// </summary>
 public static class HttpURL
 {
-    public static string host = "http://127.0.0.1:8080/";
+    public static string host = Environment.GetEnvironmentVariable("GAME_HTTP_URL") ?? "http://127.0.0.1:8080/";
 
     public static string API_INITIALIZE { get { return host + "api/initialize"; } }
 
