@@ -78,7 +78,8 @@ public class TemplateWarpClient : MonoBehaviour
         {
             SceneManager.LoadScene("Main");
         }
-        UIHelper.ShowPopup("Th\u00f4ng b\u00e1o", reason, string.Empty, null, string.Empty, null, string.Empty, null);
+        // Shown once Main has loaded, since loading it replaces the UIHelper the popup would sit on.
+        DG.Tweening.DOVirtual.DelayedCall(0.5f, () => UIHelper.ShowPopup("Th\u00f4ng b\u00e1o", reason, string.Empty, null, string.Empty, null, string.Empty, null));
         
     }
 

@@ -126,7 +126,9 @@ namespace Game.Tests
                 Assert.True(TemplateWarpClient._wc.countPendingKeepAlives <= 1);
                 game.server.Stop();
                 game.UntilShown("Mất kết nối với máy chủ, Vui lòng kiểm tra lại đường truyền");
+                game.Run(1f);
                 Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Contains(PlayerLoop.Show(), l => l.Contains("Mất kết nối với máy chủ"));
             }
         }
 
@@ -140,7 +142,9 @@ namespace Game.Tests
                 WarpConfig.session_id = 12345;
                 TemplateWarpRequestBuilder.getUserInfo(new userRequest { userId = Global._G.user.id });
                 game.UntilShown("Phiên làm việc hết hạn, Vui lòng đăng nhập lại");
+                game.Run(1f);
                 Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Contains(PlayerLoop.Show(), l => l.Contains("Phiên làm việc hết hạn"));
             }
         }
     }
