@@ -111,26 +111,26 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
+        public T GetComponentInChildren<T>(bool includeInactive = false)
         {
-            T[] all = GetComponentsInChildren<T>();
+            T[] all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> found = new List<T>();
-            Collect(this, found);
+            Collect(this, found, includeInactive);
             return found.ToArray();
         }
 
-        static void Collect<T>(GameObject go, List<T> found)
+        static void Collect<T>(GameObject go, List<T> found, bool includeInactive)
         {
-            if (!go.activeInHierarchy) return;
+            if (!includeInactive && !go.activeInHierarchy) return;
             foreach (Component c in go.components)
                 if (!c.destroyed && c is T) found.Add((T)(object)c);
             foreach (Transform child in go.rect.children)
-                Collect(child.gameObject, found);
+                Collect(child.gameObject, found, includeInactive);
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
@@ -152,8 +152,8 @@ namespace UnityEngine
         public override string name { get { return owner == null ? base.name : owner.name; } set { if (owner != null) owner.name = value; } }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
         public Component GetComponent(Type type) { return owner.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return owner.GetComponentInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
     }
 
     /// <summary>

@@ -83,6 +83,9 @@ namespace UnityEngine.UI
         }
     }
 
+    /// <summary>
+    /// Its textComponent, when set, displays the text as it changes.
+    /// </summary>
     public class InputField : Selectable
     {
         public class OnChangeEvent : UnityEvent<string>
@@ -90,6 +93,7 @@ namespace UnityEngine.UI
         }
 
         public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public Text textComponent;
         string value = string.Empty;
 
         public string text
@@ -100,6 +104,7 @@ namespace UnityEngine.UI
                 string next = value ?? string.Empty;
                 if (this.value == next) return;
                 this.value = next;
+                if (textComponent != null) textComponent.text = next;
                 onValueChanged.Invoke(next);
             }
         }
