@@ -136,7 +136,7 @@ public class Global
 
 	public List<SystemMessage> systemHeadline;
 
-	public List<SystemMessage> piorityHeadline;
+	public List<SystemMessage> piorityHeadline = new List<SystemMessage>();
 
 	public bool firstLogin = true;
 

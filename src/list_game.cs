@@ -752,16 +752,16 @@ public class list_game : MonoBehaviour
 	{
 		// A badge is hidden when its count is 0 or negative.
 		achiCount.SetActive(data.countAchi > 0 ? true : false);
-		achiCount.GetComponentInChildren<Text>().text = data.countAchi.ToString();
+		achiCount.GetComponentInChildren<Text>(true).text = data.countAchi.ToString();
 
 		dailyCount.SetActive(data.countTask > 0 ? true : false);
-		dailyCount.GetComponentInChildren<Text>().text = data.countTask.ToString();
+		dailyCount.GetComponentInChildren<Text>(true).text = data.countTask.ToString();
 
 		consCount.SetActive(data.countCons > 0 ? true : false);
-		consCount.GetComponentInChildren<Text>().text = data.countCons.ToString();
+		consCount.GetComponentInChildren<Text>(true).text = data.countCons.ToString();
 
 		messageCount.SetActive(data.countMsg > 0 ? true : false);
-		messageCount.GetComponentInChildren<Text>().text = data.countMsg.ToString();
+		messageCount.GetComponentInChildren<Text>(true).text = data.countMsg.ToString();
 	}
 
 	private void onActionsInLobbyDone(SlotJacpot data)

@@ -20,7 +20,7 @@ public class melderia_setting : MonoBehaviour
             popUp.Hide(() =>
             {
                 OnSetting();
-            });
+            }, false);
         });
     }
 
