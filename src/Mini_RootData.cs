@@ -14,4 +14,6 @@ public class Mini_RootData
     public bool isWinJackpot;
     public Vi vi;
     public List<SlotHistory> history;
+    public List<int> cards;
+    public int hand;
 }
