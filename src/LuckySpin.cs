@@ -178,27 +178,7 @@ public class LuckySpin : MonoBehaviour
     {
         isSpin = false;
         
-        Global._G.user.gold = gold;
-        Global._G.user.koin = koin;
-
-        if(list_game.instance != null)
-        {
-            list_game.instance.gold.text = Ultility.FormatNumber(Global._G.user.gold);
-            list_game.instance.koin.text = Ultility.FormatNumber(Global._G.user.koin);
-        }
-        if(GameUIController.Instance != null)
-        {
-            // Rooms with chip type 1 show gold, all others koin.
-            GameUIController.Instance.currentUser.SetCoin(Global._G.currentRoom.room.chipType == 1 ? Global._G.user.gold : Global._G.user.koin);
-        }
-        if(XocdiaUIController.Instance != null)
-        {
-            XocdiaUIController.Instance.currentUser.SetCoin(Global._G.currentRoom.room.chipType == 1 ? Global._G.user.gold : Global._G.user.koin);
-        }
-        if (SlotUIController.Instance != null)
-        {
-            SlotUIController.Instance.userCoinText.text = Ultility.FormatNumber(gold);
-        }
+        Minigame.ShowBalance(gold, koin);
 
         if (isQuit)
         {

@@ -40,6 +40,34 @@ public class Minigame : MonoBehaviour
         goScript.SetData(sprite, content, Vector3.zero);
     }
 
+    /// <summary>
+    /// Stores the balances a minigame paid and shows them in whichever screens are open.
+    /// </summary>
+    public static void ShowBalance(int gold, int koin)
+    {
+        Global._G.user.gold = gold;
+        Global._G.user.koin = koin;
+
+        if(list_game.instance != null)
+        {
+            list_game.instance.gold.text = Ultility.FormatNumber(Global._G.user.gold);
+            list_game.instance.koin.text = Ultility.FormatNumber(Global._G.user.koin);
+        }
+        if(GameUIController.Instance != null)
+        {
+            // Rooms with chip type 1 show gold, all others koin.
+            GameUIController.Instance.currentUser.SetCoin(Global._G.currentRoom.room.chipType == 1 ? Global._G.user.gold : Global._G.user.koin);
+        }
+        if(XocdiaUIController.Instance != null)
+        {
+            XocdiaUIController.Instance.currentUser.SetCoin(Global._G.currentRoom.room.chipType == 1 ? Global._G.user.gold : Global._G.user.koin);
+        }
+        if (SlotUIController.Instance != null)
+        {
+            SlotUIController.Instance.userCoinText.text = Ultility.FormatNumber(gold);
+        }
+    }
+
     private void Awake()
     {
         Minigame.Instance = this;

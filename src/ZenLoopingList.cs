@@ -20,6 +20,11 @@ namespace UI
         {
             rect = GetComponent<RectTransform>();
             cellSize = GetComponent<GridLayoutGroup>().cellSize;
+            // The column starts with one item showing; a spin adds its results after it and keeps
+            // the last one.
+            var item = itemPrefab.Spawn();
+            item.transform.SetParent(transform, false);
+            allItems.Add(item);
         }
 
         public virtual IEnumerator DoSpin(float time, int[] results)

@@ -581,6 +581,7 @@ public class melderia_taixiu : MonoBehaviour
 			foreach (var item in dataList)
 			{
 				var obj = Instantiate(detailView);
+				obj.SetActive(true);
 				var cols = obj.GetComponentsInChildren<Text>();
 				cols[0].text = item.id.ToString();
 				cols[1].text = DateTimeConverter.ToNow(item.time);
@@ -589,7 +590,6 @@ public class melderia_taixiu : MonoBehaviour
 				cols[4].text = item.result;
 				cols[5].text = Ultility.CoinToString(item.win);
 				obj.transform.SetParent(contentListView.transform, false);
-				obj.SetActive(true);
 				// Rows are counted before each is added, so the first and every other row get a
 				// transparent background, giving alternate striping.
 				if ((objectList.Count) % 2 == 0)
