@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The minigame panel in the lobby: Tai Xiu, Lucky Spin, Mini Poker and their menu, against the server stand-in.
+    /// </summary>
+    public class MinigameTests
+    {
+        const int TaiXiu = (int)WarpRequestTypeCode.TAI_XIU;
+
+        static Harness Game(Action<GameServer.Server> seed = null)
+        {
+            Harness game = new Harness(seed: s =>
+            {
+                s.data["taiXiu"] = JsonNode.Parse("{ \"betting\": 30, \"balancing\": 3, \"result\": 5 }");
+                if (seed != null) seed(s);
+            });
+            game.Start();
+            game.LogIn("player1", "123456");
+            return game;
+        }
+
+        static void Open(Harness game, string button)
+        {
+            game.Click("btnMinigame");
+            game.Click(button);
+        }
+
+        static long Gold(Harness game)
+        {
+            lock (game.server.sync) return game.server.accounts[Global._G.user.id].user.gold;
+        }
+
+        [Fact]
+        public void TaiXiuShowsBothPlayersBetsRefundsTheLargerSideAndSettlesTheRound()
+        {
+            using (Harness game = Game())
+            using (Bot bot = Bot.LoggedIn(game.server, "player2"))
+            {
+                Open(game, "btnTaiXiu");
+                game.Until(() => PlayerLoop.Show("taixiu/thanhvi").Count == 20, 5f, "the last 20 results");
+                Assert.True(int.Parse(PlayerLoop.Show("taixiu/bowlGroup/timer/timeText").Single().Split(": ")[1]) > 0);
+                game.UntilShown("Nhà cái nhận cược!", 60f);
+                bot.Request(TaiXiu, new { type = 23, chipType = 1 });
+                bot.Request(TaiXiu, new { type = 214, bet = 500, pot = 0 });
+                game.UntilShown("taixiu/xiuGroup/pot: 500");
+                game.Click("chip5K");
+                game.Click("taixiu/btnTai");
+                game.UntilShown("taixiu/taiGroup/mine: 5.000");
+                game.Click("taixiu/btnClear");
+                game.UntilShown("taixiu/taiGroup/mine: 0");
+                game.Click("taixiu/btnTai");
+                game.UntilShown("taixiu/taiGroup/pot: 5.000");
+                game.UntilShown("Bạn đã được hoàn trả 4.500 cửa tài", 40f);
+                game.UntilShown("Kết thúc ván", 10f);
+                int point = PlayerLoop.Show("taixiu/bowlGroup/timeCircle").Where(l => l.Contains("<xucxac_")).Sum(l => l[l.Length - 2] - '0');
+                int change = point > 10 ? 500 : -500;
+                Assert.Equal(50000 + change, Global._G.user.gold);
+                Assert.Equal(50000 + change, Gold(game));
+                game.UntilShown(Ultility.CoinToString(change) + "iCash");
+                Assert.Contains("Canvas/hudGroup/gold: " + Ultility.FormatNumber(50000 + change), PlayerLoop.Show());
+                Assert.Contains(PlayerLoop.Show("taixiu"), l => l.EndsWith(point > 10 ? "taiAnim: TÀI THẮNG" : "xiuAnim: XỈU THẮNG"));
+                game.Click("taixiu/btnHistory");
+                game.UntilShown("txHistory/list/row/win: " + Ultility.CoinToString(change));
+                Assert.Contains(PlayerLoop.Show("popup/txHistory"), l => l.EndsWith("row/tai: 500"));
+                game.UntilShown("Bắt đầu xóc", 10f);
+                game.Click("taixiu/btnClose");
+                Assert.Empty(PlayerLoop.Show("Minigame/taixiu"));
+            }
+        }
+
+        [Fact]
+        public void TaiXiuRefundsTheLatestBetsOfTheLargerSideAndPaysWinnersTwiceTheirStake()
+        {
+            using (Harness game = new Harness(seed: s => s.data["taiXiu"]["result"] = 5))
+            using (Bot tai = Bot.LoggedIn(game.server, "player1"))
+            using (Bot xiu = Bot.LoggedIn(game.server, "player2"))
+            {
+                foreach (Bot b in new[] { tai, xiu }) b.Request(TaiXiu, new { type = 23, chipType = 1 });
+                tai.Request(TaiXiu, new { type = 214, bet = 3000, pot = 1 });
+                tai.Request(TaiXiu, new { type = 214, bet = 2000, pot = 1 });
+                xiu.Request(TaiXiu, new { type = 214, bet = 1000, pot = 0 });
+                game.Until(() => xiu.Notifications(59).Any(f => (int)f.data["type"] == 3) && tai.Notifications(59).Any(f => (int)f.data["type"] == 3), 60f, "the result");
+                Bot.Frame payback = tai.Notifications(59).Single(f => (int)f.data["type"] == 7);
+                Assert.Equal(4000, (int)payback.data["payback"]);
+                Assert.Equal(1, (int)payback.data["pot"]);
+                Assert.DoesNotContain(xiu.Notifications(59), f => (int)f.data["type"] == 7);
+                JsonNode end = tai.Notifications(59).First(f => (int)f.data["type"] == 3).data;
+                int won = (int)end["vi"]["point"] > 10 ? 1000 : -1000;
+                Assert.Equal(won, (int)end["chipChange"]);
+                Assert.Equal(50000 + won, (long)end["chip"]);
+                JsonNode other = xiu.Notifications(59).First(f => (int)f.data["type"] == 3).data;
+                Assert.Equal(-won, (int)other["chipChange"]);
+                Assert.Equal(50000 - won, game.server.accounts[xiu.userId].user.gold);
+            }
+        }
+
+        [Fact]
+        public void ATaiXiuBetOutsideBettingTimeIsRefused()
+        {
+            using (Harness game = Game(s => s.data["taiXiu"]["betting"] = 8))
+            {
+                Open(game, "btnTaiXiu");
+                game.UntilShown("Ngừng nhận cược và cân cửa", 60f);
+                game.Click("taixiu/btnTai");
+                game.UntilShown("Ván mới chưa bắt đầu. Vui lòng đợi giây lát!");
+                Assert.Contains("UIHelper/Canvas/Minigame/taixiu/taiGroup/mine: 0", PlayerLoop.Show());
+                Assert.Equal(50000, Gold(game));
+            }
+        }
+
+        [Fact]
+        public void LuckySpinTurnsTheRingsToTheDrawnFacesPaysThemAndListsTheSpin()
+        {
+            using (Harness game = Game(s => s.data["miniGames"]["luckySpin"]["jackpotFaces"] = new JsonArray()))
+            using (Bot bot = Bot.LoggedIn(game.server, "player2"))
+            {
+                Open(game, "btnLuckySpin");
+                game.UntilShown("luckySpin/game/jackpot: 100.000");
+                bot.Request((int)MINIGAME_ID.MINI_SPIN, new { type = 23, bet = 0, chipType = 1 });
+                bot.Request((int)MINIGAME_ID.MINI_SPIN, new { type = 202 });
+                game.UntilShown("luckySpin/game/jackpot: 100.200", 20f);
+                game.Click("luckySpin/game/btnSpin");
+                LuckySpin spin = Minigame.Instance.luckySpin;
+                game.Until(() => spin.isSpin, 5f, "the spin");
+                game.Click("luckySpin/game/btnSpin");
+                game.UntilShown("Vui lòng chờ...");
+                game.Until(() => !spin.isSpin, 5f, "the end of the spin");
+                int large = ((int)Math.Round(spin.largeCircle.transform.rotation.eulerAngles.z / 30) % 12 + 12) % 12 + 1;
+                int small = ((int)Math.Round(spin.smallCircle.transform.rotation.eulerAngles.z / 45) % 8 + 8) % 8 + 1;
+                JsonNode paytable = game.server.data["miniGames"]["luckySpin"];
+                long gold = 50000 - 2000 + (int)paytable["large"][large - 1];
+                Assert.Equal(gold, Gold(game));
+                Assert.Equal(200000 + (int)paytable["small"][small - 1], Global._G.user.koin);
+                Assert.Contains("Canvas/hudGroup/gold: " + Ultility.FormatNumber(gold), PlayerLoop.Show());
+                game.Click("luckySpin/game/btnHistory");
+                game.Click("tabUser");
+                game.UntilShown("userHistory/list/row/bet: 2.000");
+                game.Click("popup/btnClose");
+                game.Click("luckySpin/game/btnSpin");
+                game.Until(() => spin.isSpin, 5f, "the second spin");
+                game.Click("luckySpin/game/btnClose");
+                game.UntilShown("Bạn sẽ rời game sau khi vòng quay kết thúc.");
+                Assert.Contains(PlayerLoop.Show(), l => l.Contains("luckySpin/game/btnSpin"));
+                game.Until(() => !PlayerLoop.Show().Any(l => l.Contains("luckySpin/game/")), 10f, "the game to close");
+            }
+        }
+
+        [Fact]
+        public void ALuckySpinWithoutEnoughGoldIsRefused()
+        {
+            using (Harness game = Game())
+            {
+                lock (game.server.sync) game.server.accounts[Global._G.user.id].user.gold = 1000;
+                Open(game, "btnLuckySpin");
+                game.UntilShown("luckySpin/game/jackpot: 100.000");
+                game.Click("luckySpin/game/btnSpin");
+                game.UntilShown("Không đủ tiền");
+                Assert.Equal(1000, Gold(game));
+                Assert.False(Minigame.Instance.luckySpin.isSpin);
+            }
+        }
+
+        [Fact]
+        public void MiniPokerDealsFiveCardsOntoTheResultAndPaysTheHand()
+        {
+            using (Harness game = Game())
+            {
+                Open(game, "btnMiniPoker");
+                game.UntilShown("miniPoker/game/jackpot: 50.000");
+                game.Click("miniPoker/game/btnSpin");
+                string result = game.UntilShown("miniPoker/game/result: ", 10f);
+                string[] cards = PlayerLoop.Show("miniPoker/game").Where(l => l.Contains("/card")).ToArray();
+                Assert.Equal(5, cards.Select(l => l.Substring(l.IndexOf('<'))).Distinct().Count());
+                Assert.Equal("UIHelper/Canvas/Minigame/miniPoker/game/jackpot: 50.010", PlayerLoop.Show("miniPoker/game/jackpot").Single());
+                long payout = result.EndsWith(" 0") ? 0 : long.Parse(result.Substring(result.LastIndexOf('+') + 1).Replace(".", ""));
+                Assert.Equal(50000 - 100 + payout, Gold(game));
+                Assert.Equal(50000 - 100 + payout, Global._G.user.gold);
+                game.Click("miniPoker/game/btnHistory");
+                game.Click("tabUser");
+                game.UntilShown("userHistory/list/row/win: " + (payout - 100).ToString("N0", new System.Globalization.CultureInfo("vi-VN")));
+                game.Click("popup/btnClose");
+                game.Click("miniPoker/game/btnClose");
+                game.Until(() => !PlayerLoop.Show().Any(l => l.Contains("miniPoker/game/")), 5f, "the game to close");
+            }
+        }
+
+        [Fact]
+        public void TheMenuTogglesAndOpensOneGameAtATime()
+        {
+            using (Harness game = Game())
+            {
+                game.Click("btnMinigame");
+                Assert.Contains("UIHelper/Canvas/Minigame/menu/btnTaiXiu/label: TÀI XỈU", PlayerLoop.Show());
+                game.Click("btnMinigame");
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("Minigame/menu"));
+                Open(game, "btnLuckySpin");
+                game.UntilShown("luckySpin/game/jackpot: 100.000");
+                Open(game, "btnTaiXiu");
+                game.UntilShown("Bạn đang tham gia minigame...");
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("Minigame/taixiu") || l.Contains("Minigame/menu"));
+            }
+        }
+    }
+}
