@@ -86,7 +86,7 @@ namespace GameServer
             r.Reply(0);
         }
 
-        [Handles(WarpRequestTypeCode.SEND_KEEP_ALIVE)]
+        [Handles(WarpRequestTypeCode.SEND_KEEP_ALIVE, anonymous = true)]
         void KeepAlive(Request r)
         {
             r.Reply(0);
