@@ -549,11 +549,8 @@ public class popup_userInfo : MonoBehaviour {
         }
     }
 
-    /// <summary>
-    /// Destroys only the popupTab component, leaving its GameObject in the scene.
-    /// </summary>
     public void OnClose() {
-        Destroy(popupTab);
+        popupTab.Hide();
     }
 
     /// <summary>
