@@ -1,0 +1,214 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The user-info popup, update info, change password, the ranking scene and the usercp screen.
+    /// </summary>
+    public class ProfileTests
+    {
+        /// <summary>
+        /// The lobby list the lobby screen keeps from LIST_LOBBIES, which the popup's rows look their lobby up in.
+        /// </summary>
+        static void KnowLobbies()
+        {
+            Global._G.listLobby = new RootLobby { lobbies = "7 TLMNDL,25 TLMNDL_SOLO,9 PHOM,26 PHOM_SOLO,16 SAM,27 SAM_SOLO,11 BACAY,17 BACAY_GA,15 LIENG,13 MAUBINH,19 XOCDIA,20 BAUCUA"
+                .Split(',').Select(p => new Lobby { id = int.Parse(p.Split(' ')[0]), gameId = 2, name = p.Split(' ')[1] }).ToList() };
+        }
+
+        static Harness LoggedIn(string userName)
+        {
+            Harness game = new Harness();
+            game.Start();
+            game.LogIn(userName, "123456");
+            KnowLobbies();
+            return game;
+        }
+
+        [Fact]
+        public void ThePopupShowsInfoStatsAndAchievementsPaysAFinishedOneAndSendsAnUnfinishedOneToItsLobby()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                game.Click("avatarGroup");
+                Assert.Contains("Canvas/popup_userInfo/window/infoGroup/displayName: Minh Anh", PlayerLoop.Show());
+                Assert.Contains("Canvas/popup_userInfo/window/infoGroup/asserts1: 200.000", PlayerLoop.Show());
+                game.Click("tabStat");
+                game.UntilShown("statCell/gameName: Tiến lên miền Nam");
+                Assert.Equal(new[] { "<icon_lobby_7>", "<1_3>", "<2_3>", "<3_3>", "Tiến lên miền Nam", "60", "20", "5" },
+                    PlayerLoop.Show("contentStat/statCell[0]").Select(l => l.Split(": ")[1]));
+                game.Click("btnClose");
+                game.Click("btnAchievement");
+                game.UntilShown("achieveCell/content: Thắng 50 ván Tiến lên miền Nam");
+                Assert.Contains("Canvas/popup_userInfo/window/achiGroup/contentAchi/achieveCell/actualText: 50/50", PlayerLoop.Show());
+                Assert.Contains("Canvas/popup_userInfo/window/achiGroup/contentAchi/achieveCell/button/btnText: NHẬN", PlayerLoop.Show());
+                game.Click("achieveCell/button[0]");
+                game.UntilShown("Nhận thưởng thành công. Phần thưởng là 5.000 Xu - 1.000 iCash");
+                Assert.Equal(51000, Global._G.user.gold);
+                Assert.Equal(205000, Global._G.user.koin);
+                game.Click("achieveCell/button[2]");
+                Assert.Equal(9, Global._G.lobbyId);
+                Assert.Equal("PHOM", Global._G.lobbyName);
+            }
+        }
+
+        [Fact]
+        public void ARewardIsPaidOnceAndASecondClaimIsAlreadyTaken()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                game.Click("btnDailyQuest");
+                game.UntilShown("questGroup/contentQuest/achieveCell/button/btnText: NHẬN");
+                PlayerLoop.Click("questGroup/contentQuest/achieveCell/button[0]");
+                PlayerLoop.Click("questGroup/contentQuest/achieveCell/button[0]");
+                game.UntilShown("Nhận thưởng thành công. Phần thưởng là 2.000 Xu");
+                game.UntilShown("Bạn đã nhận thưởng");
+                Assert.Equal(202000, Global._G.user.koin);
+                Assert.Equal(202000, game.server.accounts[Global._G.user.id].user.koin);
+                game.Until(() => !PlayerLoop.Show().Any(l => l.Contains("NHẬN")), 5f, "the claimed quest's button to go");
+            }
+        }
+
+        [Fact]
+        public void AnotherPlayersProfileFromTheRankingOffersAddThenDeleteFriend()
+        {
+            using (Harness game = LoggedIn("player1"))
+            using (Bot other = Bot.LoggedIn(game.server, "player2"))
+            {
+                game.Click("btnRanking");
+                game.UntilShown("topUserCell/displayName: Quốc Bảo");
+                game.Click("contentTopUser/topUserCell[1]");
+                game.UntilShown("infoGroup/displayName: Quốc Bảo");
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("btnUpdate") || l.Contains("tabAchi"));
+                game.Click("btnAddFriend");
+                game.UntilShown("Kết bạn thành công");
+                Assert.True((bool)other.Request((int)WarpRequestTypeCode.GET_USER_INFO, new { userId = Global._G.user.id }).data["isFriend"]);
+                game.Click("contentTopUser/topUserCell[1]");
+                game.UntilShown("btnDeleteFriend/label: XÓA BẠN");
+                game.Click("btnDeleteFriend");
+                game.UntilShown("Xóa bạn thành công");
+                Assert.Empty(game.server.FriendsOf(other.userId));
+            }
+        }
+
+        [Fact]
+        public void OnlyTheRoomsOwnerPassesItToAnotherPlayerThere()
+        {
+            using (Harness game = new Harness())
+            using (Bot owner = Bot.LoggedIn(game.server, "player1"))
+            using (Bot other = Bot.LoggedIn(game.server, "player2"))
+            {
+                owner.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 });
+                other.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 });
+                Assert.Equal(1, other.Request((int)WarpRequestTypeCode.CHANGE_OWNER, new { userId = owner.userId }).result);
+                Assert.Equal(0, owner.Request((int)WarpRequestTypeCode.CHANGE_OWNER, new { userId = other.userId }).result);
+                Assert.Equal(other.userId, (int)other.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.PASS_OWNER).data["userId"]);
+                Assert.Equal(other.userId, game.server.rooms.Single().owner.account.user.id);
+            }
+        }
+
+        [Fact]
+        public void UpdateInfoRefusesEmptyFieldsAndABadNameThenStoresAndShowsTheNewInfo()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                game.Click("btnUsercp");
+                game.Click("btnUpdate");
+                game.Click("btnSaveInfo");
+                game.UntilShown("Bạn cần nhập đầy đủ thông tin");
+                game.Type("textMobile", "912345678");
+                game.Type("textPassport", "12345");
+                game.Type("textAccount", "Bo");
+                game.Click("btnSaveInfo");
+                game.UntilShown("Tên hiển thị phải từ 4 đến 25 ký tự");
+                game.Type("textAccount", "Anh Minh");
+                game.Click("updateGroup/gender/male");
+                game.Click("btnSaveInfo");
+                game.UntilShown("Thay đổi thông tin cá nhân thành công");
+                game.UntilShown("infoGroup/displayName: Anh Minh");
+                UserData u = game.server.accounts[Global._G.user.id].user;
+                Assert.Equal(new[] { "912345678", "12345", "1" }, new[] { u.mobile, u.passport, u.gender.ToString() });
+                Assert.Equal("player@mail.example", (string)game.server.contacts[u.id]["email"]);
+                Assert.Equal("912345678", Global._G.user.mobile);
+            }
+        }
+
+        [Fact]
+        public void ChangePasswordChecksTheFieldsAndTheOldPasswordThenTheNewOneLogsIn()
+        {
+            using (Harness game = LoggedIn("player2"))
+            {
+                game.Click("btnUsercp");
+                string[][] tries = { new[] { "", "", "", "Bạn cần nhập đầy đủ thông tin" }, new[] { "123456", "abcd", "abce", "Mật khẩu mới và mật khẩu nhập lại khác nhau" },
+                    new[] { "111111", "abcd", "abcd", "Mật khẩu cũ không đúng" }, new[] { "123456", "123456", "123456", "không được trùng với mật khẩu cũ" },
+                    new[] { "123456", "abc", "abc", "Mật khẩu phải từ 4 đến 12 kí tự" }, new[] { "123456", "newpass1", "newpass1", "Đổi mật khẩu thành công" } };
+                foreach (string[] t in tries)
+                {
+                    game.Run(0.6f);
+                    game.Click("btnChangePass");
+                    game.Type("textOldPass", t[0]);
+                    game.Type("textNewPass", t[1]);
+                    game.Type("textRePass", t[2]);
+                    game.Click("btnSavePass");
+                    game.UntilShown(t[3]);
+                }
+                using (Bot bot = new Bot(game.server))
+                {
+                    foreach (string password in new[] { "123456", "newpass1" })
+                        Assert.Equal(password == "123456" ? (int)MessageID.FAIL : 0,
+                            bot.Request((int)WarpRequestTypeCode.AUTH, new { username = "player2", password = password, loginType = (int)LoginType.USER_PASS }).result);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheRankingLoadsEachListOnceShowsTheOwnPositionAndGoesBack()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                game.Click("btnRanking");
+                game.UntilShown("Canvas/myPosition/displayName: Minh Anh");
+                Assert.Contains("Canvas/myPosition/position: <stt_1>", PlayerLoop.Show());
+                Assert.Contains("Canvas/contentTopUser/topUserCell/gold: 50.000 iCash", PlayerLoop.Show());
+                lock (game.server.sync) game.server.FindAccount(a => a.user.userName == "player2").user.gold = 90000;
+                game.Click("titleCell[2]");
+                game.UntilShown("topUserCell/gameGroup/level: Level 7");
+                Assert.Contains("Canvas/myPosition/position: <stt_2>", PlayerLoop.Show());
+                Assert.Contains("Canvas/myPosition/gameGroup/level: Level 5", PlayerLoop.Show());
+                game.Click("titleCell[0]");
+                game.Run(1f);
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("90.000"));
+                game.Click("titleCell[1]");
+                game.UntilShown("topUserCell/gold: 90.000 iCash");
+                game.Click("btnBack");
+                game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "list_game", 5f, "the lobby");
+            }
+        }
+
+        [Fact]
+        public void UsercpShowsInfoAndStatsPicksAnAvatarAndOpensUpdateAndChangePassword()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                PlayerLoop.LoadScene("usercp");
+                game.UntilShown("Canvas/tabInfo/userId: ID:" + Global._G.user.id);
+                game.UntilShown("Canvas/tabInfo/contentStat/statCell/gameName: Tiến lên miền Nam");
+                Assert.Contains("Canvas/tabInfo/chip: 200.000", PlayerLoop.Show());
+                game.Click("titleAva");
+                game.Click("avaCell[3]");
+                game.Until(() => Global._G.user.avatar == "f3", 5f, "the new avatar");
+                Assert.Equal("f3", game.server.accounts[Global._G.user.id].user.avatar);
+                game.Click("titleInfo");
+                game.UntilShown("Canvas/tabInfo/avaGroup: <f3>");
+                game.Click("btnUpdate");
+                Assert.Contains("Canvas/updateGroup/textAccount: [Minh Anh]", PlayerLoop.Show());
+                game.Click("btnCloseInfo");
+                game.Run(1f);
+                game.Click("btnChangePass");
+                Assert.Contains("Canvas/changepassGroup/txtTitle: THAY ĐỔI MẬT KHẨU", PlayerLoop.Show());
+            }
+        }
+    }
+}
