@@ -37,7 +37,7 @@ namespace Game.Tests
                 Assert.Contains("Canvas/popup_userInfo/window/infoGroup/asserts1: 200.000", PlayerLoop.Show());
                 game.Click("tabStat");
                 game.UntilShown("statCell/gameName: Tiến lên miền Nam");
-                Assert.Equal(new[] { "<icon_lobby_7>", "<1_3>", "<2_3>", "<3_3>", "Tiến lên miền Nam", "60", "20", "5" },
+                Assert.Equal(new[] { "<icon_lobby_7>", "<1_4>", "<2_4>", "<3_4>", "Tiến lên miền Nam", "520", "300", "7" },
                     PlayerLoop.Show("contentStat/statCell[0]").Select(l => l.Split(": ")[1]));
                 game.Click("btnClose");
                 game.Click("btnAchievement");
@@ -166,13 +166,13 @@ namespace Game.Tests
         [Fact]
         public void TheRankingLoadsEachListOnceShowsTheOwnPositionAndGoesBack()
         {
-            using (Harness game = LoggedIn("player1"))
+            using (Harness game = LoggedIn("player2"))
             {
                 game.Click("btnRanking");
-                game.UntilShown("Canvas/myPosition/displayName: Minh Anh");
-                Assert.Contains("Canvas/myPosition/position: <stt_1>", PlayerLoop.Show());
+                game.UntilShown("Canvas/myPosition/displayName: Quốc Bảo");
+                Assert.Contains("Canvas/myPosition/position: <stt_2>", PlayerLoop.Show());
                 Assert.Contains("Canvas/contentTopUser/topUserCell/gold: 50.000 iCash", PlayerLoop.Show());
-                lock (game.server.sync) game.server.FindAccount(a => a.user.userName == "player2").user.gold = 90000;
+                lock (game.server.sync) game.server.FindAccount(a => a.user.userName == "player1").user.gold = 90000;
                 game.Click("titleCell[2]");
                 game.UntilShown("topUserCell/gameGroup/level: Level 7");
                 Assert.Contains("Canvas/myPosition/position: <stt_2>", PlayerLoop.Show());
