@@ -173,16 +173,6 @@ namespace GameServer
             r.Reply(0, new RootRoomSlot { rooms = slotRooms });
         }
 
-        [Handles(WarpRequestTypeCode.TOP_LEVEL_BY_GAME)]
-        void TopByGame(Request r)
-        {
-            List<TopUser> ranked = accounts.Values.OrderByDescending(a => a.user.gold).Select((a, i) => new TopUser
-            {
-                id = a.user.id, displayName = a.user.displayName, avatar = a.user.avatar, position = i + 1, gold = a.user.gold
-            }).ToList();
-            r.Reply(0, new RootTopUser { topUsers = ranked.Take(10).ToList(), myPosition = ranked.First(t => t.id == r.session.account.user.id) });
-        }
-
         [Handles(WarpRequestTypeCode.PROMOTION_CONFIGURE)]
         void PromotionConfigure(Request r)
         {
