@@ -236,6 +236,11 @@ public static class TemplateWarpRequestBuilder
         Send(WarpRequestTypeCode.GET_USER_MESSAGE_COUNT, (MemoryStream)null);
     }
 
+    public static void getCurrentDailyLogin()
+    {
+        Send(WarpRequestTypeCode.CURRENT_DAILY_LOGIN, (MemoryStream)null);
+    }
+
     public static void getPromotionConfigure()
     {
         Send(WarpRequestTypeCode.PROMOTION_CONFIGURE, (MemoryStream)null);
@@ -249,6 +254,21 @@ public static class TemplateWarpRequestBuilder
     public static void convertGoldToCoin(transferRequest p)
     {
         Send(WarpRequestTypeCode.GOLD_TO_KOIN, p);
+    }
+
+    public static void cashOut(idRequest p)
+    {
+        Send(WarpRequestTypeCode.CASHOUT, p);
+    }
+
+    public static void getCashoutHistory()
+    {
+        Send(WarpRequestTypeCode.CASHOUT_HISTORY, (MemoryStream)null);
+    }
+
+    public static void getRewardList()
+    {
+        Send(WarpRequestTypeCode.REWARD_LIST, (MemoryStream)null);
     }
 
     public static void transferGold(transferRequest p)

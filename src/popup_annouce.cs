@@ -130,25 +130,11 @@ public class popup_annouce : MonoBehaviour
     /// </summary>
     public void tabHandle(int index)
     {
-        for (int i = 0; i < 3; i++)
-        {
-            if (i == index)
-            {
-                if (cacheData[index] != null)
-                {
-                    currentType = index;
-                    onGetSystemMessageDone(0, new RootSystemMessage { messages = cacheData[index] });
-                }
-                else
-                {
-                    TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = listTypeId[index] });
-                }
-            }
-        }
         if (!isLoadingData)
         {
             if (cacheData[index] != null)
             {
+                currentType = index;
                 onGetSystemMessageDone(0, new RootSystemMessage { messages = cacheData[index] });
             }
             else
