@@ -186,7 +186,8 @@ namespace GameServer
         [Handles(WarpRequestTypeCode.PROMOTION_CONFIGURE)]
         void PromotionConfigure(Request r)
         {
-            r.Reply(0, new PromotionConfig { data = new DailyLogin { consecutive_days_login = new ConsecutiveDaysLogin(), days_login = new DaysLogin() } });
+            if (data["dailyLogin"] == null) r.Reply((int)ResultCode.BAD_REQUEST);
+            else r.Reply(0, new PromotionConfig { data = Read<DailyLogin>(data["dailyLogin"]) });
         }
 
         [Handles(WarpRequestTypeCode.GET_SYSTEM_MESSAGE)]
