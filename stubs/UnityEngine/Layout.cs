@@ -7,7 +7,8 @@
 // Values: numbers, strings, booleans, arrays ([x, y(, z)] for vectors, [r, g, b(, a)] for colours);
 // for an object reference, the path of an object in the same file ("Root/Child/Grandchild") or
 // "prefab:<name>"; for an event (onClick, onValueChanged), one or more calls
-// "<path>#<Component type>.<Method>(<literal args>)" - without parentheses the event's own value is passed.
+// "<path>#<Component type>.<Method>(<literal args>)" - without parentheses the event's own value is passed;
+// an argument of an object type is the path of an object in the same file.
 // As in Unity, every inspector field of an object type left null, and every null slot of an array its
 // initializer sized, gets a blank child object carrying that type, named after the field; a field the
 // layout sets to null stays empty (Unity's "None").
@@ -180,7 +181,8 @@ namespace UnityEngine
                 .OrderBy(m => m.GetParameters().Length)
                 .FirstOrDefault(m => count < 0 ? m.GetParameters().Length <= 1 : m.GetParameters().Length == count);
             if (method == null) throw new InvalidDataException("No method for " + call);
-            object[] values = args == null ? null : method.GetParameters().Select((p, i) => ConvertLiteral(args[i], p.ParameterType)).ToArray();
+            object[] values = args == null ? null : method.GetParameters().Select((p, i) => typeof(Object).IsAssignableFrom(p.ParameterType)
+                ? Reference(args[i].Trim('"'), p.ParameterType, build) : ConvertLiteral(args[i], p.ParameterType)).ToArray();
             if (values == null && method.GetParameters().Length == 0) values = new object[0];
             evt.AddPersistent(receiver, method, values);
         }
@@ -200,18 +202,19 @@ namespace UnityEngine
             return go;
         }
 
+        static object Reference(string text, Type type, Build build)
+        {
+            GameObject go = text.StartsWith("prefab:") ? Prefab(text.Substring(7)) : Resolve(text, build);
+            if (type == typeof(GameObject)) return go;
+            Component c = go.GetComponent(type);
+            if (c == null) throw new InvalidDataException("No " + type.Name + " on " + text);
+            return c;
+        }
+
         static object Convert(JsonElement value, Type type, Build build)
         {
             if (value.ValueKind == JsonValueKind.Null) return null;
-            if (typeof(Object).IsAssignableFrom(type))
-            {
-                string text = value.GetString();
-                GameObject go = text.StartsWith("prefab:") ? Prefab(text.Substring(7)) : Resolve(text, build);
-                if (type == typeof(GameObject)) return go;
-                Component c = go.GetComponent(type);
-                if (c == null) throw new InvalidDataException("No " + type.Name + " on " + text);
-                return c;
-            }
+            if (typeof(Object).IsAssignableFrom(type)) return Reference(value.GetString(), type, build);
             if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color))
             {
                 float[] f = value.EnumerateArray().Select(e => e.GetSingle()).ToArray();
