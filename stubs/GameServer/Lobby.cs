@@ -53,7 +53,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Sets a slot room's jackpot and pushes it to the players looking at the SLOT lobby's rooms.
+        /// Sets a slot room's jackpot and pushes it to the players looking at the SLOT lobby's rooms and to
+        /// those playing in that slot room.
         /// </summary>
         public void SetJackpot(int roomId, long funds)
         {
@@ -62,6 +63,8 @@ namespace GameServer
             foreach (KeyValuePair<Session, int> sub in lobbySubscribers.ToList())
                 if (sub.Key.room == null && (string)LobbyData(sub.Value)["name"] == "SLOT")
                     sub.Key.Notify(WarpNotifyTypeCode.ACTIONS_IN_LOBBY, new SlotJacpot { roomId = roomId, jackpot = (int)funds });
+            foreach (GameRoom playing in rooms.Where(x => x is SlotRoom && ((SlotRoom)x).slot == room))
+                playing.Broadcast((int)WarpNotifyTypeCode.ACTIONS_IN_LOBBY, new SlotJacpot { roomId = roomId, jackpot = (int)funds });
         }
 
         /// <summary>
