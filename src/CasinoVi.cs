@@ -6,4 +6,5 @@ public class CasinoVi
 {
     public int mainPot;
     public List<int> faces;
+    public List<int> pots;
 }

@@ -13,4 +13,6 @@ public class RoomInfo
     public int timeCountDown;
     public long koinGA;
     public List<Slot> slots;
+    public CasinoVi vi;
+    public List<CasinoVi> history;
 }

@@ -1,5 +1,5 @@
 // Part of the game server stand-in: a room of a lobby at one bet and chip type, and the requests every
-// room answers (join, leave, room info, in-room actions). A game's room is a subclass registered in
+// room answers (join, leave, room info, room chat, in-room actions). A game's room is a subclass registered in
 // roomKinds under its lobby's name; a lobby with none gets a plain room that only seats its players.
 using System;
 using System.Collections.Generic;
@@ -173,6 +173,14 @@ namespace GameServer
         {
             if (r.session.room == null) r.Reply((int)ResultCode.BAD_REQUEST);
             else r.session.room.RoomInfo(r);
+        }
+
+        [Handles(WarpRequestTypeCode.CHAT)]
+        void RoomChat(Request r)
+        {
+            Session s = r.session;
+            if (s.room != null) s.room.Broadcast((int)WarpNotifyTypeCode.CHAT_NOTIFICATION, new RootChatData { userId = s.account.user.id, userName = s.account.user.displayName, message = r.Str("message") });
+            r.Reply(s.room == null ? (int)ResultCode.BAD_REQUEST : 0);
         }
 
         [Handles(WarpRequestTypeCode.UPDATE_PEERS)]
