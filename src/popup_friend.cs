@@ -125,7 +125,7 @@ public class popup_friend : MonoBehaviour
             {
                 cells[i] = Instantiate(friendCell); ;
                 cells[i].GetComponent<melderia_friend>().SetName(friends[i].displayName);
-                cells[i].GetComponent<melderia_friend>().SetStatus(friends[i].online.ToString());
+                cells[i].GetComponent<melderia_friend>().SetStatus(friends[i].online.ToString().ToLower());
                 cells[i].GetComponent<melderia_friend>().avatar.sprite = ImageSheet.instance.avaDics[friends[i].avatar];
                 cells[i].GetComponent<melderia_friend>().gold = Ultility.FormatNumber(friends[i].gold);
                 cells[i].GetComponent<melderia_friend>().chip = Ultility.FormatNumber(friends[i].koin);
