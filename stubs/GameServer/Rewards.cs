@@ -1,6 +1,6 @@
 // Part of the game server stand-in: the daily login (CURRENT_DAILY_LOGIN, and CLAIM_REWARD of the
-// consecutive-login type, once a day of the server's clock) and cash-out (REWARD_LIST, CASHOUT paid in gold,
-// CASHOUT_HISTORY). A player's login streak comes from data.json's dailyLogin.loginDays (1 if unlisted).
+// consecutive-login type, once a day of the server's clock; an inbox gift's claim is paid by Messages.cs)
+// and cash-out (REWARD_LIST, CASHOUT paid in gold, CASHOUT_HISTORY). A player's login streak comes from data.json's dailyLogin.loginDays (1 if unlisted).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +41,7 @@ namespace GameServer
         void ClaimReward(Request r)
         {
             if (r.Int("type") == (int)ClaimType.CONSECUTIVE_LOGIN) ClaimDailyLogin(r);
+            else if (r.Int("type") == (int)ClaimType.MESSAGE) ClaimMessageReward(r);
             else r.Reply((int)ResponseData.CODE.REWARD_FAIL);
         }
 

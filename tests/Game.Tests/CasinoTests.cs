@@ -245,7 +245,7 @@ namespace Game.Tests
                 game.UntilShown("ChatTxt: chào bạn");
                 Assert.Contains(PlayerLoop.Show("Canvas/chat"), l => l.EndsWith("NameTxt: Quốc Bảo"));
                 game.Click("currentUser");
-                game.UntilShown("popup_userInfo/displayName: Minh Anh", 5f);
+                game.UntilShown("popup_userInfo/window/infoGroup/displayName: Minh Anh", 5f);
                 game.Click("btnBuy");
                 game.Until(() => PlayerLoop.Find("popup_topup") != null, 5f, "the top-up popup");
                 game.Click("btnBack");
