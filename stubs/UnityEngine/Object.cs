@@ -181,6 +181,13 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return children[index]; }
 
+        public void SetAsLastSibling()
+        {
+            if (parentTransform == null) return;
+            parentTransform.children.Remove(this);
+            parentTransform.children.Add(this);
+        }
+
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
         public void SetParent(Transform parent, bool worldPositionStays)
