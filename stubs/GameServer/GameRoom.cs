@@ -1,5 +1,5 @@
 // Part of the game server stand-in: a room of a lobby at one bet and chip type, and the requests every
-// room answers (join, leave, room info, in-room actions). A game's room is a subclass registered in
+// room answers (join, leave, room info, in-room actions, chat). A game's room is a subclass registered in
 // roomKinds under its lobby's name; a lobby with none gets a plain room that only seats its players.
 using System;
 using System.Collections.Generic;
@@ -173,6 +173,17 @@ namespace GameServer
         {
             if (r.session.room == null) r.Reply((int)ResultCode.BAD_REQUEST);
             else r.session.room.RoomInfo(r);
+        }
+
+        /// <summary>
+        /// Room chat: the message goes to everyone in the sender's room (CHAT_NOTIFICATION).
+        /// </summary>
+        [Handles(WarpRequestTypeCode.CHAT)]
+        void RoomChat(Request r)
+        {
+            UserData u = r.session.account.user;
+            if (r.session.room != null) r.session.room.Broadcast((int)WarpNotifyTypeCode.CHAT_NOTIFICATION, new RootChatData { userId = u.id, userName = u.displayName, message = r.Str("message") });
+            r.Reply(r.session.room == null ? (int)ResultCode.BAD_REQUEST : 0);
         }
 
         [Handles(WarpRequestTypeCode.UPDATE_PEERS)]
