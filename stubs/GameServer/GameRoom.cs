@@ -91,6 +91,12 @@ namespace GameServer
             if (players.Count == 0) server.rooms.Remove(this);
         }
 
+        public void PassOwner(Session to)
+        {
+            owner = to;
+            Broadcast((int)WarpNotifyTypeCode.PASS_OWNER, new TurnData { userId = to.account.user.id });
+        }
+
         /// <summary>
         /// An in-room action (UPDATE_PEERS with its code in "type"); a room that doesn't know it refuses it.
         /// </summary>

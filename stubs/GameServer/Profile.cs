@@ -133,18 +133,17 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The room's owner passes it to another player at the table; the room hears PASS_OWNER.
+        /// The room's owner passes it to another player at the table, outside a match; the room hears PASS_OWNER.
         /// </summary>
         [Handles(WarpRequestTypeCode.CHANGE_OWNER)]
         void ChangeOwner(Request r)
         {
             GameRoom room = r.session.room;
             Session to = room == null ? null : room.players.FirstOrDefault(p => p.account.user.id == r.Int("userId"));
-            if (to == null || to == r.session || room.owner != r.session) r.Reply((int)ResultCode.BAD_REQUEST);
+            if (to == null || to == r.session || room.owner != r.session || room.started) r.Reply((int)ResultCode.BAD_REQUEST);
             else
             {
-                room.owner = to;
-                room.Broadcast((int)WarpNotifyTypeCode.PASS_OWNER, new TurnData { userId = to.account.user.id });
+                room.PassOwner(to);
                 r.Reply(0);
             }
         }
