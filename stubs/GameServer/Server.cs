@@ -60,7 +60,7 @@ namespace GameServer
         public readonly JsonObject data;
         public readonly Dictionary<int, Account> accounts = new Dictionary<int, Account>();
         public readonly Dictionary<int, Session> sessions = new Dictionary<int, Session>();
-        public readonly System.Random random = new System.Random();
+        public System.Random random = new System.Random();
         public double now;
         public int tcpPort;
         public int httpPort;

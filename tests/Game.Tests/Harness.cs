@@ -13,7 +13,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// One run of the game against the server stand-in, both on this machine: the engine, the game's
-    /// singletons and the saved preferences start afresh, and the two clocks move together.
+    /// singletons and the saved preferences start afresh, the server draws from a seeded generator, and the
+    /// two clocks move together.
     /// </summary>
     public sealed class Harness : IDisposable
     {
@@ -25,6 +26,7 @@ namespace Game.Tests
             Reset();
             if (!startServer) return;
             server = new GameServer.Server();
+            server.random = new System.Random(7);
             if (seed != null) seed(server);
             server.Start(GameServer.Server.FreePort(), GameServer.Server.FreePort(), false);
             WarpConfig.port = server.tcpPort;
