@@ -375,7 +375,7 @@ public abstract class CardGameManager : GameManager
             Gamer_Script seat = Seat(result.userId);
             if (seat == null)
                 continue;
-            bool win = result.userId == data.winnerId;
+            bool win = Won(data, result);
             seat.SetTurn(false);
             seat.SetRemainCard(0);
             seat.SetEffect(win ? "Thắng" : "Thua", true, win);
@@ -383,19 +383,32 @@ public abstract class CardGameManager : GameManager
             seat.playerUI.Data.isReady = false;
             seat.SetReady(seat.playerUI.Data.owner);
             if (result.userId != Global._G.user.id)
-            {
-                List<CardData> cards = Sorted(result.cards);
-                for (int i = 0; i < cards.Count; i++)
-                {
-                    Card card = CreateCard(cards[i], seat.transform, result.userId);
-                    card.transform.localPosition = new Vector3(i * cardSpace / 2, 0f, 0f);
-                    cardsOnBoard[cards[i].ToString()] = card;
-                }
-            }
+                ShowOnSeat(result.userId, result.cards);
             if (!win)
                 GameUIController.CreateCoinRainEfx(data.winnerId, result.userId, 0.3f, 10);
         }
         SetButtons();
+    }
+
+    protected virtual bool Won(TurnData data, ResultData result)
+    {
+        return result.userId == data.winnerId;
+    }
+
+    /// <summary>
+    /// Lays another player's cards face up on their seat, once.
+    /// </summary>
+    protected void ShowOnSeat(int userId, List<CardData> cards)
+    {
+        List<CardData> sorted = Sorted(cards);
+        for (int i = 0; i < sorted.Count; i++)
+        {
+            if (cardsOnBoard.ContainsKey(sorted[i].ToString()))
+                continue;
+            Card card = CreateCard(sorted[i], Seat(userId).transform, userId);
+            card.transform.localPosition = new Vector3(i * cardSpace / 2, 0f, 0f);
+            cardsOnBoard[sorted[i].ToString()] = card;
+        }
     }
 
     void _wc_OnWhiteWin(TurnData data)
