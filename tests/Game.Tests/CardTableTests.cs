@@ -31,7 +31,10 @@ namespace Game.Tests
             game.UntilShown("<icon_lobby_7>");
             game.Click("lobbyCell[" + lobbyCell + "]");
             game.UntilShown("betCell/bet: 100");
+            bool roomInfo = false;
+            TemplateWarpClient._wc.OnGetRoomInfo += (type, result, payload) => roomInfo = true;
             game.Click("betCell[0]");
+            game.Until(() => roomInfo, 10f, "the room's info");
             game.UntilShown("Canvas/roomName: ");
         }
 
