@@ -118,7 +118,14 @@ public abstract class CardGameManager : GameManager
     /// </summary>
     public virtual void ReorderCardOnHand()
     {
-        List<CardData> order = Sorted(cardsOnHand.Values.Select(c => c.cardData).ToList());
+        Lay(Sorted(cardsOnHand.Values.Select(c => c.cardData).ToList()));
+    }
+
+    /// <summary>
+    /// Lines the hand up in this order, keeping the picked ones raised.
+    /// </summary>
+    protected void Lay(List<CardData> order)
+    {
         List<Card> hand = order.Select(c => cardsOnHand[c.ToString()]).ToList();
         for (int i = 0; i < hand.Count; i++)
         {
@@ -155,7 +162,7 @@ public abstract class CardGameManager : GameManager
         return seat;
     }
 
-    Card CreateCard(CardData cardData, Transform parent, int userId)
+    protected Card CreateCard(CardData cardData, Transform parent, int userId)
     {
         GameObject cardObject = GameUIController.CreateCard(cardPrefab, cardData, parent.position);
         cardObject.name = cardData.ToString();
@@ -240,7 +247,7 @@ public abstract class CardGameManager : GameManager
     /// </summary>
     void SetTurn(TurnData data)
     {
-        if (cardsOnBoard.Values.Any(c => c.userId == data.userId))
+        if (FreshRound(data.userId))
             ClearBoard();
         foreach (KeyValuePair<int, Gamer_Script> player in GameUIController.GetPlayersOnBoard())
         {
@@ -248,6 +255,11 @@ public abstract class CardGameManager : GameManager
         }
         isMyTurn = data.userId == Global._G.user.id;
         SetButtons();
+    }
+
+    protected virtual bool FreshRound(int userId)
+    {
+        return cardsOnBoard.Values.Any(c => c.userId == userId);
     }
 
     protected virtual void _wc_OnGetRoomInfo(int requestType, int resultCode, byte[] payLoad)
@@ -336,23 +348,32 @@ public abstract class CardGameManager : GameManager
         List<CardData> cards = Sorted(data.cards);
         for (int i = 0; i < cards.Count; i++)
         {
-            string key = cards[i].ToString();
-            Card card;
-            if (cardsOnHand.TryGetValue(key, out card))
-            {
-                cardsOnHand.Remove(key);
-                card.isSelected = false;
-                card.transform.SetParent(boardTransform, false);
-            }
-            else
-                card = CreateCard(cards[i], boardTransform, data.userId);
-            card.transform.localPosition = new Vector3((i - (cards.Count - 1) / 2f) * cardSpace, 0f, 0f);
-            cardsOnBoard[key] = card;
+            ToBoard(cards[i], boardTransform, data.userId).transform.localPosition = new Vector3((i - (cards.Count - 1) / 2f) * cardSpace, 0f, 0f);
         }
         if (data.userId == Global._G.user.id)
             ReorderCardOnHand();
         else if (Seat(data.userId) != null)
             Seat(data.userId).SetRemainCard(data.remainCardCount);
+    }
+
+    /// <summary>
+    /// The card goes from the player's own hand to that place on the table (another player's is made there).
+    /// </summary>
+    protected Card ToBoard(CardData cardData, Transform parent, int userId)
+    {
+        string key = cardData.ToString();
+        Card card;
+        if (cardsOnHand.TryGetValue(key, out card))
+        {
+            cardsOnHand.Remove(key);
+            card.isSelected = false;
+            card.transform.SetParent(parent, false);
+        }
+        else
+            card = CreateCard(cardData, parent, userId);
+        card.userId = userId;
+        cardsOnBoard[key] = card;
+        return card;
     }
 
     void _wc_OnPassTurn(TurnData data)

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// What a card table's notification carries: userId is the player acting (ready, turn, play, pass, báo...),
 /// time the seconds left in a turn, cards the cards played (or the player's own hand on START_MATCH and
-/// GET_ROOM_INFO), remainCardCount what the player still holds, results each player's end of a match.
+/// GET_ROOM_INFO), remainCardCount what the player still holds, point a Phom hand's points at the end,
+/// results each player's end of a match.
 /// </summary>
 [Serializable]
 public class TurnData
@@ -14,6 +15,7 @@ public class TurnData
     public int winnerId;
     public int time;
     public int remainCardCount;
+    public int point;
     public List<CardData> cards;
     public List<ResultData> results;
 }
