@@ -4,7 +4,7 @@
 // cards from the hand (SUBMIT_TURN) and passes (PASS_TURN) with fresh rounds, a white win, the end and its
 // settlement (END_MATCH, CHIP_CHANGE), leaving during a match (the leaver pays, the others hear KICK_USER),
 // the owner's change of owner and GET_ROOM_INFO with the player's hand. Tien Len and Sam (TienLen.cs) are
-// its subclasses; other card games override Deal, Action, Loss and Ending.
+// its subclasses, and Phom and Mau Binh (Phom.cs, MauBinh.cs); they override Deal, Begin, Action, Loss and Ending.
 // A card is { card: rank 1 (ace) .. 13 (king), face: suit 1 spades, 2 clubs, 3 diamonds, 4 hearts }.
 using System;
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace GameServer
         public readonly Dictionary<Session, List<CardData>> hands = new Dictionary<Session, List<CardData>>();
         public readonly HashSet<Session> passed = new HashSet<Session>();
         public Session turn, lastPlayer;
-        public List<CardData> board;
+        public List<CardData> board, pile;
         public double turnEnds;
         public long forfeits;
 
@@ -142,19 +142,24 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Deals HandSize cards to each player in seat order, each told their own hand; a white win ends the
-        /// match at once, else the owner leads.
+        /// How many cards the player is dealt.
+        /// </summary>
+        protected virtual int Dealt(Session p) { return HandSize; }
+
+        /// <summary>
+        /// Deals each player their cards in seat order, each told their own hand, and leaves the rest in the
+        /// pile; a white win ends the match at once, else the match begins.
         /// </summary>
         protected virtual void Deal()
         {
-            List<CardData> deck = stacked ?? NewDeck().OrderBy(c => server.random.Next()).ToList();
+            pile = stacked ?? NewDeck().OrderBy(c => server.random.Next()).ToList();
             stacked = null;
             started = true;
-            List<Session> order = players.OrderBy(p => seats[p]).ToList();
-            for (int i = 0; i < order.Count; i++)
+            foreach (Session p in players.OrderBy(p => seats[p]).ToList())
             {
-                hands[order[i]] = deck.Skip(i * HandSize).Take(HandSize).ToList();
-                order[i].Notify(WarpNotifyTypeCode.START_MATCH, new TurnData { cards = hands[order[i]] });
+                hands[p] = pile.Take(Dealt(p)).ToList();
+                pile.RemoveRange(0, hands[p].Count);
+                p.Notify(WarpNotifyTypeCode.START_MATCH, new TurnData { cards = hands[p] });
             }
             Session white = WhiteWinner();
             if (white != null)
@@ -162,7 +167,15 @@ namespace GameServer
                 Broadcast((int)WarpNotifyTypeCode.WHITE_WIN, new TurnData { userId = Id(white) });
                 End(white);
             }
-            else SetTurn(owner);
+            else Begin();
+        }
+
+        /// <summary>
+        /// The owner leads.
+        /// </summary>
+        protected virtual void Begin()
+        {
+            SetTurn(owner);
         }
 
         /// <summary>
@@ -297,6 +310,8 @@ namespace GameServer
         {
             roomKinds["TLMNDL"] = roomKinds["TLMNDL_SOLO"] = (server, lobbyId, name, bet, chipType) => new TienLenRoom(server, lobbyId, name, bet, chipType);
             roomKinds["SAM"] = roomKinds["SAM_SOLO"] = (server, lobbyId, name, bet, chipType) => new SamRoom(server, lobbyId, name, bet, chipType);
+            roomKinds["PHOM"] = roomKinds["PHOM_SOLO"] = (server, lobbyId, name, bet, chipType) => new PhomRoom(server, lobbyId, name, bet, chipType);
+            roomKinds["MAUBINH"] = (server, lobbyId, name, bet, chipType) => new MauBinhRoom(server, lobbyId, name, bet, chipType);
             // The next deal at a player's table starts with the given cards ("2_1 2_2 ...", card_face), dealt
             // in seat order, and goes on with the rest of a shuffled deck.
             Route("/admin/deck", (form, request) =>
