@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         const int TLMNDL = 7, SAM = 16;
 
-        static string[] Values(string under)
+        internal static string[] Values(string under)
         {
             return PlayerLoop.Show(under).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
         }
@@ -22,7 +22,7 @@ namespace Game.Tests
         /// <summary>
         /// Logs player1 in and sits them at the 100 iCash table of the lobby (lobbyCell 0 is TLMNDL, 2 SAM).
         /// </summary>
-        static void Sit(Harness game, int lobbyCell = 0)
+        internal static void Sit(Harness game, int lobbyCell = 0)
         {
             game.Start();
             game.LogIn("player1", "123456");
@@ -35,7 +35,7 @@ namespace Game.Tests
             game.UntilShown("Canvas/roomName: ");
         }
 
-        static Bot Join(GameServer.Server server, string userName, int lobbyId = TLMNDL)
+        internal static Bot Join(GameServer.Server server, string userName, int lobbyId = TLMNDL)
         {
             Bot bot = Bot.LoggedIn(server, userName);
             bot.Request((int)WarpRequestTypeCode.JOIN_LOBBY, new { lobbyId = lobbyId });
@@ -52,7 +52,7 @@ namespace Game.Tests
         /// The next deal starts with these cards ("card_face"), then the rest suit by suit; 13 (Sam 10) a
         /// player in seat order.
         /// </summary>
-        static void Stack(GameServer.Server server, string top)
+        internal static void Stack(GameServer.Server server, string top)
         {
             List<CardData> cards = top.Split(' ').Select(c => new CardData(int.Parse(c.Split('_')[0]), int.Parse(c.Split('_')[1]))).ToList();
             lock (server.sync)
@@ -60,7 +60,7 @@ namespace Game.Tests
                     .Where(c => !cards.Any(x => GameServer.CardRoom.Same(x, c))).OrderBy(c => c.face).ThenBy(c => c.card)).ToList();
         }
 
-        static JsonObject Cards(params string[] cards)
+        internal static JsonObject Cards(params string[] cards)
         {
             return new JsonObject { ["cards"] = new JsonArray(cards.Select(c => (JsonNode)new JsonObject { ["card"] = int.Parse(c.Split('_')[0]), ["face"] = int.Parse(c.Split('_')[1]) }).ToArray()) };
         }
@@ -73,7 +73,7 @@ namespace Game.Tests
         /// <summary>
         /// The bot's notifications of that code once there are at least n of them.
         /// </summary>
-        static List<Bot.Frame> Count(Bot bot, WarpNotifyTypeCode code, int n)
+        internal static List<Bot.Frame> Count(Bot bot, WarpNotifyTypeCode code, int n)
         {
             for (int i = 0; i < 300 && bot.Notifications((int)code).Count < n; i++) System.Threading.Thread.Sleep(10);
             return bot.Notifications((int)code);
@@ -87,7 +87,7 @@ namespace Game.Tests
             return (int)Count(bot, WarpNotifyTypeCode.SET_TURN, n + 1)[n].data["userId"];
         }
 
-        static void Ready(Harness game, Bot bot, string seat = "playerRight")
+        internal static void Ready(Harness game, Bot bot, string seat = "playerRight")
         {
             bot.InRoom((int)WarpRequestTypeCode.SET_READY);
             game.UntilShown("Canvas/" + seat + "/player/status: Sẵn sàng");
@@ -113,7 +113,7 @@ namespace Game.Tests
             game.Click("submit_btn");
         }
 
-        static long Gold(Harness game, string userName)
+        internal static long Gold(Harness game, string userName)
         {
             lock (game.server.sync) return game.server.FindAccount(a => a.user.userName == userName).user.gold;
         }
