@@ -63,7 +63,7 @@ namespace Game.Tests
                     .Where(c => !cards.Any(x => GameServer.CardRoom.Same(x, c))).OrderBy(c => c.face).ThenBy(c => c.card)).ToList();
         }
 
-        static JsonObject Cards(params string[] cards)
+        internal static JsonObject Cards(params string[] cards)
         {
             return new JsonObject { ["cards"] = new JsonArray(cards.Select(c => (JsonNode)new JsonObject { ["card"] = int.Parse(c.Split('_')[0]), ["face"] = int.Parse(c.Split('_')[1]) }).ToArray()) };
         }
@@ -90,7 +90,7 @@ namespace Game.Tests
             return (int)Count(bot, WarpNotifyTypeCode.SET_TURN, n + 1)[n].data["userId"];
         }
 
-        static void Ready(Harness game, Bot bot, string seat = "playerRight")
+        internal static void Ready(Harness game, Bot bot, string seat = "playerRight")
         {
             bot.InRoom((int)WarpRequestTypeCode.SET_READY);
             game.UntilShown("Canvas/" + seat + "/player/status: Sẵn sàng");
