@@ -915,6 +915,11 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 var payLoadBytes = reader.ReadBytes(payLoadSize);
                 OnResponse(requestType, resultCode, payLoadBytes);
+                if (currentData == null)
+                {
+                    readedCount = 0;
+                    yield break;
+                }
                 readedCount = readedCount + payLoadSize + 9;
                 if (readableSize - readedCount > 9)
                 {

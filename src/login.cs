@@ -435,6 +435,8 @@ public class login : MonoBehaviour
                 var _params = new loginRequest();
                 _params.username = Global._G.user.userName;
                 _params.password = Global._G.user.password;
+                textLoginUsername.text = _params.username;
+                textLoginPassword.text = _params.password;
                 TemplateWarpRequestBuilder.login(_params, (int)LoginType.USER_PASS);
                 loginType = (int)LoginType.USER_PASS;
             });

@@ -84,6 +84,21 @@ namespace Game.Tests
             Assert.Equal(2, signOuts);
         }
 
+        [Fact]
+        public void AfterRecoveryDropsTheBufferTheReLoginsAnswerIsRead()
+        {
+            int signOuts = 0;
+            TemplateWarpClient._wc.onSignOutDone = status => signOuts++;
+            TemplateWarpClient._wc.connectionState = 4;
+            peer.Send(Response((int)WarpRequestTypeCode.SEND_KEEP_ALIVE, 0, Map("{}")).Concat(Response(4, 0, Map("{}"))).ToArray());
+            game.Until(() => TemplateWarpClient._wc.connectionState == 0, 2f, "the end of recovery");
+            Assert.Equal((byte)WarpRequestTypeCode.AUTH, ReadAvailable()[1]);
+
+            peer.Send(Response((int)WarpRequestTypeCode.AUTH, 0, Map("{\"sessionid\":99}")));
+            game.Until(() => WarpConfig.session_id == 99, 2f, "the re-login's answer");
+            Assert.Equal(0, signOuts);
+        }
+
         public void Dispose()
         {
             if (peer != null) peer.Close();

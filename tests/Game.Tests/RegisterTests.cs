@@ -48,6 +48,8 @@ namespace Game.Tests
                 game.Click("Btn_1");
                 game.Until(() => SceneManager.GetActiveScene().name == "list_game" && Global._G.user.userName == "minhtri88", 10f, "the lobby");
                 Assert.Equal("0912345678", game.server.accounts[Global._G.user.id].user.mobile);
+                game.Restart();
+                game.Until(() => SceneManager.GetActiveScene().name == "list_game" && Global._G.user.userName == "minhtri88", 10f, "the saved login");
             }
         }
 
