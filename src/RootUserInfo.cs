@@ -5,6 +5,6 @@ public class RootUserInfo
 {
     public UserData user;
     public string mobile;
-    public string passport;
+    public int passport;
     public bool isFriend;
 }

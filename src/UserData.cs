@@ -13,7 +13,7 @@ public class UserData
     public long koin;
     public int gender;
     public string mobile;
-    public string passport;
+    public int passport;
     public int allLevel;
     public bool online;
     public bool owner;

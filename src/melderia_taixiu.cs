@@ -631,7 +631,7 @@ public class melderia_taixiu : MonoBehaviour
 
             if (SlotUIController.Instance != null)
             {
-                SlotUIController.Instance.userCoinText.text = Ultility.FormatNumber(chipChange);
+                SlotUIController.Instance.userCoinText.text = Ultility.FormatNumber(Global._G.user.gold);
             }
 		}
 }

@@ -90,7 +90,7 @@ public class popup_cashout : MonoBehaviour
             {
                 GameObject cell = Instantiate(cellHistory);
                 cell.transform.SetParent(contentHistory.transform, false);
-                Text[] cellText = cell.GetComponentsInChildren<Text>();
+                Text[] cellText = cell.GetComponentsInChildren<Text>(true);
                 cellText[0].text = item.name;
                 cellText[1].text = Ultility.CoinToStringNoMark(item.gold) + " " + Global._G.goldName;
                 cellText[2].text = item.createdDate;

@@ -187,7 +187,6 @@ public class topUser : MonoBehaviour
 	
 	void tabHandle(int index) {
 
-		currentTab = index;
 		
 		for (int i = 0; i < listTabTitle.Length; i++) {
 
@@ -205,6 +204,7 @@ public class topUser : MonoBehaviour
 		// is when it arrives.
 		if (!isLoadingData)
         {
+            currentTab = index;
             if (loadedData[index])
             {
                 initTopUser(index);

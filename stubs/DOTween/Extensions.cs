@@ -64,6 +64,7 @@ namespace DG.Tweening
         {
             ShakeTweener tween = new ShakeTweener();
             tween.target = target;
+            tween.killed = target == null;
             tween.transform = target;
             tween.duration = duration;
             tween.strength = strength;
@@ -90,6 +91,7 @@ namespace DG.Tweening
         {
             FloatTweener tween = new FloatTweener();
             tween.target = target;
+            tween.killed = target == null;
             tween.duration = duration;
             tween.to = endValue;
             tween.snapping = snapping;
@@ -102,6 +104,7 @@ namespace DG.Tweening
         {
             VectorTweener tween = new VectorTweener();
             tween.target = target;
+            tween.killed = target == null;
             tween.duration = duration;
             tween.to = endValue;
             tween.snapping = snapping;

@@ -26,7 +26,6 @@ namespace GameServer
             UserInfoMade += (info, viewer) =>
             {
                 info.mobile = info.mobile ?? string.Empty;
-                info.passport = info.passport ?? string.Empty;
                 info.isFriend = viewer != null && FriendsOf(viewer.user.id).Contains(info.user.id);
             };
         }
@@ -160,7 +159,7 @@ namespace GameServer
             }
             u.displayName = name;
             u.mobile = r.Str("mobile");
-            u.passport = r.Str("passport");
+            u.passport = r.Int("passport");
             u.gender = r.Int("gender");
             contacts[u.id] = r.data;
             r.Reply((int)MessageID.SUCCESS);

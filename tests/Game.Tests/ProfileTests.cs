@@ -129,7 +129,7 @@ namespace Game.Tests
                 game.UntilShown("Thay đổi thông tin cá nhân thành công");
                 game.UntilShown("infoGroup/displayName: Anh Minh");
                 UserData u = game.server.accounts[Global._G.user.id].user;
-                Assert.Equal(new[] { "912345678", "12345", "1" }, new[] { u.mobile, u.passport, u.gender.ToString() });
+                Assert.Equal(new[] { "912345678", "12345", "1" }, new[] { u.mobile, u.passport.ToString(), u.gender.ToString() });
                 Assert.Equal("player@mail.example", (string)game.server.contacts[u.id]["email"]);
                 Assert.Equal("912345678", Global._G.user.mobile);
             }
@@ -173,7 +173,8 @@ namespace Game.Tests
                 Assert.Contains("Canvas/myPosition/position: <stt_2>", PlayerLoop.Show());
                 Assert.Contains("Canvas/contentTopUser/topUserCell/gold: 50.000 iCash", PlayerLoop.Show());
                 lock (game.server.sync) game.server.FindAccount(a => a.user.userName == "player1").user.gold = 90000;
-                game.Click("titleCell[2]");
+                Assert.True(PlayerLoop.Click("titleCell[2]") && PlayerLoop.Click("titleCell[4]"));
+                game.UntilShown("Đang xử lý dữ liệu, vui lòng không chuyển tab");
                 game.UntilShown("topUserCell/gameGroup/level: Level 7");
                 Assert.Contains("Canvas/myPosition/position: <stt_2>", PlayerLoop.Show());
                 Assert.Contains("Canvas/myPosition/gameGroup/level: Level 5", PlayerLoop.Show());
@@ -182,6 +183,8 @@ namespace Game.Tests
                 Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("90.000"));
                 game.Click("titleCell[1]");
                 game.UntilShown("topUserCell/gold: 90.000 iCash");
+                game.Click("titleCell[4]");
+                game.UntilShown("topUserCell/gameGroup/level: Level 2");
                 game.Click("btnBack");
                 game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "list_game", 5f, "the lobby");
             }

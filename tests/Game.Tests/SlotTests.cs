@@ -224,5 +224,24 @@ namespace Game.Tests
                 Assert.Empty(Lit());
             }
         }
+
+        [Fact]
+        public void ATaiXiuRoundSettledInTheSlotScreenShowsTheNewBalanceThere()
+        {
+            using (Harness game = Room())
+            using (Bot bot = Bot.LoggedIn(game.server, "player2"))
+            {
+                game.Click("btnMinigame");
+                game.Click("btnTaiXiu");
+                game.UntilShown("Nhà cái nhận cược!", 60f);
+                bot.Request((int)WarpRequestTypeCode.TAI_XIU, new { type = 23, chipType = 1 });
+                bot.Request((int)WarpRequestTypeCode.TAI_XIU, new { type = 214, bet = 5000, pot = 0 });
+                game.Click("chip5K");
+                game.Click("taixiu/btnTai");
+                game.UntilShown("Kết thúc ván", 60f);
+                Assert.NotEqual(50000, Global._G.user.gold);
+                Assert.Contains("Canvas/top/gold: " + Ultility.FormatNumber(Global._G.user.gold), PlayerLoop.Show());
+            }
+        }
     }
 }
