@@ -129,8 +129,8 @@ namespace GameServer
             else if (type == (int)GameRequestTypesCode_TLMNDL.SUBMIT_TURN)
             {
                 List<CardData> cards = r.data["cards"] == null ? new List<CardData>() : Server.Read<List<CardData>>(r.data["cards"]);
-                if (!started || turn != s || cards.Count == 0 || cards.Any(c => !hands[s].Any(h => Same(h, c)) || cards.Count(x => Same(x, c)) > 1))
-                    Refuse(r, (int)GAME_MESSAGETYPE.CARDS, "cards not in the hand or not the player's turn");
+                if (!started || turn != s || cards.Count == 0 || cards.Any(c => !hands[s].Any(h => Same(h, c)) || cards.Count(x => Same(x, c)) > 1) || !Allowed(cards))
+                    Refuse(r, (int)GAME_MESSAGETYPE.CARDS, "cards not in the hand, not the player's turn or not allowed on the board");
                 else Play(s, cards);
             }
             else if (type == (int)GameRequestTypesCode_TLMNDL.PASS_TURN)
@@ -140,6 +140,11 @@ namespace GameServer
             }
             else base.Action(r, type);
         }
+
+        /// <summary>
+        /// Whether the game's rules let these cards go on the board (null when the player leads).
+        /// </summary>
+        protected virtual bool Allowed(List<CardData> cards) { return true; }
 
         /// <summary>
         /// How many cards the player is dealt.

@@ -3,6 +3,7 @@
 // hand (THOI_3_BICH). Sam deals 10 cards; before the first play one player may báo sâm (REQUEST_TURN: they
 // lead, and win 20 bets from each other player, or pay the winner 20 bets, instead of the count of cards), and any player
 // may decline or take their báo back (CANCEL_TURN); a player down to one card is announced (RED_ALERT).
+// Both refuse a play that is no single, same-rank set or straight, or that doesn't beat the board's.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -15,6 +16,32 @@ namespace GameServer
         }
 
         static bool ThreeOfSpades(CardData c) { return c.card == 3 && c.face == 1; }
+
+        protected override bool Allowed(List<CardData> cards) { return Beats(cards, board, true); }
+
+        /// <summary>
+        /// A lead is a single, a pair, three or four of a rank, or a straight of three or more ranks in a row
+        /// without a 2; on the board, a play of the same kind and count with a higher top card (ranks 3 up to
+        /// A then 2; with bySuit the suit breaks a tie).
+        /// </summary>
+        public static bool Beats(List<CardData> cards, List<CardData> board, bool bySuit)
+        {
+            string kind = Kind(cards);
+            if (kind == null || board == null) return kind != null;
+            return kind == Kind(board) && cards.Count == board.Count && Top(cards, bySuit) > Top(board, bySuit);
+        }
+
+        static int Rank(CardData c) { return (c.card + 10) % 13; }
+
+        static int Top(List<CardData> cards, bool bySuit) { return cards.Max(c => Rank(c) * 4 + (bySuit ? c.face : 0)); }
+
+        static string Kind(List<CardData> cards)
+        {
+            List<int> ranks = cards.Select(Rank).OrderBy(x => x).ToList();
+            if (ranks.All(x => x == ranks[0])) return cards.Count <= 4 ? "of a rank" : null;
+            bool straight = ranks.Count >= 3 && ranks.Last() < 12 && ranks.Distinct().Count() == ranks.Count && ranks.Last() - ranks[0] == ranks.Count - 1;
+            return straight ? "straight" : null;
+        }
 
         protected override void Ending(Session winner)
         {
@@ -67,6 +94,8 @@ namespace GameServer
             }
             else base.Action(r, type);
         }
+
+        protected override bool Allowed(List<CardData> cards) { return TienLenRoom.Beats(cards, board, false); }
 
         protected override void Play(Session s, List<CardData> cards)
         {

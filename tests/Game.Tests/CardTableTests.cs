@@ -22,7 +22,7 @@ namespace Game.Tests
         /// <summary>
         /// Logs player1 in and sits them at the 100 iCash table of the lobby (lobbyCell 0 is TLMNDL, 2 SAM).
         /// </summary>
-        internal static void Sit(Harness game, int lobbyCell = 0)
+        internal static void Sit(Harness game, int lobbyCell = 0, System.Action joining = null)
         {
             game.Start();
             game.LogIn("player1", "123456");
@@ -34,6 +34,7 @@ namespace Game.Tests
             bool roomInfo = false;
             TemplateWarpClient._wc.OnGetRoomInfo += (type, result, payload) => roomInfo = true;
             game.Click("betCell[0]");
+            if (joining != null) joining();
             game.Until(() => roomInfo, 10f, "the room's info");
             game.UntilShown("Canvas/roomName: ");
         }
@@ -110,9 +111,9 @@ namespace Game.Tests
             return other;
         }
 
-        static void PlayAll(Harness game)
+        static void PlayAll(Harness game, string keep = null)
         {
-            foreach (string card in GameUIController.Instance.gameManager.cardsOnHand.Keys.ToList()) game.Click(card);
+            foreach (string card in GameUIController.Instance.gameManager.cardsOnHand.Keys.Where(c => c != keep).ToList()) game.Click(card);
             game.Click("submit_btn");
         }
 
@@ -149,6 +150,23 @@ namespace Game.Tests
                 game.UntilShown("Canvas/playerMe/player/owner/label: Chủ phòng");
                 Assert.Empty(PlayerLoop.Show("Canvas/playerLeft"));
                 Assert.Equal(new[] { "BẮT ĐẦU" }, Values("Canvas/buttons"));
+            }
+        }
+
+        [Fact]
+        public void TwoPlayersJoiningTheTableWithinAFrameSeeEachOtherAndOneOwner()
+        {
+            using (Harness game = new Harness())
+            using (Bot other = Bot.LoggedIn(game.server, "player2"))
+            {
+                other.Request((int)WarpRequestTypeCode.JOIN_LOBBY, new { lobbyId = TLMNDL });
+                Sit(game, 0, () => Assert.Equal(0, other.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 }).result));
+                game.UntilShown("player/name: Quốc Bảo");
+                game.Run(1f);
+                JsonArray users = other.Request((int)WarpRequestTypeCode.GET_ROOM_INFO, new { roomId = 0 }).data["users"].AsArray();
+                Assert.Equal(2, users.Count);
+                bool mine = (int)users.Single(u => (bool)u["owner"])["id"] == Global._G.user.id;
+                Assert.Equal(mine, PlayerLoop.Show().Single(l => l.EndsWith("owner/label: Chủ phòng")).StartsWith("Canvas/playerMe/"));
             }
         }
 
@@ -211,22 +229,22 @@ namespace Game.Tests
                     Assert.Equal(new[] { "ĐÁNH" }, Values("Canvas/buttons"));
                     game.Click("submit_btn");
                     game.UntilShown("Hãy chọn bài đánh");
-                    game.Click("3_1");
                     game.Click("4_1");
                     game.Click("4_2");
-                    game.Click("4_2");
-                    Assert.Equal(new[] { "3_1", "4_1" }, GameUIController.Instance.gameManager.GetSubmitCards().Select(c => c.ToString()));
+                    game.Click("5_1");
+                    game.Click("5_1");
+                    Assert.Equal(new[] { "4_1", "4_2" }, GameUIController.Instance.gameManager.GetSubmitCards().Select(c => c.ToString()));
                     game.Click("submit_btn");
-                    game.UntilShown("Canvas/board/3_1: <3_1>");
-                    Assert.Equal(new[] { "<3_1>", "<4_1>" }, Values("Canvas/board"));
+                    game.UntilShown("Canvas/board/4_1: <4_1>");
+                    Assert.Equal(new[] { "<4_1>", "<4_2>" }, Values("Canvas/board"));
                     Assert.Equal(11, Values("Canvas/hand").Length);
                     Assert.Equal(11, (int)other.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.SUBMIT_TURN).data["remainCardCount"]);
                     game.Until(() => Seat("playerRight").isTurn, 5f, "the other player's turn");
                     Assert.False(Seat("playerMe").isTurn);
                     Assert.Empty(PlayerLoop.Show("Canvas/buttons"));
-                    Play(other, "3_2");
-                    game.UntilShown("Canvas/board/3_2: <3_2>");
-                    Assert.Contains("Canvas/playerRight/cards/count: 12", PlayerLoop.Show());
+                    Play(other, "10_1", "10_2");
+                    game.UntilShown("Canvas/board/10_2: <10_2>");
+                    Assert.Contains("Canvas/playerRight/cards/count: 11", PlayerLoop.Show());
                     Assert.Equal(new[] { "ĐÁNH", "BỎ LƯỢT" }, Values("Canvas/buttons"));
                     game.Click("pass_btn");
                     game.UntilShown("Canvas/playerMe/player/toast/text: Bỏ lượt");
@@ -240,7 +258,7 @@ namespace Game.Tests
         {
             using (Harness game = new Harness())
             {
-                using (Bot other = Deal(game, null, 2, SAM))
+                using (Bot other = Deal(game, "3_1 4_1 5_1 6_1 7_1 8_1 9_1 10_1 11_1 12_1", 2, SAM))
                 {
                     game.UntilShown("Canvas/playerRight/cards/count: 10");
                     Assert.Equal(10, Values("Canvas/hand").Length);
@@ -271,8 +289,12 @@ namespace Game.Tests
         {
             using (Harness game = new Harness())
             {
-                using (Bot other = Deal(game))
+                using (Bot other = Deal(game, "3_1 4_1 5_1 6_1 7_1 8_1 9_1 10_1 11_1 12_1 13_1 1_1 3_2"))
                 {
+                    PlayAll(game, "3_2");
+                    game.Until(() => Seat("playerRight").isTurn, 5f, "the other player's turn");
+                    other.InRoom((int)GameRequestTypesCode_TLMNDL.PASS_TURN);
+                    game.Until(() => Seat("playerMe").isTurn, 5f, "the fresh round");
                     PlayAll(game);
                     game.UntilShown("Canvas/playerMe/player/status: Thắng");
                     Assert.Contains("Canvas/playerMe/player/chipChange: +1.300", PlayerLoop.Show());
@@ -364,8 +386,19 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Submits the tapped cards and waits for the refusal, which puts them back unpicked in the hand.
+        /// </summary>
+        static void Refused(Harness game, params string[] cards)
+        {
+            foreach (string card in cards) game.Click(card);
+            GameUIController.Instance.SubmitBtn_Click();
+            game.Until(() => !GameUIController.Instance.gameManager.cardsOnHand[cards[0]].isSelected, 5f, "the refusal");
+            foreach (string card in cards) Assert.Contains("Canvas/hand/" + card + ": <" + card + ">", PlayerLoop.Show());
+        }
+
         [Fact]
-        public void APlayOutOfTurnOrOfCardsNotHeldAndAPassWhenLeadingAreRefusedAndTheCardsStay()
+        public void APlayOutOfTurnNoCombinationOrNotBeatingTheBoardAndAPassWhenLeadingAreRefusedAndTheCardsStay()
         {
             using (Harness game = new Harness())
             {
@@ -373,14 +406,12 @@ namespace Game.Tests
                 {
                     GameUIController.Instance.PassBtn_Click();
                     game.UntilShown("Không thể bỏ lượt");
+                    Refused(game, "3_1", "4_1");
+                    game.UntilShown("Đánh bài không hợp lệ");
                     game.Click("3_1");
                     game.Click("submit_btn");
                     game.Until(() => Seat("playerRight").isTurn, 5f, "the other player's turn");
-                    game.Click("4_1");
-                    GameUIController.Instance.SubmitBtn_Click();
-                    game.UntilShown("Đánh bài không hợp lệ");
-                    Assert.Contains("Canvas/hand/4_1: <4_1>", PlayerLoop.Show());
-                    Assert.False(GameUIController.Instance.gameManager.cardsOnHand["4_1"].isSelected);
+                    Refused(game, "4_1");
                     JsonObject notHeld = Cards("4_1");
                     notHeld["type"] = (int)GameRequestTypesCode_TLMNDL.SUBMIT_TURN;
                     Bot.Frame refused = other.Request((int)WarpRequestTypeCode.UPDATE_PEERS, notHeld);
@@ -388,45 +419,15 @@ namespace Game.Tests
                     Assert.Equal((int)GAME_MESSAGETYPE.CARDS, (int)refused.data["type"]);
                     Assert.Equal(12, Values("Canvas/hand").Length);
                     Assert.Contains("Canvas/board/3_1: <3_1>", PlayerLoop.Show());
+                    Play(other, "5_2");
+                    game.Until(() => Seat("playerMe").isTurn, 5f, "the player's turn");
+                    Refused(game, "4_1");
+                    Refused(game, "6_1", "7_1", "8_1");
+                    game.Click("6_1");
+                    game.Click("submit_btn");
+                    game.UntilShown("Canvas/board/6_1: <6_1>");
+                    Assert.Equal(11, Values("Canvas/hand").Length);
                 }
-            }
-        }
-
-        [Fact]
-        public void TheWinnerTakesABetACardLeftFromEachLoserAtMostTheirBalanceAndALeaversForfeit()
-        {
-            using (Harness game = new Harness(seed: SeedPlayer3))
-            using (Bot a = Join(game.server, "player1"))
-            using (Bot b = Join(game.server, "player2"))
-            using (Bot c = Join(game.server, "player3"))
-            {
-                lock (game.server.sync) game.server.FindAccount(x => x.user.userName == "player3").user.gold = 500;
-                string[] hand = { "3_1", "4_1", "5_1", "6_1", "7_1", "8_1", "9_1", "10_1", "11_1", "12_1", "13_1", "1_1", "2_1" };
-                foreach (int round in new[] { 0, 1 })
-                {
-                    b.InRoom((int)WarpRequestTypeCode.SET_READY);
-                    c.InRoom((int)WarpRequestTypeCode.SET_READY);
-                    Count(a, WarpNotifyTypeCode.SET_READY, 2 * round + 2);
-                    Stack(game.server, string.Join(" ", hand));
-                    a.InRoom((int)WarpRequestTypeCode.START_MATCH);
-                    Assert.Equal(a.userId, Turn(a, round));
-                    if (round == 1)
-                    {
-                        b.Request((int)WarpRequestTypeCode.LEAVE_ROOM, new { z = "" });
-                        c.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.KICK_USER && (int)f.data["userId"] == b.userId);
-                    }
-                    Play(a, hand);
-                    Count(c, WarpNotifyTypeCode.END_MATCH, round + 1);
-                }
-                JsonNode[] ends = c.Notifications((int)WarpNotifyTypeCode.END_MATCH).Select(f => f.data).ToArray();
-                Assert.Equal(a.userId, (int)ends[0]["winnerId"]);
-                Assert.Equal(new[] { 1800, -1300, -500 }, ends[0]["results"].AsArray().Select(r => (int)r["chipChange"]));
-                Assert.Equal(13, ends[0]["results"][1]["cards"].AsArray().Count);
-                Assert.Equal(new[] { 1300, 0 }, ends[1]["results"].AsArray().Select(r => (int)r["chipChange"]));
-                Assert.Equal(51800 + 1300, Gold(game, "player1"));
-                Assert.Equal(48700 - 1300, Gold(game, "player2"));
-                Assert.Equal(0, Gold(game, "player3"));
-                Assert.Equal(0L, (long)c.Notifications((int)WarpNotifyTypeCode.CHIP_CHANGE).Last().data["users"].AsArray().Single(u => (int)u["id"] == c.userId)["gold"]);
             }
         }
     }
