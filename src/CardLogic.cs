@@ -31,14 +31,6 @@ public static class CardLogic
     }
 
     /// <summary>
-    /// A phỏm: three or more of a rank, or three or more in sequence in one suit (the ace lowest).
-    /// </summary>
-    public static bool IsPhom(CardData[] cards)
-    {
-        return cards.Length >= 3 && (cards.All(c => c.card == cards[0].card) || IsThungPhaSanh(cards));
-    }
-
-    /// <summary>
     /// The phỏm found in the cards, those of a rank first (setsFirst) or those in sequence first; the
     /// cards of one go to no other.
     /// </summary>
@@ -97,19 +89,5 @@ public static class CardLogic
     public static MAUBINH_TurnKind ChiKind(List<CardData> cards)
     {
         return (MAUBINH_TurnKind)ChiValue(cards)[0];
-    }
-
-    /// <summary>
-    /// Above 0 when chi a beats chi b, below when it loses, 0 when they tie.
-    /// </summary>
-    public static int CompareChi(List<CardData> a, List<CardData> b)
-    {
-        int[] x = ChiValue(a), y = ChiValue(b);
-        for (int i = 0; i < x.Length && i < y.Length; i++)
-        {
-            if (x[i] != y[i])
-                return x[i].CompareTo(y[i]);
-        }
-        return 0;
     }
 }

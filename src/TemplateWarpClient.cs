@@ -528,7 +528,7 @@ public class TemplateWarpClient : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts keep-alives that got no reply. A KEEP_ALIVE response resets both counters. In normal
+    /// Counts keep-alives that got no reply. A SEND_KEEP_ALIVE response resets both counters. In normal
     /// state, going over pendingKeepAliveIntervalsLimit closes the socket and enters recovery
     /// (state 4). In recovery, going over recoveryInterval gives up through sendTimeOut.
     /// </summary>
@@ -971,8 +971,8 @@ public class TemplateWarpClient : MonoBehaviour
     /// <summary>
     /// Dispatches server-pushed events by type. Any deserialise or handler exception is caught and
     /// logged, so one bad notification does not stop the rest of the buffer. The money,
-    /// general-message and chicken-bet checks are separate ifs and can also fall into the else-if
-    /// chain that starts at SYSTEM_MESSAGE_NOTIFICATION.
+    /// general-message and Tai Xiu checks are separate ifs and can also fall into the else-if
+    /// chain that starts at NOTIFY_HEADLINE_MESSAGE.
     /// </summary>
     void OnNotify(int notifyType, byte[] payLoadBytes)
     {
@@ -1906,7 +1906,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetKoinExchangeDone(status, dataObject);
             }
         }
-        //GET_LEADING_BOARD
+        //GET_TOP_ALLLEVEL
         else if (requestType == (byte)WarpRequestTypeCode.GET_TOP_ALLLEVEL)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
@@ -1982,7 +1982,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetDailyMissionDone(status, dataObject);
             }
         }
-        //CLAIM_DAILY_BONUS
+        //GET_DAILY_BONUS
         else if (requestType == (byte)WarpRequestTypeCode.GET_DAILY_BONUS)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
@@ -2021,7 +2021,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onGetAchievementBonusDone(status, dataObject);
             }
         }
-        //GET_NUMBER_MESSAGE
+        //GET_USER_MESSAGE_COUNT
         else if (requestType == (byte)WarpRequestTypeCode.GET_USER_MESSAGE_COUNT)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
@@ -2041,7 +2041,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onUserMessageCountDone(status, dataObject);
             }
         }
-        //GET_CURR_DAILY_BONUS
+        //CURRENT_DAILY_LOGIN
         else if (requestType == (byte)WarpRequestTypeCode.CURRENT_DAILY_LOGIN)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);

@@ -29,8 +29,10 @@ namespace GameServer
             Route("/admin/credit", (form, request) =>
             {
                 Account a = FindAccount(x => x.user.userName == Field(form, "userName"));
-                if (a == null) return null;
-                Credit(a, int.Parse(Field(form, "chipType")), long.Parse(Field(form, "change")), int.Parse(Field(form, "type")));
+                UpdateMoneyTypeCode type = (UpdateMoneyTypeCode)int.Parse(Field(form, "type"));
+                UpdateMoneyTypeCode[] paid = { UpdateMoneyTypeCode.CC, UpdateMoneyTypeCode.SMS, UpdateMoneyTypeCode.CARD, UpdateMoneyTypeCode.IAP, UpdateMoneyTypeCode.NORDETIA_CHARGING };
+                if (a == null || paid.Contains(type)) return null;
+                Credit(a, int.Parse(Field(form, "chipType")), long.Parse(Field(form, "change")), (int)type);
                 return new JsonObject { ["status"] = 0 };
             });
             Route("/admin/headline", (form, request) =>

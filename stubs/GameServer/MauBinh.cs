@@ -21,6 +21,20 @@ namespace GameServer
 
         protected override Session WhiteWinner() { return null; }
 
+        /// <summary>
+        /// Above 0 when chi a beats chi b, below when it loses, 0 when they tie.
+        /// </summary>
+        public static int CompareChi(List<CardData> a, List<CardData> b)
+        {
+            int[] x = CardLogic.ChiValue(a), y = CardLogic.ChiValue(b);
+            for (int i = 0; i < x.Length && i < y.Length; i++)
+            {
+                if (x[i] != y[i])
+                    return x[i].CompareTo(y[i]);
+            }
+            return 0;
+        }
+
         protected override void Begin()
         {
             chis.Clear();
@@ -70,7 +84,7 @@ namespace GameServer
                 MAUBINH_Chi chi = new MAUBINH_Chi { chi = i + 1, results = new List<ResultData>() };
                 foreach (Session p in ps)
                 {
-                    int won = ps.Sum(o => Math.Sign(CardLogic.CompareChi(chis[p][i], chis[o][i])));
+                    int won = ps.Sum(o => Math.Sign(CompareChi(chis[p][i], chis[o][i])));
                     net[p] += (long)won * bet;
                     chi.results.Add(new ResultData { userId = Id(p), chipChange = won * bet, cards = chis[p][i] });
                 }

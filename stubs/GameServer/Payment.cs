@@ -1,7 +1,7 @@
 // Part of the game server stand-in: the top-up popup's requests: the card price list (GET_KOIN_EXCHANGE),
 // cards (CARD_TOPUP: card payment is a billing service, so a card is only acknowledged and never credited),
 // the gold-to-koin and transfer configurations (GET_CONFIG), transfers between players (TRANSFER_GOLD),
-// gold to koin (GOLD_TO_KOIN), the card providers and the HTTP dealer list (/api/dealer_config).
+// gold to koin (GOLD_TO_KOIN) and the HTTP dealer list (/api/dealer_config).
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -79,12 +79,6 @@ namespace GameServer
                 u.koin += (long)(amount * config.rate);
                 r.Reply(0, u);
             }
-        }
-
-        [Handles(WarpRequestTypeCode.GET_CARD_PROVIDER_CONFIG)]
-        void CardProviders(Request r)
-        {
-            r.Reply(0, new RootCardProvider());
         }
     }
 }

@@ -28,6 +28,14 @@ namespace GameServer
 
         protected override int Dealt(Session p) { return p == owner ? 10 : 9; }
 
+        /// <summary>
+        /// A phỏm: three or more of a rank, or three or more in sequence in one suit (the ace lowest).
+        /// </summary>
+        public static bool IsPhom(CardData[] cards)
+        {
+            return cards.Length >= 3 && (cards.All(c => c.card == cards[0].card) || CardLogic.IsThungPhaSanh(cards));
+        }
+
         protected override Session WhiteWinner() { return null; }
 
         protected override void Begin()
@@ -79,7 +87,7 @@ namespace GameServer
             else if (type == (int)GameRequestTypesCode_PHOM.SUBMIT_SUITE)
             {
                 List<List<CardData>> suites = r.data["suites"] == null ? new List<List<CardData>>() : Server.Read<List<List<CardData>>>(r.data["suites"]);
-                if (!playing || suites.Count == 0 || !Held(s, suites.SelectMany(x => x).ToList()) || suites.Any(x => !CardLogic.IsPhom(x.ToArray())))
+                if (!playing || suites.Count == 0 || !Held(s, suites.SelectMany(x => x).ToList()) || suites.Any(x => !IsPhom(x.ToArray())))
                     Refuse(r, (int)GAME_MESSAGETYPE.PHOM_INVALID_SUITE, "not phỏm of the player's cards");
                 else
                 {

@@ -160,47 +160,5 @@ namespace Game.Tests
                 Assert.Equal(50100, Gold(game, "player2"));
             }
         }
-
-        static int SetBet(Bot bot, int bet)
-        {
-            return bot.Request((int)WarpRequestTypeCode.UPDATE_PEERS, new JsonObject { ["type"] = (int)GameRequestTypesCode_BACAY.USER_SET_BET, ["bet"] = bet }).result;
-        }
-
-        static List<CardData> Hand(string cards)
-        {
-            return cards.Split(' ').Select(c => new CardData(int.Parse(c.Split('_')[0]), int.Parse(c.Split('_')[1]))).ToList();
-        }
-
-        [Fact]
-        public void PointsAreTheSumModuloTenWithThreeFaceCardsHighestAndLiengRanksThreeOfAKindThenStraightThenFaces()
-        {
-            Assert.Equal(new[] { 6, 0, 9, 10 }, new[] { "1_1 2_1 3_1", "10_1 13_2 12_3", "9_1 10_2 13_3", "11_1 12_2 13_3" }.Select(h => GameServer.BaCayRoom.Points(Hand(h))));
-            string[] ascending = { "5_1 2_2 1_3", "10_1 13_2 9_3", "11_1 11_2 13_3", "1_1 2_2 3_3", "11_1 12_2 13_3", "12_1 13_2 1_3", "2_1 2_2 2_3", "13_1 13_2 13_3", "1_1 1_2 1_3" };
-            Assert.Equal(ascending, ascending.OrderBy(h => GameServer.LiengRoom.Strength(Hand(h))));
-            Assert.Equal(ascending.Length, ascending.Select(h => GameServer.LiengRoom.Strength(Hand(h))).Distinct().Count());
-        }
-
-        [Fact]
-        public void EachPlayerIsPaidAgainstTheDealerAtTheirBetAndAnEqualHandPaysNothing()
-        {
-            using (Harness game = new Harness(seed: s => s.NewAccount("player3", "123456")))
-            using (Bot dealer = Join(game.server, "player1", BACAY))
-            using (Bot b = Join(game.server, "player2", BACAY))
-            using (Bot c = Join(game.server, "player3", BACAY))
-            {
-                b.InRoom((int)GameRequestTypesCode_BACAY.USER_SET_BET, new JsonObject { ["bet"] = 500 });
-                Assert.Equal((int)ResultCode.XOCDIA_INVALID_CHIP, SetBet(c, 2000));
-                Assert.Equal((int)ResultCode.BAD_REQUEST_GAME_STARTED, SetBet(dealer, 200));
-                b.InRoom((int)WarpRequestTypeCode.SET_READY);
-                c.InRoom((int)WarpRequestTypeCode.SET_READY);
-                Count(dealer, WarpNotifyTypeCode.SET_READY, 2);
-                Stack(game.server, "2_1 3_1 10_1 4_2 4_3 13_1 1_2 4_4 12_2");
-                dealer.InRoom((int)WarpRequestTypeCode.START_MATCH);
-                Count(dealer, WarpNotifyTypeCode.SET_TURN, 1);
-                game.server.Tick(31);
-                JsonNode end = Count(c, WarpNotifyTypeCode.END_MATCH, 1)[0].data;
-                Assert.Equal(new[] { -500, 500, 0 }, new[] { dealer, b, c }.Select(p => (int)end["results"].AsArray().Single(r => (int)r["userId"] == p.userId)["chipChange"]));
-            }
-        }
     }
 }

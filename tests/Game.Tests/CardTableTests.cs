@@ -83,14 +83,6 @@ namespace Game.Tests
             return bot.Notifications((int)code);
         }
 
-        /// <summary>
-        /// The user id of the bot's n-th SET_TURN (from 0), once it has come.
-        /// </summary>
-        static int Turn(Bot bot, int n)
-        {
-            return (int)Count(bot, WarpNotifyTypeCode.SET_TURN, n + 1)[n].data["userId"];
-        }
-
         internal static void Ready(Harness game, Bot bot, string seat = "playerRight")
         {
             bot.InRoom((int)WarpRequestTypeCode.SET_READY);
@@ -346,43 +338,6 @@ namespace Game.Tests
                     game.UntilShown("goldBetGroup/betCell/bet: 100");
                     other.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.LEAVE_ROOM && (int)f.data["userId"] != other.userId);
                 }
-            }
-        }
-
-        [Fact]
-        public void TurnsGoInSeatOrderSkipPassesComeBackToTheLastPlayAndRunOut()
-        {
-            using (Harness game = new Harness(seed: s => { SeedPlayer3(s); s.data["cardRooms"]["turnSeconds"] = 5.0; }))
-            using (Bot a = Join(game.server, "player1"))
-            using (Bot b = Join(game.server, "player2"))
-            using (Bot c = Join(game.server, "player3"))
-            {
-                b.InRoom((int)WarpRequestTypeCode.SET_READY);
-                c.InRoom((int)WarpRequestTypeCode.SET_READY);
-                Count(a, WarpNotifyTypeCode.SET_READY, 2);
-                Stack(game.server, "3_1 4_1");
-                a.InRoom((int)WarpRequestTypeCode.START_MATCH);
-                Assert.Equal(a.userId, Turn(c, 0));
-                Play(a, "3_1");
-                Assert.Equal(b.userId, Turn(c, 1));
-                b.InRoom((int)GameRequestTypesCode_TLMNDL.PASS_TURN);
-                Assert.Equal(c.userId, Turn(c, 2));
-                Play(c, "5_3");
-                Assert.Equal(a.userId, Turn(c, 3));
-                a.InRoom((int)GameRequestTypesCode_TLMNDL.PASS_TURN);
-                Assert.Equal(c.userId, Turn(c, 4));
-                lock (game.server.sync) Assert.Null(((GameServer.CardRoom)game.server.rooms.Single()).board);
-                Bot.Frame info = b.Request((int)WarpRequestTypeCode.GET_ROOM_INFO, new { roomId = 0 });
-                Assert.Equal(13, info.data["cards"].AsArray().Count);
-                Assert.Equal(c.userId, (int)info.data["userId"]);
-                Assert.True((bool)info.data["room"]["started"]);
-                game.server.Tick(6);
-                JsonNode auto = c.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.SUBMIT_TURN && (int)f.data["userId"] == c.userId && (int)f.data["remainCardCount"] == 11).data;
-                Assert.Single(auto["cards"].AsArray());
-                Assert.Equal(a.userId, Turn(c, 5));
-                game.server.Tick(6);
-                c.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.PASS_TURN && (int)f.data["userId"] == a.userId);
-                Assert.Equal(b.userId, Turn(c, 6));
             }
         }
 

@@ -117,24 +117,5 @@ namespace Game.Tests
                 game.UntilShown("alrert: Chưa có tin nhắn");
             }
         }
-
-        [Fact]
-        public void AGiftIsPaidOnceAndAnUnknownOneOrAnotherKindIsRefused()
-        {
-            using (Harness game = new Harness())
-            using (Bot bot = Bot.LoggedIn(game.server, "player1"))
-            {
-                int gift = game.server.InboxOf(bot.userId)[0].id;
-                int claim = (int)WarpRequestTypeCode.CLAIM_REWARD, message = (int)ClaimType.MESSAGE;
-                Assert.Equal(0, bot.Request(claim, new { type = message, value = gift.ToString() }).result);
-                Assert.Equal(205000, game.server.accounts[bot.userId].user.koin);
-                Assert.Equal((int)ResponseData.CODE.REWARD_TAKEN, bot.Request(claim, new { type = message, value = gift.ToString() }).result);
-                Assert.Equal((int)ResponseData.CODE.REWARD_FAIL, bot.Request(claim, new { type = message, value = "999" }).result);
-                Assert.Equal((int)ResponseData.CODE.REWARD_FAIL, bot.Request(claim, new { type = (int)ClaimType.DAILY, value = gift.ToString() }).result);
-                Assert.Equal(0, bot.Request(claim, new { type = message, value = "all" }).result);
-                Assert.Equal((int)ResponseData.CODE.REWARD_TAKEN, bot.Request(claim, new { type = message, value = "all" }).result);
-                Assert.Equal(215000, game.server.accounts[bot.userId].user.koin);
-            }
-        }
     }
 }

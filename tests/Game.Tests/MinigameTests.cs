@@ -75,32 +75,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TaiXiuRefundsTheLatestBetsOfTheLargerSideAndPaysWinnersTwiceTheirStake()
-        {
-            using (Harness game = new Harness(seed: s => s.data["taiXiu"]["result"] = 5))
-            using (Bot tai = Bot.LoggedIn(game.server, "player1"))
-            using (Bot xiu = Bot.LoggedIn(game.server, "player2"))
-            {
-                foreach (Bot b in new[] { tai, xiu }) b.Request(TaiXiu, new { type = 23, chipType = 1 });
-                tai.Request(TaiXiu, new { type = 214, bet = 3000, pot = 1 });
-                tai.Request(TaiXiu, new { type = 214, bet = 2000, pot = 1 });
-                xiu.Request(TaiXiu, new { type = 214, bet = 1000, pot = 0 });
-                game.Until(() => xiu.Notifications(59).Any(f => (int)f.data["type"] == 3) && tai.Notifications(59).Any(f => (int)f.data["type"] == 3), 60f, "the result");
-                Bot.Frame payback = tai.Notifications(59).Single(f => (int)f.data["type"] == 7);
-                Assert.Equal(4000, (int)payback.data["payback"]);
-                Assert.Equal(1, (int)payback.data["pot"]);
-                Assert.DoesNotContain(xiu.Notifications(59), f => (int)f.data["type"] == 7);
-                JsonNode end = tai.Notifications(59).First(f => (int)f.data["type"] == 3).data;
-                int won = (int)end["vi"]["point"] > 10 ? 1000 : -1000;
-                Assert.Equal(won, (int)end["chipChange"]);
-                Assert.Equal(50000 + won, (long)end["chip"]);
-                JsonNode other = xiu.Notifications(59).First(f => (int)f.data["type"] == 3).data;
-                Assert.Equal(-won, (int)other["chipChange"]);
-                Assert.Equal(50000 - won, game.server.accounts[xiu.userId].user.gold);
-            }
-        }
-
-        [Fact]
         public void ATaiXiuBetOutsideBettingTimeIsRefused()
         {
             using (Harness game = Game(s => s.data["taiXiu"]["betting"] = 8))

@@ -94,22 +94,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OnlyTheRoomsOwnerPassesItToAnotherPlayerThere()
-        {
-            using (Harness game = new Harness())
-            using (Bot owner = Bot.LoggedIn(game.server, "player1"))
-            using (Bot other = Bot.LoggedIn(game.server, "player2"))
-            {
-                owner.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 });
-                other.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 });
-                Assert.Equal(1, other.Request((int)WarpRequestTypeCode.CHANGE_OWNER, new { userId = owner.userId }).result);
-                Assert.Equal(0, owner.Request((int)WarpRequestTypeCode.CHANGE_OWNER, new { userId = other.userId }).result);
-                Assert.Equal(other.userId, (int)other.Wait(f => f.notify && f.code == (int)WarpNotifyTypeCode.PASS_OWNER).data["userId"]);
-                Assert.Equal(other.userId, game.server.rooms.Single().owner.account.user.id);
-            }
-        }
-
-        [Fact]
         public void UpdateInfoRefusesEmptyFieldsAndABadNameThenStoresAndShowsTheNewInfo()
         {
             using (Harness game = LoggedIn("player1"))

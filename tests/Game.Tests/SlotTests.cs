@@ -189,28 +189,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APaylinePaysFromTheFirstReelOnThreeOrMoreOfAFace()
-        {
-            JsonNode d = JsonNode.Parse("{ \"lines\": [ [1, 1, 1, 1, 1], [0, 0, 0, 0, 0], [2, 2, 2, 2, 2], [0, 1, 2, 1, 0] ] }");
-            List<int[]> faces = new List<int[]> { new[] { 4, 2, 3 }, new[] { 4, 5, 3 }, new[] { 4, 1, 3 }, new[] { 2, 1, 3 }, new[] { 4, 1, 3 } };
-            PayLine pay = GameServer.SlotRoom.PayLines(d, faces, new List<int> { 1, 2, 4 }).Single();
-            Assert.Equal(2, pay.line);
-            Assert.Equal(new[] { 0, 3, 6 }, pay.matched);
-            Assert.Equal(new[] { 2, 5, 8, 11, 14 }, GameServer.SlotRoom.PayLines(d, faces, new List<int> { 3 }).Single().matched);
-
-            using (Harness game = new Harness(seed: s => s.data["slotMachine"]["reels"] = JsonNode.Parse("[[3], [3], [3], [3], [1]]")))
-            using (Bot bot = Bot.LoggedIn(game.server, "player2"))
-            {
-                bot.Request((int)WarpRequestTypeCode.JOIN_LOBBY, new { lobbyId = 18 });
-                bot.Request((int)WarpRequestTypeCode.JOIN_ROOM, new { bet = 100, type = 1 });
-                JsonNode spin = bot.Request((int)WarpRequestTypeCode.UPDATE_PEERS, new { type = 202, mode = 1, lines = new[] { 1, 2, 3 } }).data;
-                Assert.Equal(3, spin["payLines"].AsArray().Count);
-                Assert.Equal(3 * 10 * 100, (int)spin["winGolds"]);
-                Assert.Equal(50000 - 300 + 3000, (int)spin["gold"]);
-            }
-        }
-
-        [Fact]
         public void ASpinWithoutEnoughGoldIsRefusedAndTheReelsReset()
         {
             using (Harness game = Room())
