@@ -155,12 +155,5 @@ namespace DG.Tweening
             t.id = id;
             return t;
         }
-
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
-        {
-            t.loops = loops;
-            t.loopType = loopType;
-            return t;
-        }
     }
 }

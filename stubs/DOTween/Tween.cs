@@ -10,7 +10,6 @@ namespace DG.Tweening
 
     public enum Ease
     {
-        Unset,
         Linear,
         InSine,
         OutSine,
@@ -40,9 +39,6 @@ namespace DG.Tweening
 
     public enum LogBehaviour
     {
-        Default,
-        Verbose,
-        ErrorsOnly
     }
 
     public interface IDOTweenInit

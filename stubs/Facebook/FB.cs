@@ -27,12 +27,10 @@ namespace Facebook.Unity
 
     public interface ILoginResult : IResult
     {
-        AccessToken AccessToken { get; }
     }
 
     public interface IAppLinkResult : IResult
     {
-        string Url { get; }
     }
 
     public class ResultBase : IResult

@@ -56,8 +56,6 @@ namespace UnityEngine
         public bool isStatic;
         readonly RectTransform rect;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool inScene)
@@ -151,7 +149,6 @@ namespace UnityEngine
         public Transform transform { get { return owner == null ? null : owner.transform; } }
         public override string name { get { return owner == null ? base.name : owner.name; } set { if (owner != null) owner.name = value; } }
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return owner.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
     }

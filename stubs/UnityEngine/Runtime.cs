@@ -124,25 +124,22 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Records the parameters and triggers it is given, so a reader can see which animation was asked for.
+    /// Records the last trigger it is given, so a reader can see which animation was asked for.
     /// A layout may stand in for a clip that slides panels in and out: the bool parameter named showBool
     /// sets the objects in shows active or not.
     /// </summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public string lastTrigger;
         public string showBool;
         public GameObject[] shows;
 
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
             if (name == showBool && shows != null)
                 foreach (GameObject go in shows) go.SetActive(value);
         }
 
-        public bool GetBool(string name) { bool value; return bools.TryGetValue(name, out value) && value; }
         public void SetTrigger(string name) { lastTrigger = name; }
     }
 
