@@ -42,17 +42,13 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// Fast turns each axis the short way round and keeps angles within 0..360; FastBeyond360 goes to the given angles as they are;
-        /// the AxisAdd modes add the given angles to the current ones.
+        /// FastBeyond360 goes to the given angles as they are; LocalAxisAdd adds the given angles to the current ones.
         /// </summary>
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode)
         {
             Func<Vector3, Vector3> endFromStart = null;
-            if (mode == RotateMode.WorldAxisAdd || mode == RotateMode.LocalAxisAdd) endFromStart = start => start + endValue;
-            else if (mode == RotateMode.Fast) endFromStart = start => start + new Vector3(Shortest(start.x, endValue.x), Shortest(start.y, endValue.y), Shortest(start.z, endValue.z));
-            Action<Vector3> setter = v => target.rotation = Quaternion.Euler(v);
-            if (mode == RotateMode.Fast) setter = v => target.rotation = Quaternion.Euler(new Vector3(Wrap(v.x), Wrap(v.y), Wrap(v.z)));
-            return Vector(target, duration, endValue, false, () => target.rotation.eulerAngles, setter, endFromStart);
+            if (mode == RotateMode.LocalAxisAdd) endFromStart = start => start + endValue;
+            return Vector(target, duration, endValue, false, () => target.rotation.eulerAngles, v => target.rotation = Quaternion.Euler(v), endFromStart);
         }
 
         public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
@@ -71,20 +67,6 @@ namespace DG.Tweening
             tween.snapping = snapping;
             tween.fadeOut = fadeOut;
             return TweenManager.Add(tween);
-        }
-
-        static float Wrap(float angle)
-        {
-            angle %= 360f;
-            return angle < 0f ? angle + 360f : angle;
-        }
-
-        static float Shortest(float from, float to)
-        {
-            float delta = (to - from) % 360f;
-            if (delta > 180f) delta -= 360f;
-            if (delta < -180f) delta += 360f;
-            return delta;
         }
 
         static Tweener Axis(Transform target, float duration, float endValue, bool snapping, Func<float> getter, Action<float> setter)
@@ -134,7 +116,6 @@ namespace DG.Tweening
             if (tweenParams == null) return t;
             if (tweenParams.ease.HasValue) t.ease = tweenParams.ease.Value;
             if (tweenParams.loops.HasValue) t.loops = tweenParams.loops.Value;
-            if (tweenParams.loopType.HasValue) t.loopType = tweenParams.loopType.Value;
             return t;
         }
 

@@ -11,30 +11,15 @@ namespace DG.Tweening
     public enum Ease
     {
         Linear,
-        InSine,
-        OutSine,
         InOutSine,
-        InQuad,
-        OutQuad,
-        InOutQuad,
-        InCubic,
         OutCubic,
         InOutCubic
     }
 
     public enum RotateMode
     {
-        Fast,
         FastBeyond360,
-        WorldAxisAdd,
         LocalAxisAdd
-    }
-
-    public enum LoopType
-    {
-        Restart,
-        Yoyo,
-        Incremental
     }
 
     public enum LogBehaviour
@@ -49,7 +34,6 @@ namespace DG.Tweening
     {
         internal Ease? ease;
         internal int? loops;
-        internal LoopType? loopType;
 
         public TweenParams SetEase(Ease ease)
         {
@@ -57,10 +41,9 @@ namespace DG.Tweening
             return this;
         }
 
-        public TweenParams SetLoops(int loops, LoopType? loopType = null)
+        public TweenParams SetLoops(int loops)
         {
             this.loops = loops;
-            this.loopType = loopType;
             return this;
         }
     }
@@ -78,7 +61,6 @@ namespace DG.Tweening
         internal float delay;
         internal float duration;
         internal int loops = 1;
-        internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.Linear;
         internal TweenCallback onStart;
         internal TweenCallback onComplete;
@@ -127,7 +109,7 @@ namespace DG.Tweening
                 return;
             }
             float t = Math.Max(0f, (active - loop * duration) / duration);
-            Apply(Shape(Math.Min(t, 1f), loop), loop);
+            Apply(Eased(Math.Min(t, 1f)), loop);
         }
 
         internal void Complete()
@@ -147,26 +129,14 @@ namespace DG.Tweening
         internal virtual void ApplyEnd()
         {
             int last = Math.Max(loops, 1) - 1;
-            Apply(Shape(1f, last), last);
-        }
-
-        float Shape(float t, int loop)
-        {
-            if (loopType == LoopType.Yoyo && loop % 2 == 1) t = 1f - t;
-            return Eased(t);
+            Apply(Eased(1f), last);
         }
 
         float Eased(float t)
         {
             switch (ease)
             {
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
                 case Ease.InOutSine: return (float)(1 - Math.Cos(t * Math.PI)) / 2f;
-                case Ease.InQuad: return t * t;
-                case Ease.OutQuad: return 1f - (1f - t) * (1f - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-                case Ease.InCubic: return t * t * t;
                 case Ease.OutCubic: return 1f - (1f - t) * (1f - t) * (1f - t);
                 case Ease.InOutCubic: return t < 0.5f ? 4f * t * t * t : 1f - 4f * (1f - t) * (1f - t) * (1f - t);
                 default: return t;
@@ -201,8 +171,7 @@ namespace DG.Tweening
 
         internal override void Apply(float t, int loop)
         {
-            float shift = loopType == LoopType.Incremental ? (to - from) * loop : 0f;
-            float value = from + shift + (to - from) * t;
+            float value = from + (to - from) * t;
             setter(snapping ? (float)Math.Round(value) : value);
         }
     }
@@ -224,8 +193,7 @@ namespace DG.Tweening
 
         internal override void Apply(float t, int loop)
         {
-            UnityEngine.Vector3 shift = loopType == LoopType.Incremental ? (to - from) * loop : UnityEngine.Vector3.zero;
-            UnityEngine.Vector3 value = UnityEngine.Vector3.LerpUnclamped(from, to, t) + shift;
+            UnityEngine.Vector3 value = UnityEngine.Vector3.LerpUnclamped(from, to, t);
             if (snapping) value = new UnityEngine.Vector3((float)Math.Round(value.x), (float)Math.Round(value.y), (float)Math.Round(value.z));
             setter(value);
         }
