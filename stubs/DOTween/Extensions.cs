@@ -59,41 +59,45 @@ namespace DG.Tweening
         public static Tweener DOShakePosition(this Transform target, float duration, Vector3 strength, int vibrato = 10, float randomness = 90, bool snapping = false, bool fadeOut = true)
         {
             ShakeTweener tween = new ShakeTweener();
-            tween.target = target;
-            tween.killed = target == null;
             tween.transform = target;
             tween.duration = duration;
             tween.strength = strength;
             tween.snapping = snapping;
             tween.fadeOut = fadeOut;
+            return On(target, tween);
+        }
+
+        /// <summary>
+        /// Runs the tween on the target; one made on a destroyed target is killed at once, quietly, as DOTween does.
+        /// </summary>
+        static T On<T>(Transform target, T tween) where T : Tween
+        {
+            tween.target = target;
+            tween.killed = target == null;
             return TweenManager.Add(tween);
         }
 
         static Tweener Axis(Transform target, float duration, float endValue, bool snapping, Func<float> getter, Action<float> setter)
         {
             FloatTweener tween = new FloatTweener();
-            tween.target = target;
-            tween.killed = target == null;
             tween.duration = duration;
             tween.to = endValue;
             tween.snapping = snapping;
             tween.getter = getter;
             tween.setter = setter;
-            return TweenManager.Add(tween);
+            return On(target, tween);
         }
 
         static Tweener Vector(Transform target, float duration, Vector3 endValue, bool snapping, Func<Vector3> getter, Action<Vector3> setter, Func<Vector3, Vector3> endFromStart)
         {
             VectorTweener tween = new VectorTweener();
-            tween.target = target;
-            tween.killed = target == null;
             tween.duration = duration;
             tween.to = endValue;
             tween.snapping = snapping;
             tween.getter = getter;
             tween.setter = setter;
             tween.endFromStart = endFromStart;
-            return TweenManager.Add(tween);
+            return On(target, tween);
         }
     }
 

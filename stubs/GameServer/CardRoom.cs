@@ -47,6 +47,11 @@ namespace GameServer
 
         public static bool Same(CardData a, CardData b) { return a.card == b.card && a.face == b.face; }
 
+        /// <summary>
+        /// A card's rank from 3 (0) up to A (11) then 2 (12).
+        /// </summary>
+        public static int Rank(CardData c) { return (c.card + 10) % 13; }
+
         public static List<CardData> NewDeck()
         {
             return Enumerable.Range(0, 52).Select(v => new CardData(v / 4 + 1, v % 4 + 1)).ToList();
@@ -245,7 +250,7 @@ namespace GameServer
         public override void Tick(double now)
         {
             if (!started || turn == null || now < turnEnds) return;
-            if (board == null) Play(turn, hands[turn].OrderBy(c => (c.card + 10) % 13).ThenBy(c => c.face).Take(1).ToList());
+            if (board == null) Play(turn, hands[turn].OrderBy(Rank).ThenBy(c => c.face).Take(1).ToList());
             else Pass(turn);
         }
 

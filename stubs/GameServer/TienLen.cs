@@ -31,8 +31,6 @@ namespace GameServer
             return kind == Kind(board) && cards.Count == board.Count && Top(cards, bySuit) > Top(board, bySuit);
         }
 
-        static int Rank(CardData c) { return (c.card + 10) % 13; }
-
         static int Top(List<CardData> cards, bool bySuit) { return cards.Max(c => Rank(c) * 4 + (bySuit ? c.face : 0)); }
 
         static string Kind(List<CardData> cards)
