@@ -591,18 +591,18 @@ public class TemplateWarpClient : MonoBehaviour
     }
 
     /// <summary>
-    /// The socket is closed before sign-out is requested.
+    /// Sign-out is requested before the socket is closed.
     /// </summary>
     void OnApplicationQuit()
     {
-        WarpChannel.Channel.socket_close();
         UIHelper.Log("Application ending after " + Time.time + " seconds", true);
         TemplateWarpRequestBuilder.signOut();
+        WarpChannel.Channel.socket_close();
     }
 
     /// <summary>
-    /// The callback always runs, even on an HTTP error. In that case status keeps its previous
-    /// value and apiToken is left unchanged.
+    /// The callback always runs, even on an HTTP error. In that case status is 100 and apiToken is
+    /// left unchanged.
     /// </summary>
     public System.Collections.IEnumerator getAPIToken(Action<int> _callbackfunction)
     {
@@ -616,6 +616,7 @@ public class TemplateWarpClient : MonoBehaviour
         if (!string.IsNullOrEmpty(www.error))
         {
             Debug.Log("Error " + www.error);
+            status = 100;
         }
         else
         {
@@ -914,7 +915,14 @@ public class TemplateWarpClient : MonoBehaviour
             if (payLoadSize + 9 <= readableSize - readedCount)
             {
                 var payLoadBytes = reader.ReadBytes(payLoadSize);
-                OnResponse(requestType, resultCode, payLoadBytes);
+                try
+                {
+                    OnResponse(requestType, resultCode, payLoadBytes);
+                }
+                catch (Exception ex)
+                {
+                    UIHelper.Log("OnResponse throw: " + ex.Message, true);
+                }
                 if (currentData == null)
                 {
                     readedCount = 0;
@@ -2329,7 +2337,7 @@ public class TemplateWarpClient : MonoBehaviour
                         UIHelper.Log("OnResponse: slot data is null", true);
                     }
                     // A null dataObject is logged above but still indexed here. The exception is
-                    // caught by the parse's catch block.
+                    // caught around OnResponse, so the frame is still consumed.
                     if ((int)dataObject["type"].n == (int)GameRequestTypesCode_SLOT.START_MATCH) //ok
                     {
                         StopTimeOut(GameRequestTypesCode_SLOT.START_MATCH);

@@ -418,6 +418,7 @@ public class list_game : MonoBehaviour
 		TemplateWarpClient._wc.onSubscribeLobbyDone = null;
 		TemplateWarpClient._wc.onUnsubscribeLobbyDone = null;
 		TemplateWarpClient._wc.onLeaveLobbyDone = null;
+		TemplateWarpClient._wc.onJoinRoomDone = null;
 		TemplateWarpClient._wc.onTopUserDone = null;
 		TemplateWarpClient._wc.onGetRoomsDone = null;
 		TemplateWarpClient._wc.onGetPromotionConfigureDone = null;
@@ -564,6 +565,7 @@ public class list_game : MonoBehaviour
         else if (resultCode == (int)WarpResponseResultCode.NOT_ENOUGH_FUND)
         {
             UIHelper.Toast("Có lỗi xảy ra! Vui lòng thử lại!");
+            TemplateWarpRequestBuilder.getUnsubGame(new gameRequest { gameId = Global._G.gameId });
             gameGroup.SetActive(true);
             lobbyGroup.SetActive(false);
             roomGroup.SetActive(false);

@@ -192,8 +192,8 @@ public class login : MonoBehaviour
                         }
                         for (int i = 0; i < numOfSupportedVersion; i++)
                         {
-                            int clientVersion = int.Parse(Global._G.clientVersion.Replace(".", string.Empty));
-                            int supportedVersion = int.Parse(supported_versions[i].ToString().Trim(new char[] { '"' }).Replace(".", string.Empty));
+                            Version clientVersion = new Version(Global._G.clientVersion);
+                            Version supportedVersion = new Version(supported_versions[i].ToString().Trim(new char[] { '"' }));
                             if (clientVersion >= supportedVersion)
                             {
                                 Global._G.forceDownload = false;
@@ -262,7 +262,7 @@ public class login : MonoBehaviour
     {
         saveLogin.isOn = PlayerPrefs.GetInt ("saveLogin", 1) == 1 ? true : false;
         loginType = PlayerPrefs.GetInt("loginType", (int)LoginType.NONE);
-        if (loginType != (int)LoginType.NONE && Global._G.firstLogin == true) {
+        if (saveLogin.isOn && loginType != (int)LoginType.NONE && Global._G.firstLogin == true) {
             if (loginType == (int)LoginType.USER_PASS)
             {
                 // login normal

@@ -85,6 +85,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFrameWhoseHandlerThrowsIsConsumedAndTheNextFramesAreRead()
+        {
+            int signOuts = 0;
+            TemplateWarpClient._wc.onSignOutDone = status => { if (++signOuts == 1) throw new InvalidOperationException(); };
+            peer.Send(Response(4, 0, Map("{}")).Concat(Response(4, 0, Map("{}"))).ToArray());
+            game.Until(() => signOuts == 2, 2f, "the frame after the one whose handler threw");
+            peer.Send(Response(4, 0, Map("{}")));
+            game.Until(() => signOuts == 3, 2f, "a later frame");
+            for (int i = 0; i < 5; i++) game.Step();
+            Assert.Equal(3, signOuts);
+        }
+
+        [Fact]
         public void AfterRecoveryDropsTheBufferTheReLoginsAnswerIsRead()
         {
             int signOuts = 0;

@@ -25,10 +25,12 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void AVersionBelowEverySupportedOneAsksForTheUpdate()
+        [Theory]
+        [InlineData("2.0.0")]
+        [InlineData("1.1")]
+        public void AVersionBelowEverySupportedOneAsksForTheUpdate(string supported)
         {
-            using (Harness game = new Harness(seed: s => s.data["version"]["supported_versions"] = new JsonArray("2.0.0")))
+            using (Harness game = new Harness(seed: s => s.data["version"]["supported_versions"] = new JsonArray(supported)))
             {
                 PlayerLoop.LoadScene("Main");
                 game.UntilShown("CẬP NHẬT");
@@ -64,7 +66,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASavedLoginLogsInByItselfOnTheNextStart()
+        public void ASavedLoginLogsInByItselfOnTheNextStartUntilSaveLoginIsUnchecked()
         {
             using (Harness game = new Harness())
             {
@@ -74,6 +76,15 @@ namespace Game.Tests
                 game.UntilShown("Đang tự động đăng nhập");
                 game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "list_game", 10f, "the lobby");
                 game.UntilShown("Quốc Bảo");
+                PlayerLoop.LoadScene("Main");
+                game.UntilShown("Hotline: 1900 6868");
+                game.Click("btnShowLogin");
+                game.Click("saveLogin");
+                game.LogIn("player2", "123456");
+                game.Restart();
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("Đang tự động đăng nhập"));
+                game.Run(3f);
+                Assert.Equal("Main", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             }
         }
 

@@ -96,6 +96,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedTokenRequestRegistersNothing()
+        {
+            using (Harness game = new Harness())
+            {
+                game.Start();
+                game.Until(() => TemplateWarpClient._wc.apiToken != null, 5f, "the API token");
+                game.server.data["api"]["key"] = "changed";
+                TemplateWarpClient._wc.apiToken = null;
+                game.Click("btn_register");
+                Register(game, "minhtri88", "abc123", "abc123");
+                game.UntilShown("Kết nối thất bại, vui lòng thử lại");
+                Assert.Null(game.server.FindAccount(a => a.user.userName == "minhtri88"));
+            }
+        }
+
+        [Fact]
         public void TheSampleMenusLogAnAppEventAndHandTheAppLinkToHandleResult()
         {
             using (Harness game = new Harness(startServer: false))
