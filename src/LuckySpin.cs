@@ -126,9 +126,9 @@ public class LuckySpin : MonoBehaviour
             int largAdd = UnityEngine.Random.Range(3, 8);
             int smallAdd = UnityEngine.Random.Range(3, 8);
             // Faces are 30 degrees apart on the large ring and 45 on the small, plus 3 to 7 full
-            // turns, added to the current angle; largFace 4 with 5 turns adds 1890 degrees.
-            largeCircle.transform.DORotate(Vector3.forward * ((largFace - 1) * 30 + 360 * largAdd), 3f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetId(Minigame.MinigameTweenId);
-            smallCircle.transform.DORotate(Vector3.back * ((1 - smallFace) * 45 + 360 * smallAdd), 3f, RotateMode.LocalAxisAdd).SetEase(Ease.Linear).SetId(Minigame.MinigameTweenId);
+            // turns, from the current angle to that one; largFace 4 with 5 turns ends at 1890 degrees.
+            largeCircle.transform.DORotate(Vector3.forward * ((largFace - 1) * 30 + 360 * largAdd), 3f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetId(Minigame.MinigameTweenId);
+            smallCircle.transform.DORotate(Vector3.back * ((1 - smallFace) * 45 + 360 * smallAdd), 3f, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetId(Minigame.MinigameTweenId);
 
             // The mask fades back half a second before the rings stop at 3 seconds.
             DOVirtual.DelayedCall(2.5f, () => {

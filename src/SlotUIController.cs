@@ -146,9 +146,9 @@ public class SlotUIController : MonoBehaviour
         }
         Instance.slotMachine.ShowLine(null, payLines.Count * 0.7f);
 
-        // Completion waits Count+1 seconds, capped at 3. The id matches slotMachineDoTweenId, so
-        // ResetSpin can cancel it.
-        DOVirtual.DelayedCall(Mathf.Min(payLines.Count + 1, 3), () =>
+        // Completion waits Count+1 seconds, capped at 3, but no less than the clearing call. The id
+        // matches slotMachineDoTweenId, so ResetSpin can cancel it.
+        DOVirtual.DelayedCall(Math.Max(Mathf.Min(payLines.Count + 1, 3), payLines.Count * 0.7f), () =>
         {
             OnSpinCompleted();
         }).SetId("SlotMachine");

@@ -535,6 +535,7 @@ public class XocdiaUIController : MonoBehaviour
     public void ResetBoard()
     {
         ClearChips();
+        ownerCoins.Clear();
 
         foreach (Door d in doors)
         {

@@ -26,7 +26,7 @@ public class _ChatView_Helper : MonoBehaviour {
         Debug.Log("_ChatView_Helper was destroyed");
     }
 
-	void FixedUpdate() {
+	void Update() {
 
 		// Enter sends only while the panel is open.
 		if(Input.GetKeyDown(KeyCode.Return) && isShow) {

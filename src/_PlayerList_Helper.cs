@@ -62,7 +62,7 @@ public class _PlayerList_Helper : MonoBehaviour {
 				if(!string.IsNullOrEmpty(item.faceBookId)) {
 					StartCoroutine(Ultility.GetFBProfilePicture(item.faceBookId, chat.AvatarImage));	
 				}
-				else if (ImageSheet.instance.avaDics.ContainsKey(avata)) {
+				else if (!string.IsNullOrEmpty(avata) && ImageSheet.instance.avaDics.ContainsKey(avata)) {
 					chat.AvatarImage.sprite = ImageSheet.instance.avaDics[avata];
 				}
 				string displayName = item.displayName;

@@ -107,6 +107,7 @@ public class _PopupMessage : MonoBehaviour
             popUpAnimator.SetTrigger("Hide");
         }
 
+        DOTween.Kill(this);
         DOVirtual.DelayedCall(0.5f, () =>
         {
             gameObject.SetActive(false);
@@ -120,7 +121,7 @@ public class _PopupMessage : MonoBehaviour
             {
                 Destroy(gameObject);
             }
-        });
+        }).SetId(this);
     }
 
     public void Hide()

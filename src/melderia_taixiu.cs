@@ -165,8 +165,9 @@ public class melderia_taixiu : MonoBehaviour
 				}
 				else
 				{
-					// A failed subscribe hides the screen but does not remove the listeners.
+					// A failed subscribe hides the screen and removes the listeners.
 					gameObject.SetActive(false);
+					removeListener();
 				}
 			}
 			else if (data.type == 214)

@@ -197,6 +197,12 @@ namespace Game.Tests
                 long expected = 48500 + 500 + 3 * 500 + (red == 4 ? 500 + 12 * 500 : 0);
                 Balance(game, expected);
                 Assert.Equal(expected, Global._G.user.gold);
+                NextBetting(game);
+                Bets(game, expected - 500, 0, 1);
+                int chips = GameObject.FindGameObjectsWithTag("chip").Length;
+                game.Click("huycuocBtn");
+                Balance(game, expected);
+                Assert.Equal(chips + 1, GameObject.FindGameObjectsWithTag("chip").Length);
                 game.Click("btnBack");
                 game.Until(() => SceneManager.GetActiveScene().name == "list_game", 5f, "the lobby");
                 game.UntilShown("Canvas/hudGroup/gold: " + Ultility.FormatNumber(expected));
@@ -225,7 +231,7 @@ namespace Game.Tests
         [Fact]
         public void PlayersHistoryChatInfoBuyAndLeavingBackToTheCasinoLobby()
         {
-            using (Harness game = Game())
+            using (Harness game = Game(s => s.FindAccount(a => a.user.userName == "player2").user.avatar = null))
             using (Bot bot = Seated(game, BauCua))
             {
                 Enter(game, BauCua);

@@ -190,6 +190,12 @@ namespace Game.Tests
                     Assert.Equal("[]", Values("inputChat")[0]);
                     Assert.Equal((Color)new Color32(255, 200, 0, 255), PlayerLoop.Find("chatItem/NameTxt[0]").GetComponent<Text>().color);
                     Assert.Equal(Color.white, PlayerLoop.Find("chatItem/NameTxt[1]").GetComponent<Text>().color);
+                    game.Click("btnShowChat");
+                    game.Run(2f);
+                    game.Type("inputChat", "Vào bàn thôi");
+                    Input.Press(KeyCode.Return);
+                    PlayerLoop.Step(0.005f);
+                    game.UntilShown("chatItem/ChatTxt: Vào bàn thôi");
                 }
             }
         }

@@ -36,6 +36,14 @@ namespace Game.Tests
             lock (game.server.sync) return game.server.accounts[Global._G.user.id].user.gold;
         }
 
+        /// <summary>
+        /// The face a ring stopped on, read from its angle: faces are the given degrees apart, face 1 at 0.
+        /// </summary>
+        static int Face(GameObject ring, int degrees, int faces)
+        {
+            return ((int)Math.Round(ring.transform.rotation.eulerAngles.z / degrees) % faces + faces) % faces + 1;
+        }
+
         [Fact]
         public void TaiXiuShowsBothPlayersBetsRefundsTheLargerSideAndSettlesTheRound()
         {
@@ -105,12 +113,11 @@ namespace Game.Tests
                 game.Click("luckySpin/game/btnSpin");
                 game.UntilShown("Vui lòng chờ...");
                 game.Until(() => !spin.isSpin, 5f, "the end of the spin");
-                int large = ((int)Math.Round(spin.largeCircle.transform.rotation.eulerAngles.z / 30) % 12 + 12) % 12 + 1;
-                int small = ((int)Math.Round(spin.smallCircle.transform.rotation.eulerAngles.z / 45) % 8 + 8) % 8 + 1;
                 JsonNode paytable = game.server.data["miniGames"]["luckySpin"];
-                long gold = 50000 - 2000 + (int)paytable["large"][large - 1];
+                long gold = 50000 - 2000 + (int)paytable["large"][Face(spin.largeCircle, 30, 12) - 1];
+                long koin = 200000 + (int)paytable["small"][Face(spin.smallCircle, 45, 8) - 1];
                 Assert.Equal(gold, Gold(game));
-                Assert.Equal(200000 + (int)paytable["small"][small - 1], Global._G.user.koin);
+                Assert.Equal(koin, Global._G.user.koin);
                 Assert.Contains("Canvas/hudGroup/gold: " + Ultility.FormatNumber(gold), PlayerLoop.Show());
                 game.Click("luckySpin/game/btnHistory");
                 game.Click("tabUser");
@@ -122,6 +129,8 @@ namespace Game.Tests
                 game.UntilShown("Bạn sẽ rời game sau khi vòng quay kết thúc.");
                 Assert.Contains(PlayerLoop.Show(), l => l.Contains("luckySpin/game/btnSpin"));
                 game.Until(() => !PlayerLoop.Show().Any(l => l.Contains("luckySpin/game/")), 10f, "the game to close");
+                Assert.Equal(gold - 2000 + (int)paytable["large"][Face(spin.largeCircle, 30, 12) - 1], Gold(game));
+                Assert.Equal(koin + (int)paytable["small"][Face(spin.smallCircle, 45, 8) - 1], Global._G.user.koin);
             }
         }
 
