@@ -47,10 +47,12 @@ public class melderia_friend : MonoBehaviour
     {
         if (_status == "true")
         {
+            tagOn.SetActive(true);
             tagOff.SetActive(false);
         }
         else
         {
+            tagOff.SetActive(true);
             tagOn.SetActive(false);
         }
     }

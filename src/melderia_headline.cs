@@ -63,7 +63,7 @@ public class melderia_headline : MonoBehaviour
         // width left of the banner centre, both scaled by totalScaleX.
         float baseWidth = 700 * totalScaleX;
         float tempWidth = temp.preferredWidth * totalScaleX;
-        tmpText.DOMove(new Vector3(headline.transform.position.x - (baseWidth/2) - tempWidth, textPos.y, textPos.z), data[0].content.Length/6).SetEase(Ease.Linear).OnComplete(() =>
+        tmpText.DOMove(new Vector3(headline.transform.position.x - (baseWidth/2) - tempWidth, textPos.y, textPos.z), temp.text.Length / 6f).SetEase(Ease.Linear).OnComplete(() =>
         {
             Destroy(temp.gameObject);
             headlineHandle();

@@ -82,12 +82,12 @@ public class popup_annouce : MonoBehaviour
         }
 
         // On a nonzero result the old cells are still removed, and nothing is cached.
+        isLoadingData = false;
         if (resultCode == 0)
         {
             List<SystemMessage> data = _data.messages;
             // Stored under currentType, so currentType must name the tab this reply belongs to.
             cacheData[currentType] = data;
-            isLoadingData = false;
 
             if (data.Count >= 1)
             {

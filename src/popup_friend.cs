@@ -92,7 +92,10 @@ public class popup_friend : MonoBehaviour
         // content height is reset before the new list is sized.
         if (cells != null && cells.Length > 0)
         {
-            friends = data.friends;
+            if (data != null)
+            {
+                friends = data.friends;
+            }
             RectTransform friendResize = scrollViewFriend.GetComponent(typeof(RectTransform)) as RectTransform;
             // Resets the height to 128, the height of one cell, so the multiply below does not
             // compound across rebuilds.
@@ -107,6 +110,7 @@ public class popup_friend : MonoBehaviour
         if (friends == null || friends.Count < 1)
         {
             alert.text = "Chưa có bạn bè";
+            infoGroup.SetActive(false);
         }
         else
         {

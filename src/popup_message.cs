@@ -137,8 +137,11 @@ public class popup_message : MonoBehaviour
                 }
                 listMess = null;
             }
-            RectTransform listMessResizeEx = content.GetComponent(typeof(RectTransform)) as RectTransform;
-            listMessResizeEx.sizeDelta = new Vector2(listMessResizeEx.sizeDelta.x, listMessResizeEx.sizeDelta.y * allMessages.Count);
+            if (allMessages.Count >= 1)
+            {
+                RectTransform listMessResizeEx = content.GetComponent(typeof(RectTransform)) as RectTransform;
+                listMessResizeEx.sizeDelta = new Vector2(listMessResizeEx.sizeDelta.x, listMessResizeEx.sizeDelta.y * allMessages.Count);
+            }
             listMess = new GameObject[allMessages.Count];
             for (int i = 0; i < allMessages.Count; i++)
             {

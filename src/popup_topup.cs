@@ -77,7 +77,7 @@ public class popup_topup : MonoBehaviour
     private List<InputField> listInput;
 
     private int exchangeGold;
-    private int exchangeChip;
+    private long exchangeChip;
     private int inputGold;
     private int transferGold;
 
@@ -165,7 +165,7 @@ public class popup_topup : MonoBehaviour
                 }
 
                 exchangeGold = int.Parse(tfValueExchange.text);
-                exchangeChip = Convert.ToInt32((exchangeGold * rateGoldChip));
+                exchangeChip = Convert.ToInt64((exchangeGold * rateGoldChip));
                 labelChip.text = Ultility.CoinToStringNoMark(exchangeChip);
             }
             else
@@ -197,6 +197,7 @@ public class popup_topup : MonoBehaviour
         TemplateWarpClient._wc.onGetUserInfoDone = null;
         TemplateWarpClient._wc.onTransferGoldDone = null;
         TemplateWarpClient._wc.onConvertGoldToCoinDone = null;
+        TemplateWarpClient._wc.onGetDealerConfigureDone = null;
         TemplateWarpClient._wc.onIAPTopupDone = null;
         TemplateWarpClient._wc.onCardProviderConfigDone = null;
     }
@@ -299,13 +300,13 @@ public class popup_topup : MonoBehaviour
                 labelDisplayName.text += data.user.displayName;
             }
 
-            // The receiver ID is taken from the field only after the server confirms that the
-            // account exists.
-            transferUserId = int.Parse(tfID.text);
+            // The receiver ID is the account the server confirmed; a failed lookup clears it.
+            transferUserId = data.user.id;
         }
         else
         {
             labelDisplayName.text = "Tài khoản không tồn tại";
+            transferUserId = 0;
         }
         
     }

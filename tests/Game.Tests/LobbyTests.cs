@@ -139,6 +139,8 @@ namespace Game.Tests
                 game.UntilShown("headline/banner/text: Nạp thẻ hôm nay nhận thêm 20% iCash cho mọi giao dịch!");
                 lock (game.server.sync) game.server.PushHeadline(new SystemMessage { title = "Sự kiện", content = "Sự kiện x2 iCash tối nay!" });
                 game.UntilShown("headline/banner/text: Sự kiện x2 iCash tối nay!", 20f);
+                game.Run(6f);
+                Assert.Contains("Canvas/headline/banner/text: Nạp thẻ hôm nay nhận thêm 20% iCash cho mọi giao dịch!", PlayerLoop.Show());
                 game.Click("ShowAnnouceOnStart");
                 game.Click("ButtonClose");
                 game.Run(1f);

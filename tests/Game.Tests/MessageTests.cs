@@ -49,6 +49,7 @@ namespace Game.Tests
                 game.Click("btnDeleteFriend");
                 game.Click("Btn_2");
                 game.UntilShown("popup_friend/window/alert: Chưa có bạn bè");
+                Assert.Empty(PlayerLoop.Show("infoGroup"));
             }
         }
 
@@ -115,6 +116,34 @@ namespace Game.Tests
                 game.Click("btnDeleteAll");
                 game.Click("Btn_2");
                 game.UntilShown("alrert: Chưa có tin nhắn");
+            }
+        }
+
+        [Fact]
+        public void AMessageArrivingAfterTheInboxEmptiedIsListedAtACellsHeight()
+        {
+            using (Harness game = new Harness())
+            using (Bot bot = Bot.LoggedIn(game.server, "player2"))
+            {
+                BeFriends(bot, game);
+                lock (game.server.sync) game.server.InboxOf(Player1(game)).Clear();
+                bot.Request((int)WarpRequestTypeCode.SEND_MESSAGE, new { userId = Player1(game), title = "Hẹn", message = "8 giờ vào bàn" });
+                game.Start();
+                game.LogIn("player1", "123456");
+                game.Click("btnMessage");
+                game.UntilShown("topText: Người gửi : Quốc Bảo - (Hẹn)");
+                RectTransform content = (RectTransform)PlayerLoop.Find("popup_message/window/content").transform;
+                float cellHeight = content.sizeDelta.y;
+                game.Click("content/messageCell[0]");
+                game.UntilShown("contentReadmess: Tiêu đề: Hẹn");
+                game.Click("btnDelete");
+                game.Click("Btn_2");
+                game.UntilShown("alrert: Chưa có tin nhắn");
+                bot.Request((int)WarpRequestTypeCode.SEND_MESSAGE, new { userId = Player1(game), title = "Mai", message = "9 giờ" });
+                game.Click("btnDelete");
+                game.Click("Btn_2");
+                game.UntilShown("topText: Người gửi : Quốc Bảo - (Mai)");
+                Assert.Equal(cellHeight, content.sizeDelta.y);
             }
         }
     }

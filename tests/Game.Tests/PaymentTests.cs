@@ -118,6 +118,10 @@ namespace Game.Tests
                 game.Click("btnTransfer");
                 game.Click("Btn_2");
                 game.UntilShown("Giao dịch iCash thất bại. Vui lòng thử lại.");
+                game.Type("tfID", "999");
+                game.UntilShown("labelDisplayName: Tài khoản không tồn tại");
+                game.Click("btnTransfer");
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("Bạn có muốn chuyển"));
                 Assert.Equal(19, bot.Request((int)WarpRequestTypeCode.TRANSFER_GOLD, new { amount = 20000, userId = 999 }).result);
                 Assert.Equal(50000, Gold(game, "player2"));
                 Assert.Equal(30000, Gold(game, "player1"));
