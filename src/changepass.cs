@@ -51,7 +51,7 @@ public class changepass : MonoBehaviour
 
     private void removeListener()
     {
-        TemplateWarpClient._wc.onUpdateUserInfoDone = null;
+        TemplateWarpClient._wc.onChangePasswordDone = null;
     }
 
     private void onChangePasswordDone(int resultCode)

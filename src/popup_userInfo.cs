@@ -208,14 +208,12 @@ public class popup_userInfo : MonoBehaviour {
                 listStat[i].GetComponent<melderia_stat>().winCount.text = data[i].win + "";
                 listStat[i].GetComponent<melderia_stat>().loseCount.text = data[i].loss + "";
 
-                // Three stat icons are read from archs[0..2], but the guard only requires more
-                // than one entry, so exactly two entries would index past the end when k reaches
-                // 2.
+                // Up to three stat icons are read from archs[0..2], one for each entry there is.
                 if(data[i].archs != null && data[i].archs.Count > 1)
                 {
                     List < Arch > list = data[i].archs;
                     int index = 1;
-                    for (int k = 0; k < 3; k++)
+                    for (int k = 0; k < 3 && k < list.Count; k++)
                     {
                         index = 1;
                         for (int j = 0; j < ListPath[k].Length; j++)
@@ -282,7 +280,7 @@ public class popup_userInfo : MonoBehaviour {
 
         if (resultCode == 0) {
             isGetUserAchi = true;
-            if (listAchieve != null && listAchieve.Length > 0) {
+            if (listAchieve != null) {
                 RectTransform rt = contentAchi.GetComponent(typeof(RectTransform)) as RectTransform;
                 rt.sizeDelta = new Vector2(1151, 126);
                 foreach (Transform child in contentAchi.transform) {
@@ -402,7 +400,7 @@ public class popup_userInfo : MonoBehaviour {
             // This clears the quest content but tracks the cells in listAchieve, the same array
             // the achievement tab uses, so either tab's refresh discards the other's array
             // reference.
-            if (listAchieve != null && listAchieve.Length > 0) {
+            if (listAchieve != null) {
                 RectTransform rt = contentQuest.GetComponent(typeof(RectTransform)) as RectTransform;
                 rt.sizeDelta = new Vector2(1151, 126);
                 foreach (Transform child in contentQuest.transform) {
@@ -589,15 +587,15 @@ public class popup_userInfo : MonoBehaviour {
         userInfo = data;
         avatar.SetData(userInfo.user, false);
         displayName.text = data.user.displayName;
-        // Colour channels above 1 are clamped by Unity's Color, so 180 behaves as full red and 255
-        // as full white. Outside a room the existing colour is kept.
+        // Colour channels run from 0 to 1, so 255 behaves as full white. Outside a room the existing
+        // colour is kept.
         Color iconColor = iconGold.color;
         if(Global._G.currentRoom != null)
         {
             if (Global._G.currentRoom.room.chipType == 1)
             {
                 asserts.text = Ultility.CoinToStringNoMark(data.user.gold);
-                iconColor.r = 180f;
+                iconColor.r = 180f / 255f;
                 iconColor.g = 0f;
                 iconColor.b = 0f;
             }
@@ -655,12 +653,12 @@ public class popup_userInfo : MonoBehaviour {
             if (userInfo.isFriend) {
                 btnAddFriend.gameObject.SetActive(false);
                 btnDeleteFriend.gameObject.SetActive(true);
-                // A listener is added on each call without clearing earlier ones, so calling this
-                // again on the same popup sends the request once more for every earlier call.
+                btnDeleteFriend.onClick.RemoveAllListeners();
                 btnDeleteFriend.onClick.AddListener(() => DeleteFriend(userInfo.user.id));
             } else {
                 btnAddFriend.gameObject.SetActive(true);
                 btnDeleteFriend.gameObject.SetActive(false);
+                btnAddFriend.onClick.RemoveAllListeners();
                 btnAddFriend.onClick.AddListener(() => AddFriend(userInfo.user.id));
             }
         }
@@ -697,9 +695,8 @@ public class popup_userInfo : MonoBehaviour {
         }
         else {
             if (!isInGame){
-            // lobbyName is not cleared before the lookup, so a name left over from an earlier
-            // selection hides a missing zone and the random fallback below is skipped.
             Global._G.lobbyId = data.zoneId;
+            Global._G.lobbyName = string.Empty;
             for (int j = 0; j < Global._G.listLobby.lobbies.Count; j++) {
                 int index = j;
                 if (Global._G.listLobby.lobbies[j].id == Global._G.lobbyId) {
@@ -735,6 +732,7 @@ public class popup_userInfo : MonoBehaviour {
         else {
             if (!isInGame){
                 Global._G.lobbyId = data.zoneId;
+                Global._G.lobbyName = string.Empty;
                 for (int j = 0; j < Global._G.listLobby.lobbies.Count; j++) {
                     int index = j;
                     if (Global._G.listLobby.lobbies[j].id == Global._G.lobbyId) {

@@ -103,12 +103,11 @@ public class topUser : MonoBehaviour
     }
     void onTopUserDone(int resultCode, RootTopUser data)
     {
+        isLoadingData = false;
         if (resultCode == 0)
         {
             // The reply is stored under currentTab. This works because tabHandle refuses tab
             // switches while isLoadingData is set.
-            isLoadingData = false;
-
             listTopUser[currentTab] = data;
             loadedData[currentTab] = true;
             initTopUser(currentTab);
@@ -126,6 +125,7 @@ public class topUser : MonoBehaviour
 	void OnBack()
 	{
         SceneManager.LoadScene("list_game");
+		removeListener();
 	}
 
     IEnumerator OnGoBack()
@@ -263,7 +263,7 @@ public class topUser : MonoBehaviour
         
         RectTransform trans_content = contentTopUser.GetComponent(typeof(RectTransform)) as RectTransform;
         if (trans_content != null)
-            trans_content.sizeDelta = new Vector2(trans_content.sizeDelta.x, trans_content.sizeDelta.y * data.topUsers.Count);
+            trans_content.sizeDelta = new Vector2(trans_content.sizeDelta.x, trans_content.sizeDelta.y * Mathf.Max(1, data.topUsers.Count));
 
         listTabCell = new Button[data.topUsers.Count];
         for (int i = 0; i < data.topUsers.Count; i++)
@@ -348,7 +348,7 @@ public class topUser : MonoBehaviour
                     for (int ii = 0; ii < 3; ii++)
                     {
                         typeAchievement = 1;
-                        for (int jj = 1; jj < dbAchievement.Length; jj++)
+                        for (int jj = 1; jj < dbAchievement[ii].Length; jj++)
                         {
                             if (achievementList.Count >= ii + 1 && achievementList[ii] != null && achievementList[ii].actual >= dbAchievement[ii][jj])
                             {
@@ -450,13 +450,14 @@ public class topUser : MonoBehaviour
 
             myPosition.GetComponent<melderia_topuser>().currentText.text = Math.Floor(per * 100) + "%";
 
-            // Resets every badge to level 1 first, so a tab with no achievement data does not keep
-            // badges from the previous tab.
+            // Resets every badge to level 1 and drops its click handler first, so a tab with no
+            // achievement data does not keep badges from the previous tab.
             for (int i = 0; i < 3; i++)
             {
                 int index2 = i;
                 Image achi = myPosition.GetComponent<melderia_topuser>().achievement[i].image;
                 achi.sprite = ImageSheet.instance.otherDics[(index2 + 1) + "_" + 1];
+                myPosition.GetComponent<melderia_topuser>().achievement[i].onClick.RemoveAllListeners();
             }
 
             if (data.myPosition.archs != null && data.myPosition.archs.Count > 0)
@@ -486,7 +487,7 @@ public class topUser : MonoBehaviour
                 for (int ii = 0; ii < 3; ii++)
                 {
                     typeAchievement = 1;
-                    for (int jj = 1; jj < dbAchievement.Length; jj++)
+                    for (int jj = 1; jj < dbAchievement[ii].Length; jj++)
                     {
                         if (achievementList.Count >= ii+1 && achievementList[ii] != null && achievementList[ii].actual >= dbAchievement[ii][jj])
                         {
@@ -521,6 +522,8 @@ public class topUser : MonoBehaviour
 
         if (data.myPosition.position <= 3)
         {
+            myPosition.GetComponent<melderia_topuser>().position.enabled = true;
+            myPosition.GetComponent<melderia_topuser>().tPosition.text = string.Empty;
             myPosition.GetComponent<melderia_topuser>().position.sprite = ImageSheet.instance.iconDics["stt_" + data.myPosition.position.ToString()];
         }
         else
@@ -540,6 +543,7 @@ public class topUser : MonoBehaviour
 
         myPosition.gameObject.SetActive(true);
 
+		myPosition.onClick.RemoveAllListeners();
 		myPosition.onClick.AddListener (delegate {
             GetUserInfo(data.myPosition.id);
         });
@@ -548,10 +552,10 @@ public class topUser : MonoBehaviour
 
     void initToastAchievement(int _type, int _level)
     {
-        // _type and _level must be keys in the achievement name and level dictionaries. Level
-        // values come from the badge computation, 1 and up.
+        // _type must be a key in the achievement name dictionary. Level values come from the badge
+        // computation, 1 to 6, and name the level names 0 to 5.
         var res = "Cao thủ " + listAchievementName.achiDic[_type] + "\n";
-        res += "Cấp độ \"" + listAchievementType.typeDic[_level] + "\"";
+        res += "Cấp độ \"" + listAchievementType.typeDic[_level - 1] + "\"";
 
         UIHelper.Toast(res);
     }

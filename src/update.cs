@@ -99,15 +99,15 @@ public class update : MonoBehaviour {
         }
         else if ((textAccount.text.Length < 4) || (textAccount.text.Length > 25)) {
             UIHelper.Toast("Tên hiển thị phải từ 4 đến 25 ký tự", (int)ToastType.BLACK);
+        } else if (!int.TryParse(textPassport.text, out int passport)) {
+            UIHelper.Toast("Số CMND không hợp lệ", (int)ToastType.BLACK);
         } else {
             updateinfoRequest item = new updateinfoRequest();
             item.name = textAccount.text;
             item.email = "player@mail.example";
             item.address = "Unknown";
-            // int.Parse throws on non-digits or values past int range, e.g. an 11-digit phone
-            // number.
-            item.mobile = int.Parse(textMobile.text);
-            item.passport = int.Parse(textPassport.text);
+            item.mobile = textMobile.text;
+            item.passport = passport;
             Toggle[] listToggle = gender.GetComponentsInChildren<Toggle>();
             // Gender goes out as 1 when the first toggle is on, otherwise 2, matching displayInfo.
             if (listToggle[0].isOn) {

@@ -141,12 +141,11 @@ public class usercp : MonoBehaviour {
                 listStat[i].GetComponent<melderia_stat>().levelCount.text = data[i].level.ToString();
                 listStat[i].GetComponent<melderia_stat>().winCount.text = data[i].win.ToString();
                 listStat[i].GetComponent<melderia_stat>().loseCount.text = data[i].loss.ToString();
-                // Badges need at least three achievement entries since indices 0 to 2 are read; a
-                // list of exactly two would throw.
+                // Up to three badges are read from indices 0 to 2, one for each entry there is.
                 if (data[i].archs != null && data[i].archs.Count > 1) {
                     List<Arch> lArc = data[i].archs;
                     int level = 1;
-                    for (int j = 0; j < 3; j++) {
+                    for (int j = 0; j < 3 && j < lArc.Count; j++) {
                         level = 1;
                         for (int k = 0; k < levels[j].Length; k++) {
                             // Thresholds rise, so the last one passed wins; values of 0 or more
@@ -199,6 +198,7 @@ public class usercp : MonoBehaviour {
         // Waits for the hide animation started in OnBack before leaving the scene.
         yield return new WaitForSeconds(0.5f);
         SceneManager.LoadScene("list_game");
+        removeListener();
     }
 
     //////// tab info ///////

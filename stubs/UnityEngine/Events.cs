@@ -63,6 +63,8 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { calls.Add(call); }
 
+        public void RemoveAllListeners() { calls.Clear(); }
+
         public void Invoke()
         {
             InvokePersistent(null);

@@ -51,6 +51,30 @@ namespace Game.Tests
                 game.Click("achieveCell/button[2]");
                 Assert.Equal(9, Global._G.lobbyId);
                 Assert.Equal("PHOM", Global._G.lobbyName);
+                game.Click("achieveCell/button[1]");
+                Assert.Equal(Global._G.listLobby.lobbies.Single(l => l.id == Global._G.lobbyId).name, Global._G.lobbyName);
+                lock (game.server.sync) game.server.data["profile"]["dailyMissions"][1]["zoneId"] = -1;
+                game.Click("btnClose");
+                game.Click("btnDailyQuest");
+                game.UntilShown("contentQuest/achieveCell/button/btnText: ĐI ĐẾN");
+                game.Click("contentQuest/achieveCell/button[1]");
+                Assert.Equal(Global._G.listLobby.lobbies.Single(l => l.id == Global._G.lobbyId).name, Global._G.lobbyName);
+            }
+        }
+
+        [Fact]
+        public void AStatRowWithTwoAchievementsShowsTwoBadgesInThePopupAndInUsercp()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                lock (game.server.sync) game.server.data["profile"]["stats"]["player1"]["9"]["archs"].AsArray().RemoveAt(2);
+                game.Click("avatarGroup");
+                game.Click("tabStat");
+                game.UntilShown("statCell/gameName: Bầu cua");
+                string[] row = PlayerLoop.Show("contentStat/statCell[1]").Select(l => l.Split("statCell/")[1]).ToArray();
+                Assert.Equal(new[] { "statIcon1: <1_2>", "statIcon2: <2_1>", "gameName: Phỏm" }, row.Skip(1).Take(3));
+                PlayerLoop.LoadScene("usercp");
+                game.UntilShown("Canvas/tabInfo/contentStat/statCell/gameName: Bầu cua");
             }
         }
 
@@ -82,8 +106,13 @@ namespace Game.Tests
                 game.Click("contentTopUser/topUserCell[1]");
                 game.UntilShown("infoGroup/displayName: Quốc Bảo");
                 Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("btnUpdate") || l.Contains("tabAchi"));
+                game.Click("btnClose");
+                game.Click("contentTopUser/topUserCell[1]");
+                game.UntilShown("infoGroup/displayName: Quốc Bảo");
                 game.Click("btnAddFriend");
                 game.UntilShown("Kết bạn thành công");
+                game.Run(1f);
+                Assert.DoesNotContain(PlayerLoop.Show(), l => l.Contains("Kết bạn thất bại"));
                 Assert.True((bool)other.Request((int)WarpRequestTypeCode.GET_USER_INFO, new { userId = Global._G.user.id }).data["isFriend"]);
                 game.Click("contentTopUser/topUserCell[1]");
                 game.UntilShown("btnDeleteFriend/label: XÓA BẠN");
@@ -116,6 +145,14 @@ namespace Game.Tests
                 Assert.Equal(new[] { "912345678", "12345", "1" }, new[] { u.mobile, u.passport.ToString(), u.gender.ToString() });
                 Assert.Equal("player@mail.example", (string)game.server.contacts[u.id]["email"]);
                 Assert.Equal("912345678", Global._G.user.mobile);
+                game.Click("btnUpdate");
+                game.Type("textMobile", "01234567890");
+                game.Type("textPassport", "12a");
+                game.Click("btnSaveInfo");
+                game.UntilShown("Số CMND không hợp lệ");
+                game.Type("textPassport", "12345");
+                game.Click("btnSaveInfo");
+                game.Until(() => Global._G.user.mobile == "01234567890", 15f, "the new mobile number");
             }
         }
 
@@ -171,6 +208,25 @@ namespace Game.Tests
                 game.UntilShown("topUserCell/gameGroup/level: Level 2");
                 game.Click("btnBack");
                 game.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "list_game", 5f, "the lobby");
+            }
+        }
+
+        [Fact]
+        public void OwnBadgesOnAGameTabShowTheirLevelAndAClickShowsOneToastOfThatTab()
+        {
+            using (Harness game = LoggedIn("player1"))
+            {
+                game.Click("btnRanking");
+                game.UntilShown("Canvas/myPosition/displayName: Minh Anh");
+                foreach (string tab in new[] { "titleCell[2]/Level 7", "titleCell[4]/Level 2", "titleCell[2]/Level 7" })
+                {
+                    game.Click(tab.Split('/')[0]);
+                    game.UntilShown("Canvas/myPosition/gameGroup/level: " + tab.Split('/')[1]);
+                }
+                Assert.Equal(new[] { "<1_4>", "<2_4>", "<3_4>" }, PlayerLoop.Show("myPosition/gameGroup").Skip(2).Select(l => l.Split(": ")[1]));
+                Assert.Contains("Canvas/contentTopUser/topUserCell/gameGroup/achi3: <3_4>", PlayerLoop.Show());
+                game.Click("myPosition/gameGroup/achi1");
+                Assert.Equal(new[] { "Cao thủ số trận thắng\\nCấp độ \"Chuyên nghiệp\"" }, PlayerLoop.Show("toastArea").Where(l => l.Contains("Cao thủ")).Select(l => l.Split(": ")[1]));
             }
         }
 
