@@ -42,7 +42,7 @@ public class TemplateWarpClient : MonoBehaviour
     public delegate void LoginDelegate(byte[] data);
 
     /// <summary>
-    /// Common teardown for any lost connection. It disconnects, marks state 2, clears the session
+    /// Common teardown for any lost connection. It disconnects, marks the state DISCONNECTED, clears the session
     /// id and sends the user back to the Main scene with a popup. Status 3 selects the
     /// session-expired text, 2 the timeout text, 4 the general-error text, and anything else the
     /// default network text.
@@ -67,7 +67,7 @@ public class TemplateWarpClient : MonoBehaviour
         
         UIHelper.Log(status + " Lost Connection", true);
         WarpChannel.Channel.socket_disconnect();
-        connectionState = 2;
+        connectionState = (int)WarpConnectionState.DISCONNECTED;
         // A zero session id goes out in the header of any later request until login sets a new
         // one.
         WarpConfig.session_id = 0;
@@ -109,7 +109,7 @@ public class TemplateWarpClient : MonoBehaviour
     public void serverCloseSocket()
     {
         Debug.Log(" **************** SERVER CLOSED SOCKET *****************");
-        connectionState = 2;
+        connectionState = (int)WarpConnectionState.DISCONNECTED;
         countPendingKeepAlives = 0;
         timeToRecovery = Time.time;
         isRecovery = true;
@@ -148,39 +148,39 @@ public class TemplateWarpClient : MonoBehaviour
         }
         if (data.change > 0)
         {
-            if (data.type == 6)
+            if (data.type == (int)UpdateMoneyTypeCode.VIDEO_ADS)
             {
                 message = "Xem video thành công, nhận thưởng " + changeText + " " + moneyName;
             }
-            else if (data.type == 7)
+            else if (data.type == (int)UpdateMoneyTypeCode.INVITE_FB)
             {
                 message = "Mời bạn thành công, nhận thưởng " + changeText + moneyName;
             }
-            else if (data.type == 1)
+            else if (data.type == (int)UpdateMoneyTypeCode.SMS)
             {
                 message = "Tài khoản vừa nạp thành công " + changeText + " " + moneyName + " từ giao dịch tin nhắn SMS.";
             }
-            else if (data.type == 2)
+            else if (data.type == (int)UpdateMoneyTypeCode.CARD)
             {
                 message = "Tài khoản vừa nạp thành công " + changeText + " " + moneyName + " từ giao dịch thẻ cào.";
             }
-            else if (data.type == 3)
+            else if (data.type == (int)UpdateMoneyTypeCode.IAP)
             {
                 message = "Tài khoản vừa nạp thành công " + changeText + " " + moneyName + " từ giao dịch IAP.";
             }
-            else if (data.type == 4)
+            else if (data.type == (int)UpdateMoneyTypeCode.ADMIN)
             {
                 message = "Tài khoản vừa nạp thành công " + changeText + " " + moneyName + " từ hệ thống.";
             }
-            else if (data.type == 8)
+            else if (data.type == (int)UpdateMoneyTypeCode.TRANSFER_GOLD)
             {
                 message = "Tài khoản vừa được nhận " + changeText + " " + moneyName + " từ giao dịch chuyển iCash.";
             }
-            else if (data.type == 11)
+            else if (data.type == (int)UpdateMoneyTypeCode.NORDETIA_CHARGING)
             {
                 message = "Tài khoản vừa được nạp thành công " + changeText + " " + moneyName + " từ cổng thanh toán" + Global._G.gameName + ".";
             }
-            else if (data.type == 12)
+            else if (data.type == (int)UpdateMoneyTypeCode.BY_GIFT_CODE)
             {
                 message = "Nhận thưởng thành công " + changeText + " " + moneyName + " từ Giftcode!";
             }
@@ -422,9 +422,9 @@ public class TemplateWarpClient : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// State 3 is never assigned in this class.
+    /// A WarpConnectionState; DISCONNECTING is never assigned in this class.
     /// </summary>
-    public int connectionState = 2; // 0: normal, 1: connecting, 2: disconnect, 4: recovering
+    public int connectionState = (int)WarpConnectionState.DISCONNECTED;
 
     string apiKey;
     string secretKey;
@@ -491,7 +491,7 @@ public class TemplateWarpClient : MonoBehaviour
     {
         // While connecting, a connect is attempted every frame. After 2 s of trying, a toast is
         // shown and the timer restarts, so the toast repeats every 2 s.
-        if (WarpChannel.Channel.isConnected == false && connectionState == 1) // connecting
+        if (WarpChannel.Channel.isConnected == false && connectionState == (int)WarpConnectionState.CONNECTING)
         {
             timeToConnecting += Time.deltaTime;
             WarpChannel.Channel.socket_connect();
@@ -508,12 +508,12 @@ public class TemplateWarpClient : MonoBehaviour
             recieveLastTime = Time.time;
         }
         var delta_time = Time.time - tcpLastSendTime;
-        // Keep-alives go out after 4 s of silence while connected (state 0), and every 2 s while
-        // recovering (state 4). Incoming traffic resets tcpLastSendTime in OnResponse and
+        // Keep-alives go out after 4 s of silence while CONNECTED, and every 2 s while
+        // RECOVERING. Incoming traffic resets tcpLastSendTime in OnResponse and
         // OnNotify, so a busy link sends no keep-alives.
-        if ((connectionState == 0 && delta_time > 4f) || (connectionState == 4 && delta_time > 2))
+        if ((connectionState == (int)WarpConnectionState.CONNECTED && delta_time > 4f) || (connectionState == (int)WarpConnectionState.RECOVERING && delta_time > 2))
         {
-            if (connectionState == 4)
+            if (connectionState == (int)WarpConnectionState.RECOVERING)
             {
                 // The flag is true on every third recovery tick, when the count is 1, 4, 7 and so
                 // on.
@@ -530,11 +530,11 @@ public class TemplateWarpClient : MonoBehaviour
     /// <summary>
     /// Counts keep-alives that got no reply. A SEND_KEEP_ALIVE response resets both counters. In normal
     /// state, going over pendingKeepAliveIntervalsLimit closes the socket and enters recovery
-    /// (state 4). In recovery, going over recoveryInterval gives up through sendTimeOut.
+    /// (RECOVERING). In recovery, going over recoveryInterval gives up through sendTimeOut.
     /// </summary>
     void incrementKeepAlives()
     {
-            if (connectionState == 4)
+            if (connectionState == (int)WarpConnectionState.RECOVERING)
             {
                 UIHelper.Log("recovering++" + countPendingRecovery, true);
                 countPendingRecovery++;
@@ -559,7 +559,7 @@ public class TemplateWarpClient : MonoBehaviour
                     // Must be cleared together with the state change. Otherwise Update would keep
                     // calling socket_recv on the closed channel.
                     WarpChannel.Channel.isConnected = false;
-                    connectionState = 4;
+                    connectionState = (int)WarpConnectionState.RECOVERING;
                 }
             }
     }
@@ -572,7 +572,7 @@ public class TemplateWarpClient : MonoBehaviour
     void sendTimeOut()
     {
         Debug.Log("**************** SEND TIME OUT, RESET THE GAME ************");
-        connectionState = 2;
+        connectionState = (int)WarpConnectionState.DISCONNECTED;
         countPendingKeepAlives = 0;
         countPendingRecovery = 0;
         timeToRecovery = Time.time;
@@ -897,7 +897,7 @@ public class TemplateWarpClient : MonoBehaviour
     {
         byte calltype = reader.ReadByte();
         UIHelper.Log("-----calltype: "+calltype+"        data length: "+reader.BaseStream.Length, false);
-        if (calltype == 1)
+        if (calltype == (byte)WarpMessageTypeCode.RESPONSE)
         {
             var requestType = reader.ReadByte();
             var resultCode = reader.ReadByte();
@@ -936,7 +936,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
 
         }
-        else if (calltype == 2)
+        else if (calltype == (byte)WarpMessageTypeCode.UPDATE)
         {
             var notifyType = reader.ReadByte();
             var reserved = reader.ReadByte();
@@ -1036,7 +1036,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnLeaveRoom(leaveRoomInfo.userId,0);
                 }
             }
-            else if (notifyType == 19)
+            else if (notifyType == (byte)WarpNotifyTypeCode.USER_UNSUBSCRIBE_ROOM)
             {
                 UIHelper.Log("------------USER_UNSUBSCRIBE_ROOM---------------", false);
                 if (OnLeaveRoom != null)
@@ -1480,7 +1480,7 @@ public class TemplateWarpClient : MonoBehaviour
                 UIHelper.Log("------------ROOM_STATE_CHANGED---------------", false);
                 if (OnRoomStateChanged != null)
                 {
-                    OnRoomStateChanged(payLoadBytes, 3);
+                    OnRoomStateChanged(payLoadBytes, (int)WarpContentTypeCode.MESSAGE_PACK);
                 }
             }
             else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_MINI_ROOM_CHANGED)
@@ -1542,7 +1542,7 @@ public class TemplateWarpClient : MonoBehaviour
                 // Any non-success login drops the connection state to 2, and listeners receive a
                 // null data object.
                 WarpChannel.Channel.isConnected = false;
-                connectionState = 2;
+                connectionState = (int)WarpConnectionState.DISCONNECTED;
                 dataObject = null;
             }
             if (onLoginDone != null)
@@ -1635,7 +1635,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootRoom dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootRoom>(payLoad);
                 }
@@ -1671,7 +1671,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootLobby dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootLobby>(payLoad);
                 }
@@ -1689,7 +1689,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 Room dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<Room>(payLoad);
                     
@@ -1708,7 +1708,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootRoomSlot dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootRoomSlot>(payLoad);
                 }
@@ -1727,7 +1727,7 @@ public class TemplateWarpClient : MonoBehaviour
             // A keep-alive answered while recovering shows the link is back. The stale partial
             // buffer is dropped, the state returns to normal and login is resent before listeners
             // hear OnReconnected.
-            if (connectionState == 4)
+            if (connectionState == (int)WarpConnectionState.RECOVERING)
             {
                 // This runs inside the synchronous parse, so the outer finally also closes and
                 // nulls reader afterwards. Both paths must leave reader null.
@@ -1735,7 +1735,7 @@ public class TemplateWarpClient : MonoBehaviour
                 reader = null;
                 currentData = null;
                 UIHelper.Log("RECOVERING: Done!",true);
-                connectionState = 0;
+                connectionState = (int)WarpConnectionState.CONNECTED;
                 TemplateWarpRequestBuilder.onLogin(true);
                 if (OnReconnected != null)
                 {
@@ -1750,7 +1750,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootAchievement dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootAchievement>(payLoad);
                 }
@@ -1777,7 +1777,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootFriend dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootFriend>(payLoad);
                 }
@@ -1804,7 +1804,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootMessage dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootMessage>(payLoad);
                 }
@@ -1833,7 +1833,7 @@ public class TemplateWarpClient : MonoBehaviour
                 onUpdateUserInfoDone(status);
             }
         }
-        else if (requestType == 48)
+        else if (requestType == (byte)WarpRequestTypeCode.CHANGE_OWNER)
         {
             StopTimeOut((WarpRequestTypeCode)requestType); 
             if (onChangeOwnerDone != null)
@@ -1849,7 +1849,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootMessage dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootMessage>(payLoad);
                 }
@@ -1876,7 +1876,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootSystemMessage dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootSystemMessage>(payLoad);
                 }
@@ -1903,7 +1903,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootTopup dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootTopup>(payLoad);
                 }
@@ -1922,7 +1922,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootTopUser dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootTopUser>(payLoad);
                 }
@@ -1960,7 +1960,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootStat dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootStat>(payLoad);
                 }
@@ -1979,7 +1979,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootAchievement dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootAchievement>(payLoad);
                 }
@@ -1998,7 +1998,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 Reward dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<Reward>(payLoad);
 
@@ -2017,7 +2017,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 Reward dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<Reward>(payLoad);
 
@@ -2037,7 +2037,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 UserMessageCount dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<UserMessageCount>(payLoad);
 
@@ -2057,7 +2057,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 JSONObject dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject(payLoad);
                     Debug.Log("DATA: " + dataObject);
@@ -2077,7 +2077,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 PromotionConfig dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<PromotionConfig>(payLoad);
                 }
@@ -2123,7 +2123,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootTopUser dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootTopUser>(payLoad);
                 }
@@ -2134,14 +2134,14 @@ public class TemplateWarpClient : MonoBehaviour
                 onTopUserDone(status, dataObject);
             }
         }
-        else if (requestType == 86)
+        else if (requestType == (byte)WarpRequestTypeCode.GOLD_TO_KOIN)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             if (onConvertGoldToCoinDone != null)
             {
                 status = resultCode;
                 UserData dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<UserData>(payLoad);
                 }
@@ -2159,7 +2159,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 CashoutData dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<CashoutData>(payLoad);
                 }
@@ -2177,7 +2177,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootTopUser dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootTopUser>(payLoad);
                 }
@@ -2195,7 +2195,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootCashout dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootCashout>(payLoad);
                 }
@@ -2213,7 +2213,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootGame dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootGame>(payLoad);
                 }
@@ -2262,7 +2262,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 UserData userData;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     userData = ZenMessagePack.DeserializeObject<UserData>(payLoad);
                 }
@@ -2290,7 +2290,7 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 status = resultCode;
                 RootCardProvider dataObject;
-                if (status == 0)
+                if (status == (int)ResultCode.SUCCESS)
                 {
                     dataObject = ZenMessagePack.DeserializeObject<RootCardProvider>(payLoad);
                 }
@@ -2325,7 +2325,7 @@ public class TemplateWarpClient : MonoBehaviour
         // payload, not by the request type.
         if (requestType == (byte)WarpRequestTypeCode.UPDATE_PEERS)
         {
-            if (resultCode == 0)
+            if (resultCode == (int)ResultCode.SUCCESS)
             {
                 // Slot payloads are read as generic JSON because their shape depends on the type
                 // field. Other lobbies use the UpdatePeerData shape.
@@ -2527,10 +2527,10 @@ public class TemplateWarpClient : MonoBehaviour
             }
             else if (resultCode == (int)ResultCode.BAD_REQUEST)
             {
-                // Bad requests are reported through OnMinigameResponse as a Mini_RootData with
-                // type 24, so the minigame screen can reset.
+                // Bad requests are reported through OnMinigameResponse as a Mini_RootData of the
+                // quit response type, so the minigame screen can reset.
                 Mini_RootData error = new Mini_RootData();
-                error.type = 24;
+                error.type = (int)ZoneCommand.FE_MINI_GAME_DETAIL_QUIT_RESPONSE;
                 if (OnMinigameResponse != null)
                 {
                     OnMinigameResponse(error);
@@ -2598,13 +2598,13 @@ public class TemplateWarpClient : MonoBehaviour
 
         if (stream != null)
         {
-            SendRequest(0, requestTypeCode, requestId, WarpConfig.session_id, reserved, 3, stream);
+            SendRequest((int)WarpMessageTypeCode.REQUEST, requestTypeCode, requestId, WarpConfig.session_id, reserved, (int)WarpContentTypeCode.MESSAGE_PACK, stream);
         }
         else
         {
             var dictionary = new ZenDictionary();
             dictionary.Add("z", string.Empty);
-            SendRequest(0, requestTypeCode, requestId, WarpConfig.session_id, reserved, 3, dictionary.ToStream());
+            SendRequest((int)WarpMessageTypeCode.REQUEST, requestTypeCode, requestId, WarpConfig.session_id, reserved, (int)WarpContentTypeCode.MESSAGE_PACK, dictionary.ToStream());
         }
     }
 

@@ -31,7 +31,7 @@ public static class TemplateWarpRequestBuilder
         else
         {
             TemplateWarpClient._wc.timeToConnecting = 0f;
-            TemplateWarpClient._wc.connectionState = 1;
+            TemplateWarpClient._wc.connectionState = (int)WarpConnectionState.CONNECTING;
         }
     }
 

@@ -25,7 +25,7 @@ public class WarpChannel
     {
         if (Open())
         {
-            TemplateWarpClient._wc.connectionState = 0;
+            TemplateWarpClient._wc.connectionState = (int)WarpConnectionState.CONNECTED;
             TemplateWarpRequestBuilder.onLogin(false);
         }
     }

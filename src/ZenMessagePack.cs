@@ -63,15 +63,15 @@ public class ZenDictionary : JSONObject
 
 public static class ZenMessagePack
 {
-	public static T DeserializeObject<T>(byte[] payLoadBytes, int payloadType = 3)
+	public static T DeserializeObject<T>(byte[] payLoadBytes, int payloadType = (int)WarpContentTypeCode.MESSAGE_PACK)
 	{
-		// Type 2 is UTF-8 JSON text and type 3 is MessagePack; any other value returns default(T).
-		if (payloadType == 2)
+		// JSON is UTF-8 text; any other type than JSON or MESSAGE_PACK returns default(T).
+		if (payloadType == (int)WarpContentTypeCode.JSON)
 		{
 			string @string = Encoding.UTF8.GetString(payLoadBytes, 0, payLoadBytes.Length);
 			return JsonUtility.FromJson<T>(@string);
 		}
-		if (payloadType == 3)
+		if (payloadType == (int)WarpContentTypeCode.MESSAGE_PACK)
 		{
 			// Unpack or parse failures are logged and default(T) is returned rather than thrown.
 			try
