@@ -198,8 +198,7 @@ public class TemplateWarpClient : MonoBehaviour
 
     public void onGeneralMessageNotificationDone(GeneralMessage dataObject)
     {
-        string message = dataObject.message;
-        UIHelper.ShowPopup("Thông báo", message, string.Empty, null, string.Empty, null, string.Empty, null);
+        UIHelper.ShowPopup("Thông báo", dataObject.message, string.Empty, null, string.Empty, null, string.Empty, null);
     }
     #endregion
 
@@ -679,7 +678,7 @@ public class TemplateWarpClient : MonoBehaviour
 
         var url = HttpURL.VERSION_CONFIGURE;
         var form = new WWWForm();
-        form.AddField("os_type", _osType.ToString());
+        form.AddField("os_type", _osType);
         form.AddField("version", _version);
         form.AddField("providerCode", _providerCode);
         var www = new WWW(url, form);
@@ -2648,12 +2647,11 @@ public class TemplateWarpClient : MonoBehaviour
         }
         if (onTimeOutAction != null)
         {
-            var type = requestTypeCode;
             // On expiry, the entry is cleared before onTimeOutAction runs, so the action may
             // resend the same request.
             var co = CreateTimeOut(timeOutDuration == -1f ? recieveTimeOut : timeOutDuration, () =>
             {
-                StopTimeOut(type);
+                StopTimeOut(requestTypeCode);
                 onTimeOutAction();
             });
             timeOutHelper.Start(requestTypeCode.ToString(), StartCoroutine(co));
@@ -2675,10 +2673,9 @@ public class TemplateWarpClient : MonoBehaviour
         }
         if (onTimeOutAction != null )
         {
-            var type = notifyTypeCode;
             var co = CreateTimeOut(timeOutDuration == -1f ? recieveTimeOut : timeOutDuration, () =>
             {
-                StopTimeOut(type);
+                StopTimeOut(notifyTypeCode);
                 onTimeOutAction();
             });
             timeOutHelper.Start(notifyTypeCode.ToString(), StartCoroutine(co));

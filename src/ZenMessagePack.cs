@@ -68,8 +68,8 @@ public static class ZenMessagePack
 		// JSON is UTF-8 text; any other type than JSON or MESSAGE_PACK returns default(T).
 		if (payloadType == (int)WarpContentTypeCode.JSON)
 		{
-			string @string = Encoding.UTF8.GetString(payLoadBytes, 0, payLoadBytes.Length);
-			return JsonUtility.FromJson<T>(@string);
+			string json = Encoding.UTF8.GetString(payLoadBytes, 0, payLoadBytes.Length);
+			return JsonUtility.FromJson<T>(json);
 		}
 		if (payloadType == (int)WarpContentTypeCode.MESSAGE_PACK)
 		{
@@ -79,8 +79,7 @@ public static class ZenMessagePack
 				MessagePackObject messagePackObject = Unpacking.UnpackObject(new MemoryStream(payLoadBytes));
 				UIHelper.Log("--Payload: " + messagePackObject, false);
 				string json = messagePackObject.ToString();
-				T result = JsonUtility.FromJson<T>(json);
-				return result;
+				return JsonUtility.FromJson<T>(json);
 			}
 			catch (Exception ex)
 			{
@@ -100,8 +99,7 @@ public static class ZenMessagePack
 			MessagePackObject messagePackObject = Unpacking.UnpackObject(new MemoryStream(payLoadBytes));
 			UIHelper.Log("--Payload: " + messagePackObject, false);
 			string text = messagePackObject.ToString();
-			JSONObject result = new JSONObject(text, -2, false, false);
-			return result;
+			return new JSONObject(text, -2, false, false);
 		}
 		catch (Exception ex)
 		{
@@ -112,16 +110,13 @@ public static class ZenMessagePack
 
 	public static MemoryStream SerializeObject<T>(T obj)
 	{
-		string text = string.Empty;
-		text = JsonUtility.ToJson(obj);
-		return ZenMessagePack.SerializeObject(text);
+		return ZenMessagePack.SerializeObject(JsonUtility.ToJson(obj));
 	}
 
 	public static MemoryStream SerializeObject(string message)
 	{
 		MemoryStream memoryStream = new MemoryStream();
-		MessagePackSerializer<string> messagePackSerializer = MessagePackSerializer.Get<string>();
-		messagePackSerializer.Pack(memoryStream, message);
+		MessagePackSerializer.Get<string>().Pack(memoryStream, message);
 		// The stream position is left at the end after packing, so readers must rewind first or
 		// use ToArray.
 		return memoryStream;
