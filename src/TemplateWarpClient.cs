@@ -642,13 +642,13 @@ public class TemplateWarpClient : MonoBehaviour
 
         form.AddField("mobile", mobile);
 
-        Dictionary<string, string> dvHeaderConfigDeal = form.headers;
+        Dictionary<string, string> headers = form.headers;
 
-        dvHeaderConfigDeal["Content-Type"] = "application/x-www-form-urlencoded";
-        dvHeaderConfigDeal["token"] = this.apiToken;
+        headers["Content-Type"] = "application/x-www-form-urlencoded";
+        headers["token"] = this.apiToken;
 
 
-        WWW www = new WWW(url, form.data, dvHeaderConfigDeal);
+        WWW www = new WWW(url, form.data, headers);
 
         yield return www;
         if (!string.IsNullOrEmpty(www.error))
@@ -737,12 +737,12 @@ public class TemplateWarpClient : MonoBehaviour
 
         form.AddField("refCode", Global._G.refCode);
 
-        Dictionary<string, string> dvHeaderConfigDeal = form.headers;
+        Dictionary<string, string> headers = form.headers;
 
-        dvHeaderConfigDeal["Content-Type"] = "application/x-www-form-urlencoded";
-        dvHeaderConfigDeal["token"] = apiToken;
+        headers["Content-Type"] = "application/x-www-form-urlencoded";
+        headers["token"] = apiToken;
 
-        WWW www = new WWW(url, form.data, dvHeaderConfigDeal);
+        WWW www = new WWW(url, form.data, headers);
         yield return www;
         if (!string.IsNullOrEmpty(www.error))
         {
@@ -989,7 +989,7 @@ public class TemplateWarpClient : MonoBehaviour
             // Any incoming notification counts as traffic and delays the next keep-alive.
             tcpLastSendTime = Time.time;//reser time to send keep alive
 
-            if (notifyType == (byte)WarpNotifyTypeCode.UPDATE_MONEY) //ok
+            if (notifyType == (byte)WarpNotifyTypeCode.UPDATE_MONEY)
             {
                 UpdatedMoneyData dataObject = ZenMessagePack.DeserializeObject<UpdatedMoneyData>(payLoadBytes);
                 onUpdatedMoneyDone(dataObject);
@@ -999,7 +999,7 @@ public class TemplateWarpClient : MonoBehaviour
                 SlotJacpot dataObject = ZenMessagePack.DeserializeObject<SlotJacpot>(payLoadBytes);
                 onActionsInLobbyDone(dataObject);
             }
-            if (notifyType == (byte)WarpNotifyTypeCode.GENERAL_MESSAGE_NOTIFICATION) //ok
+            if (notifyType == (byte)WarpNotifyTypeCode.GENERAL_MESSAGE_NOTIFICATION)
             {
                 GeneralMessage dataObject = ZenMessagePack.DeserializeObject<GeneralMessage>(payLoadBytes);
                 onGeneralMessageNotificationDone(dataObject);
@@ -1053,7 +1053,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnKickUser(userLeaveRoomData.userId);
                 }
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.SET_READY) //ok
+            else if (notifyType == (byte)WarpNotifyTypeCode.SET_READY)
             {
                 // Receiving the notification is what ends the matching request's timeout, since
                 // these actions get no direct response.
@@ -1075,7 +1075,7 @@ public class TemplateWarpClient : MonoBehaviour
                     OnUnready(unReadyData);
                 }
             }
-            else if (notifyType == (byte)WarpNotifyTypeCode.PASS_OWNER) //ok
+            else if (notifyType == (byte)WarpNotifyTypeCode.PASS_OWNER)
             {
                 UIHelper.Log("------------PASS_OWNER---------------", false);
                 if (OnPassOwner != null)
@@ -1085,7 +1085,7 @@ public class TemplateWarpClient : MonoBehaviour
                 }
             }
 
-            else if (notifyType == (byte)WarpNotifyTypeCode.START_MATCH) //ok
+            else if (notifyType == (byte)WarpNotifyTypeCode.START_MATCH)
             {
                 StopTimeOut(WarpNotifyTypeCode.START_MATCH); 
                 UIHelper.Log("------------START_MATCH---------------", false);
@@ -1236,47 +1236,47 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 UIHelper.Log("----------------USER_RAISE----------------------", false);
                 StopTimeOut(GameRequestTypesCode_LIENG.USER_RAISE);
-                TurnData AData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                 if (OnUserRaise != null)
                 {
 
-                    OnUserRaise(AData);
+                    OnUserRaise(turn);
                 }
             }
             else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_USER_CALL)
             {
                 UIHelper.Log("----------------USER_CALL----------------------", false);
                 StopTimeOut(GameRequestTypesCode_LIENG.USER_CALL);
-                TurnData ACData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                 if (OnUserCall != null)
                 {
 
-                    OnUserCall(ACData);
+                    OnUserCall(turn);
                 }
             }
             else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_USER_FOLD)
             {
                 UIHelper.Log("----------------USER_FOLD----------------------", false);
                 StopTimeOut(GameRequestTypesCode_LIENG.USER_FOLD);
-                TurnData AFData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                 if (OnUserFold != null)
                 {
-                    OnUserFold(AFData);
+                    OnUserFold(turn);
                 }
             }
             else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_CALCULATE_POT)
             {
                 UIHelper.Log("----------------CALCULATE_POT----------------------", false);
-                TurnData AFData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                 if (OnCalculatePot != null)
                 {
-                    OnCalculatePot(AFData);
+                    OnCalculatePot(turn);
                 }
             }
             #endregion
             #region MAUBINH
 
-            else if (notifyType == (byte)WarpNotifyTypeCode.USER_SUBMIT_SUITE) //ok
+            else if (notifyType == (byte)WarpNotifyTypeCode.USER_SUBMIT_SUITE)
             {
                 // The same notify code is used by two games. The current lobby name decides which
                 // event handles it.
@@ -1284,17 +1284,17 @@ public class TemplateWarpClient : MonoBehaviour
                 {
                     StopTimeOut(GameRequestTypesCode_MAUBINH.SUBMIT_SUITE);
                     UIHelper.Log("----------------USER_SUBMIT_SUITE----------------------", false);
-                    TurnData AData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                    TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                     if (OnUserSubmitSuite != null)
                     {
-                        OnUserSubmitSuite(AData);
+                        OnUserSubmitSuite(turn);
                     }
                 }
                 #region PHOM
                 else if (Global._G.lobbyName.Contains("PHOM"))
                 {
                     UIHelper.Log("------------PHOM_USER_SUBMIT_SUITE---------------", false);
-                    StopTimeOut(GameRequestTypesCode_PHOM.SUBMIT_SUITE); //ok
+                    StopTimeOut(GameRequestTypesCode_PHOM.SUBMIT_SUITE);
                     if (OnPHOMUserSubmitSuite != null)
                     {
                         // PHOM suites arrive as nested arrays of card objects. Each card is
@@ -1339,19 +1339,19 @@ public class TemplateWarpClient : MonoBehaviour
             {
                 StopTimeOut(GameRequestTypesCode_MAUBINH.CANCEL_SUBMIT_SUITE); 
                 UIHelper.Log("----------------NOTIFY_CANCEL_SUBMIT_SUITE----------------------", false);
-                TurnData AData = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
+                TurnData turn = ZenMessagePack.DeserializeObject<TurnData>(payLoadBytes);
                 if (OnUserCancelSubmitSuite != null)
                 {
-                    OnUserCancelSubmitSuite(AData);
+                    OnUserCancelSubmitSuite(turn);
                 }
             }
             else if (notifyType == (byte)WarpNotifyTypeCode.COMPARE_CHI)
             {
                 UIHelper.Log("----------------NOTIFY_COMPARE_CHI----------------------", false);
-                MAUBINH_Chi AData = ZenMessagePack.DeserializeObject<MAUBINH_Chi>(payLoadBytes);
+                MAUBINH_Chi chi = ZenMessagePack.DeserializeObject<MAUBINH_Chi>(payLoadBytes);
                 if (OnCompareChi != null)
                 {
-                    OnCompareChi(AData);
+                    OnCompareChi(chi);
                 }
             }
             #endregion
@@ -1494,10 +1494,10 @@ public class TemplateWarpClient : MonoBehaviour
             else if (notifyType == (byte)WarpNotifyTypeCode.NOTIFY_ON_CHICKEN_BET)
             {
                 UIHelper.Log("----------------NOTIFY_ON_CHICKEN_BET----------------------", false);
-                CasinoTurnData ACData = ZenMessagePack.DeserializeObject<CasinoTurnData>(payLoadBytes);
+                CasinoTurnData casinoTurn = ZenMessagePack.DeserializeObject<CasinoTurnData>(payLoadBytes);
                 if (OnNotifyChickenBet != null)
                 {
-                    OnNotifyChickenBet(ACData);
+                    OnNotifyChickenBet(casinoTurn);
                 }
             }
             #endregion
@@ -2301,7 +2301,7 @@ public class TemplateWarpClient : MonoBehaviour
             }
         }
 
-        else if (requestType == (byte)WarpRequestTypeCode.GET_ROOM_INFO) //ok
+        else if (requestType == (byte)WarpRequestTypeCode.GET_ROOM_INFO)
         {
             StopTimeOut((WarpRequestTypeCode)requestType);
             UIHelper.Log("------------GET_ROOM_INFO---------------", false);
@@ -2337,7 +2337,7 @@ public class TemplateWarpClient : MonoBehaviour
                     }
                     // A null dataObject is logged above but still indexed here. The exception is
                     // caught around OnResponse, so the frame is still consumed.
-                    if ((int)dataObject["type"].n == (int)GameRequestTypesCode_SLOT.START_MATCH) //ok
+                    if ((int)dataObject["type"].n == (int)GameRequestTypesCode_SLOT.START_MATCH)
                     {
                         StopTimeOut(GameRequestTypesCode_SLOT.START_MATCH);
                         UIHelper.Log("------------GameRequestTypesCode_SLOT.START_MATCH---------------", false);
@@ -2370,7 +2370,7 @@ public class TemplateWarpClient : MonoBehaviour
                 else
                 {
                     var dataObject = ZenMessagePack.DeserializeObject<UpdatePeerData>(payLoad);
-                    if (dataObject.type == (byte)GAME_MESSAGETYPE.GET_PLAYERS) //ok
+                    if (dataObject.type == (byte)GAME_MESSAGETYPE.GET_PLAYERS)
                     {
                         StopTimeOut(WarpRequestTypeCode.GET_PLAYERS_IN_ROOM);
                         UIHelper.Log("------------GET_PLAYERS_IN_ROOM---------------", false);
