@@ -489,10 +489,10 @@ public class GameUIController : MonoBehaviour
 
 				// Selected cards are grouped by suite value, and each group is sent as one suite.
 				// An empty grouping falls back to sending all selected cards as a single suite.
-				IEnumerable<bp<float, List<CardData>>> suites = submitCards.GroupBy(p => p.suite, p => p)
-						.Select(g => new bp<float, List<CardData>>(g.Key, g.ToList()));
+				var suites = submitCards.GroupBy(p => p.suite, p => p)
+						.Select(g => new { suite = g.Key, cards = g.ToList() });
 				List<List<CardData>> submitSuites = new List<List<CardData>>();
-				foreach (bp<float, List<CardData>> suite in suites)
+				foreach (var suite in suites)
 				{
 					submitSuites.Add(suite.cards);
 				}
