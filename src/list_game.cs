@@ -313,7 +313,7 @@ public class list_game : MonoBehaviour
 				TemplateWarpRequestBuilder.getListGame();
 			}
 			else{
-				this.onListGameDone(0, Global._G.rootGame);
+				this.onListGameDone((int)WarpResponseResultCode.SUCCESS, Global._G.rootGame);
 			}
 			// gameId -1 fetches lobbies for every game. InitZone filters them by the chosen
 			// gameId.
@@ -321,20 +321,20 @@ public class list_game : MonoBehaviour
 			TemplateWarpRequestBuilder.getPromotionConfigure();
 		}
 
-		// System messages are fetched once per login. Type 1 comes first unless the "display" pref
-		// is 0. onGetSystemMessageDone then chains a type 3 request.
+		// System messages are fetched once per login. ADMIN_MESSAGE comes first unless the "display"
+		// pref is 0. onGetSystemMessageDone then chains a HEADLINE_MESSAGE request.
 		if (!Global._G.isDisplayOnce)
 		{
 			// The "display" pref defaults to 1 when unset, so a fresh install gets the popup
 			// announcement.
 			if (PlayerPrefs.GetInt("display", 1) == 1){
-				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = 1 });
-				Global._G.currentSystemMessage = 1;
+				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = (int)SystemMessageType.ADMIN_MESSAGE });
+				Global._G.currentSystemMessage = (int)SystemMessageType.ADMIN_MESSAGE;
 			}
 				
 			else{
-				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = 3 });
-				Global._G.currentSystemMessage = 3;
+				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = (int)SystemMessageType.HEADLINE_MESSAGE });
+				Global._G.currentSystemMessage = (int)SystemMessageType.HEADLINE_MESSAGE;
 			}	
 		}
 
@@ -723,8 +723,8 @@ public class list_game : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The type is decided by currentSystemMessage. Type 1 shows the popup and chains type 3. Type
-	/// 3 is stored as the headline list.
+	/// The type is decided by currentSystemMessage. ADMIN_MESSAGE shows the popup and chains
+	/// HEADLINE_MESSAGE, which is stored as the headline list.
 	/// </summary>
 	private void onGetSystemMessageDone(int resultCode, RootSystemMessage _data)
 	{
@@ -732,14 +732,14 @@ public class list_game : MonoBehaviour
 		if (resultCode == (int)WarpResponseResultCode.SUCCESS)
 		{
 			Global._G.isDisplayOnce = true;
-			if (Global._G.currentSystemMessage == 3)
+			if (Global._G.currentSystemMessage == (int)SystemMessageType.HEADLINE_MESSAGE)
 			{
 				Global._G.systemHeadline = data;
 			}
 			else
 			{
-				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = 3 });
-				Global._G.currentSystemMessage = 3;
+				TemplateWarpRequestBuilder.getSystemMessage(new configRequest { type = (int)SystemMessageType.HEADLINE_MESSAGE });
+				Global._G.currentSystemMessage = (int)SystemMessageType.HEADLINE_MESSAGE;
 				if (!Global._G.underReview && Global._G.location == "VN")
 				{
 					flash_annouce.FillData(data);
@@ -850,7 +850,7 @@ public class list_game : MonoBehaviour
 			}
             else
 			{
-                onListGameDone(0, Global._G.rootGame);
+                onListGameDone((int)WarpResponseResultCode.SUCCESS, Global._G.rootGame);
 			}
 		}
 		else if(groupDisplay == 2)// choose room

@@ -104,7 +104,7 @@ public class login : MonoBehaviour
                 {
                     UIHelper.Log("Cannot get version config", false);
                 }
-                if (status == 0) {
+                if (status == (int)MessageID.SUCCESS) {
 
                     // get provider code by bundle
                     JSONObject providerByPackage = data["provider_by_package"];
@@ -560,7 +560,7 @@ public class login : MonoBehaviour
             {
                 Action<int> action = (status) =>
                 {
-                    if (status == 0)
+                    if (status == (int)MessageID.SUCCESS)
                     {
                         StartCoroutine(TemplateWarpClient._wc.register(_params));
                     }
@@ -727,7 +727,7 @@ public class login : MonoBehaviour
             {
                 Action<int> action = (status) =>
                 {
-                    if (status == 0)
+                    if (status == (int)MessageID.SUCCESS)
                     {
                         StartCoroutine(TemplateWarpClient._wc.forgotPassword(_params));
                     }
