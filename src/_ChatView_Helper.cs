@@ -83,7 +83,7 @@ public class _ChatView_Helper : MonoBehaviour {
 		try {
 		    // The unread badge shows only while the panel is closed.
 		    chatNofity.SetActive(!isShow);
-		    GameObject item = UnityEngine.Object.Instantiate(chatView) as GameObject;
+		    GameObject item = UnityEngine.Object.Instantiate(chatView);
 		    
 		    Text NameTxt = item.GetComponent<_ChatInListData>().NameTxt;
 		    Text ChatTxt = item.GetComponent<_ChatInListData>().ChatTxt;
@@ -105,8 +105,7 @@ public class _ChatView_Helper : MonoBehaviour {
 		    // Keeps at most 10 entries. The oldest leaves the list at once but is destroyed 2
 		    // seconds later.
 		    if(objectList.Count > 10) {
-		    	var temp = objectList.FirstOrDefault();
-		    	Destroy(temp, 2f);
+		    	Destroy(objectList.FirstOrDefault(), 2f);
 		    	objectList.RemoveAt(0);
 		    }
 		    if(updateSizeListView){

@@ -54,16 +54,15 @@ public class _PlayerList_Helper : MonoBehaviour {
 			
     		foreach(var item in newplayerList) {	
 				
-				GameObject obj = Instantiate(playerDetail) as GameObject;
+				GameObject obj = Instantiate(playerDetail);
 				
-				_PlayerInListData chat = obj.GetComponent<_PlayerInListData>();
+				_PlayerInListData entry = obj.GetComponent<_PlayerInListData>();
 
-				var avata = item.avatar;
 				if(!string.IsNullOrEmpty(item.faceBookId)) {
-					StartCoroutine(Ultility.GetFBProfilePicture(item.faceBookId, chat.AvatarImage));	
+					StartCoroutine(Ultility.GetFBProfilePicture(item.faceBookId, entry.AvatarImage));	
 				}
-				else if (!string.IsNullOrEmpty(avata) && ImageSheet.instance.avaDics.ContainsKey(avata)) {
-					chat.AvatarImage.sprite = ImageSheet.instance.avaDics[avata];
+				else if (!string.IsNullOrEmpty(item.avatar) && ImageSheet.instance.avaDics.ContainsKey(item.avatar)) {
+					entry.AvatarImage.sprite = ImageSheet.instance.avaDics[item.avatar];
 				}
 				string displayName = item.displayName;
 				int nameMaxLength = 20;
@@ -71,8 +70,8 @@ public class _PlayerList_Helper : MonoBehaviour {
 				if(displayName.Length > nameMaxLength) {
 					displayName = displayName.Substring(0, nameMaxLength) + "...";
 				}
-				chat.NameTxt.text = displayName;
-				chat.MoneyTxt.text = Ultility.CoinToStringNoMark(chipType == 1 ? item.gold : item.koin);
+				entry.NameTxt.text = displayName;
+				entry.MoneyTxt.text = Ultility.CoinToStringNoMark(chipType == 1 ? item.gold : item.koin);
 				
 				obj.transform.SetParent(contentListView.transform, false);
     			objectList.Add(obj);
