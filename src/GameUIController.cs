@@ -65,7 +65,7 @@ public class GameUIController : MonoBehaviour
 	/// rotation is between -7 and 6 because the integer Random.Range excludes its max.
 	/// </summary>
 	public static void CreateEfx(Sprite sprite) {
-		GameObject efx = Instantiate<GameObject>(Instance.specialEfxPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject efx = Instantiate<GameObject>(Instance.specialEfxPrefab, Vector3.zero, Quaternion.identity);
 		efx.transform.SetParent(Instance.transform, false);
 		efx.GetComponent<RectTransform>().sizeDelta = sprite.bounds.size * UIHelper.pixelsPerUnit;
 		efx.GetComponent<SpecialEffect>().SetData(sprite, string.Empty, Vector3.forward * UnityEngine.Random.Range(-7, 7));
@@ -296,7 +296,7 @@ public class GameUIController : MonoBehaviour
 		currentUser.SetData (Global._G.user);
 		for (int i = 0; i < players.Length; i++)
 		{
-			players [i].GetComponent<Gamer_Script>().SetData(null);
+			players [i].SetData(null);
 		}
         
 	}
@@ -309,9 +309,9 @@ public class GameUIController : MonoBehaviour
 
 	public void Avatar_Click (int id)
 	{
-		// MAUBINH state 0 with the local user playing blocks the popup while they sort; the code
-		// logs this as sorting.
-		if (gameManager is MAUBINH_GameManager && (int)(gameManager as MAUBINH_GameManager).state == 0 && Global._G.user.isPlayer)
+		// MAUBINH's SORTING state with the local user playing blocks the popup while they sort; the
+		// code logs this as sorting.
+		if (gameManager is MAUBINH_GameManager && (gameManager as MAUBINH_GameManager).state == MAUBINH_State.SORTING && Global._G.user.isPlayer)
 		{
 			UIHelper.Log("Sorting....", true);
 			return;
@@ -413,14 +413,14 @@ public class GameUIController : MonoBehaviour
 
 	public void PHOM_anBtn_Click() {
 		UIHelper.Loading(true);
-		// The PHOM_GetOrTakeCard codes differ only in this value: 209 for the "an" button and 208
-		// for "boc".
-		BuildWarpHelper.PHOM_GetOrTakeCard(209, () => {UIHelper.Log("PHOM_anBtn_Click request is time out", true); UIHelper.Loading(false);});
+		// The PHOM_GetOrTakeCard codes differ only in this value: TAKE_CARD for the "an" button and
+		// GET_CARD for "boc".
+		BuildWarpHelper.PHOM_GetOrTakeCard((int)GameRequestTypesCode_PHOM.TAKE_CARD, () => {UIHelper.Log("PHOM_anBtn_Click request is time out", true); UIHelper.Loading(false);});
 	}
 
 	public void PHOM_bocBtn_Click() {
 		UIHelper.Loading(true);
-		BuildWarpHelper.PHOM_GetOrTakeCard(208, () => {UIHelper.Log("PHOM_bocBtn_Click request is time out", true); UIHelper.Loading(false);});
+		BuildWarpHelper.PHOM_GetOrTakeCard((int)GameRequestTypesCode_PHOM.GET_CARD, () => {UIHelper.Log("PHOM_bocBtn_Click request is time out", true); UIHelper.Loading(false);});
 	}
 
 	public void PHOM_guiBtn_Click() {
@@ -597,7 +597,7 @@ public class GameUIController : MonoBehaviour
 				// loop is cleared by ClearBoard.
 				absentPlayers.Remove(seetIndex - 1);
 
-				var uiPlayer = Instance.players [seetIndex-1].GetComponent <Gamer_Script>();
+				var uiPlayer = Instance.players [seetIndex-1];
 				uiPlayer.SetData(user);
 				uiPlayer.SetCoin(Instance.roomData.chipType == 1 ? user.gold : user.koin);
 				uiPlayer.SetReady((user.isReady || user.owner || roomData.started) && user.isPlayer);
@@ -642,7 +642,7 @@ public class GameUIController : MonoBehaviour
 	public void ClearBoard(List<int> listPlayer) {
 		foreach (int seatIndex in listPlayer)
 		{
-			Gamer_Script uiPlayer = players[seatIndex].GetComponent <Gamer_Script>();
+			Gamer_Script uiPlayer = players[seatIndex];
 			// An id of 0 or less marks an empty seat that has no board entry.
 			if (uiPlayer.playerUI.Data.id > 0)
 				playersOnBoard.Remove(uiPlayer.playerUI.Data.id);

@@ -85,14 +85,13 @@ public class _PlayerScript : MonoBehaviour {
 				}
 			}
 
-			var avataKey = Data.avatar;
 			// A Facebook picture takes priority over the avatar key. If neither applies, the
 			// previous sprite stays.
 			if(!string.IsNullOrEmpty(u.faceBookId)) {
 				StartCoroutine(Ultility.GetFBProfilePicture(u.faceBookId, avatarImg));
 			}
-			else if(!string.IsNullOrEmpty(Data.avatar) && ImageSheet.instance.avaDics.ContainsKey(avataKey)) {
-				avatarImg.sprite = ImageSheet.instance.avaDics[avataKey];
+			else if(!string.IsNullOrEmpty(Data.avatar) && ImageSheet.instance.avaDics.ContainsKey(Data.avatar)) {
+				avatarImg.sprite = ImageSheet.instance.avaDics[Data.avatar];
 			}
 			// Passing false dims the avatar to alpha 50 while in game; only true restores full
 			// opacity.
