@@ -129,10 +129,10 @@ public class melderia_taixiu : MonoBehaviour
 
 		private void onTaiXiuRequestDone(int resultCode, TaiXiuData data, byte[] payload)
 		{
-			// Type 23 is the subscribe reply carrying room state and recent results.
-			if (data.type == 23)
+			// SUBSCRIBE's reply carries the room state and recent results.
+			if (data.type == (int)TaiXiuRequestType.SUBSCRIBE)
 			{
-				if (resultCode == 0)
+				if (resultCode == (int)ResultCode.SUCCESS)
 				{
 					var room = data.room;
 					// Keeps only the newest 20 results; the list is oldest first, so the front
@@ -170,9 +170,9 @@ public class melderia_taixiu : MonoBehaviour
 					removeListener();
 				}
 			}
-			else if (data.type == 214)
+			else if (data.type == (int)TaiXiuRequestType.ADD_BET)
 			{
-				// Type 214 is the bet reply; the pot totals are still applied after a rejection
+				// ADD_BET's reply is the bet reply; the pot totals are still applied after a rejection
 				// toast so the display follows the server's numbers.
 				if (data.ResultCode == 23)
 				{
@@ -180,7 +180,7 @@ public class melderia_taixiu : MonoBehaviour
 				}
 				else
 				{
-					if (data.ResultCode != 0)
+					if (data.ResultCode != (int)ResultCode.SUCCESS)
 					{
 						UIHelper.Toast("Tiền cược không hợp lệ").gameObject.transform.SetParent(transform);
 					}
@@ -201,20 +201,19 @@ public class melderia_taixiu : MonoBehaviour
 
 				changeText();
 			}
-			else if (data.type == 219)
+			else if (data.type == (int)TaiXiuRequestType.CLEAR_BET)
 			{
-				if (resultCode == 0)
+				if (resultCode == (int)ResultCode.SUCCESS)
 				{
 					myBetTai = 0;
 					myBetXiu = 0;
 					changeText();
 				}
 			}
-			else if (data.type == 222)
+			else if (data.type == (int)TaiXiuRequestType.GET_USER_HISTORY)
 			{
-				// Type 222 is the bet history; only entries in the current chip type are listed.
-				RootTXHistory newData = new RootTXHistory();
-				newData = ZenMessagePack.DeserializeObject<RootTXHistory>(payload, 3);
+				// GET_USER_HISTORY's reply is the bet history; only entries in the current chip type are listed.
+				RootTXHistory newData = ZenMessagePack.DeserializeObject<RootTXHistory>(payload, (int)WarpContentTypeCode.MESSAGE_PACK);
 
 				List<TXHistory> dataList = new List<TXHistory>();
 				foreach (var item in newData.history)
@@ -269,9 +268,9 @@ public class melderia_taixiu : MonoBehaviour
 				}
 			}
 
-			if (type == 1)
+			if (type == (int)TaiXiuNotifyType.UPDATE_INFO)
 			{
-				// Updates are ignored while the bowl shakes so the cleared totals from type 2 are
+				// Updates are ignored while the bowl shakes so the cleared totals from START_MATCH are
 				// not overwritten mid-shake.
 				if (chipType == room.chipType && !isShake)
 				{
@@ -279,7 +278,7 @@ public class melderia_taixiu : MonoBehaviour
 					{
 						minBetKoin = room.minBet;
 						maxBetKoin = room.maxBet;
-						// Type 1 packs the pot totals into minBet and maxBet: min is shown as the
+						// UPDATE_INFO packs the pot totals into minBet and maxBet: min is shown as the
 						// xiu total and max as the tai total.
 						allBetXiu = minBetKoin;
 						allBetTai = maxBetKoin;
@@ -302,7 +301,7 @@ public class melderia_taixiu : MonoBehaviour
 					}
 				}
 			}
-			else if (type == 2)
+			else if (type == (int)TaiXiuNotifyType.START_MATCH)
 			{
 				if (room.chipType == chipType)
 				{
@@ -313,7 +312,7 @@ public class melderia_taixiu : MonoBehaviour
 					startMatch();
 				}
 			}
-			else if (type == 3)
+			else if (type == (int)TaiXiuNotifyType.END_MATCH)
 			{
 				if (room.chipType == chipType)
 				{
@@ -342,13 +341,13 @@ public class melderia_taixiu : MonoBehaviour
 					}
 				}
 			}
-			else if (type == 6)
+			else if (type == (int)TaiXiuNotifyType.UNSUBSCRIBE)
 			{
 				close();
 			}
-			else if (data.type == 7)
+			else if (data.type == (int)TaiXiuNotifyType.PAYBACK)
 			{
-				// Type 7 refunds part of a bet; the refund is subtracted from the local stake on
+				// PAYBACK refunds part of a bet; the refund is subtracted from the local stake on
 				// that side.
 				var pot = String.Empty;
 				if (data.pot == 0)
@@ -371,22 +370,22 @@ public class melderia_taixiu : MonoBehaviour
 		public void subscribe()
 		{
 			addListener();
-			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = 23, chipType = chipType});
+			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = (int)TaiXiuRequestType.SUBSCRIBE, chipType = chipType});
 		}
 
 		public void addBet(int pot)
 		{
-			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = 214, bet = currentBet, pot = pot});
+			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = (int)TaiXiuRequestType.ADD_BET, bet = currentBet, pot = pot});
 		}
 
 		public void clearBet()
 		{
-			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = 219});
+			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = (int)TaiXiuRequestType.CLEAR_BET});
 		}
 
 		public void getUserHistory()
 		{
-			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = 222, chipType = chipType});
+			TemplateWarpRequestBuilder.taiXiuRequest(new taixiuRequest() {type = (int)TaiXiuRequestType.GET_USER_HISTORY, chipType = chipType});
 		}
 
 		public void close()
