@@ -58,7 +58,7 @@ public class CASINO_GameManager : GameManager
 
     void _wc_OnGetRoomInfo(int requestType, int resultCode, byte[] payLoad)
     {
-        if (resultCode != 0)
+        if (resultCode != (int)ResultCode.SUCCESS)
         {
             return;
         }
@@ -153,7 +153,7 @@ public class CASINO_GameManager : GameManager
 
     void _wc_OnLeaveRoom(int userId, int resultCode)
     {
-        if (userId == Global._G.user.id && resultCode == 0)
+        if (userId == Global._G.user.id && resultCode == (int)ResultCode.SUCCESS)
         {
             OnGotoScene("list_game");
         }

@@ -28,7 +28,7 @@ public class Minigame : MonoBehaviour
     /// UIHelper.pixelsPerUnit. With a null sprite the prefab keeps its own size.
     /// </summary>
     public static void CreateSpecialEfx(Sprite sprite, string content, Transform transform) {
-        GameObject go = Instantiate(Instance.specialEfxPrefabs, Vector2.zero, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(Instance.specialEfxPrefabs, Vector2.zero, Quaternion.identity);
         if (sprite != null)
         {
             go.GetComponent<RectTransform>().sizeDelta = sprite.bounds.size * UIHelper.pixelsPerUnit;
@@ -292,9 +292,9 @@ public class Minigame : MonoBehaviour
             this.isShow = false;
             this.minigameAnim.SetBool("isShow", false);
         }
-        // The cover follows whether currentMinigame.id is nonzero, not the menu state. It stays up
+        // The cover follows whether currentMinigame.id is set, not the menu state. It stays up
         // after the menu closes while a game is selected.
-        this.fadeCover.gameObject.SetActive((int)this.currentMinigame.id != 0);
+        this.fadeCover.gameObject.SetActive(this.currentMinigame.id != MINIGAME_ID.NONE);
     }
 
     public void ShowGame(int gameType)

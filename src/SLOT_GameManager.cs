@@ -39,7 +39,7 @@ public class SLOT_GameManager : GameManager
 
     private void _wc_OnGetRoomInfo(int requestType, int resultCode, byte[] payLoad)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             Room room = ZenMessagePack.DeserializeObject<Room>(payLoad);
             SlotUIController.SetRoomData(room.room);

@@ -33,7 +33,7 @@ public class SlotUIController : MonoBehaviour
 
     public static void CreateSpecialEfx(Sprite sprite, string content)
     {
-        GameObject specialEfxGO = Instantiate(Instance.specialEfxPrefabs, Vector2.zero, Quaternion.identity) as GameObject;
+        GameObject specialEfxGO = Instantiate(Instance.specialEfxPrefabs, Vector2.zero, Quaternion.identity);
         if (sprite != null)
         {
             // Sprite bounds are in world units, and multiplying by pixelsPerUnit gives the
@@ -146,12 +146,12 @@ public class SlotUIController : MonoBehaviour
         }
         Instance.slotMachine.ShowLine(null, payLines.Count * 0.7f);
 
-        // Completion waits Count+1 seconds, capped at 3, but no less than the clearing call. The id
-        // matches slotMachineDoTweenId, so ResetSpin can cancel it.
+        // Completion waits Count+1 seconds, capped at 3, but no less than the clearing call. It
+        // carries slotMachineDoTweenId, so ResetSpin can cancel it.
         DOVirtual.DelayedCall(Math.Max(Mathf.Min(payLines.Count + 1, 3), payLines.Count * 0.7f), () =>
         {
             OnSpinCompleted();
-        }).SetId("SlotMachine");
+        }).SetId(slotMachineDoTweenId);
     }
 
     public static void OnSpinCompleted()
@@ -173,7 +173,7 @@ public class SlotUIController : MonoBehaviour
     {
         // Killing the pending completion call keeps OnSpinCompleted and AutoSpin from running
         // after a reset.
-        DOTween.Kill("SlotMachine");
+        DOTween.Kill(slotMachineDoTweenId);
         Instance.slotMachine.ShowLine(null, 0);
         Instance.winText.text = "0";
     }
