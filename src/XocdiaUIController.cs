@@ -393,17 +393,17 @@ public class XocdiaUIController : MonoBehaviour
         historyData = new List<CasinoVi>();
         // Labels are taken by button index, so chipButtons can have at most four entries. Rooms
         // with chipType 1 use the first set.
-        string[] mbBet = new string[] { "500", "2K", "10K", "50K" };
-        string[] btbBet = new string[] { "5K", "20K", "100K", "500K" };
+        string[] goldChipLabels = new string[] { "500", "2K", "10K", "50K" };
+        string[] koinChipLabels = new string[] { "5K", "20K", "100K", "500K" };
         for (int i = 0; i < chipButtons.Length; i++)
         {
             if (Global._G != null && Global._G.currentRoom != null && Global._G.currentRoom.room != null && Global._G.currentRoom.room.chipType == 1)
             {
-                chipButtons[i].SetText(mbBet[i]);
+                chipButtons[i].SetText(goldChipLabels[i]);
             }
             else
             {
-                chipButtons[i].SetText(btbBet[i]);
+                chipButtons[i].SetText(koinChipLabels[i]);
             }
         }
         UpdateChipStage();
