@@ -59,8 +59,8 @@ public class melderia_annoucement : MonoBehaviour
             });
             listBtn[i].transform.SetParent(TabView.transform, false);
         }
-        // The first message's content is shown up front only when its contentDisplayType is 0.
-        if(data.Count >= 1 && data[0].contentDisplayType == 0)
+        // The first message's content is shown up front only when its contentDisplayType is TEXT.
+        if(data.Count >= 1 && data[0].contentDisplayType == (int)ContenDisplayType.TEXT)
         {
             ContentView.text = data[0].content;
         }

@@ -65,7 +65,7 @@ public class melderia_feedback : MonoBehaviour
 
 
     /// <summary>
-    /// Code 0 clears the text and closes the form; every other code shows the failure toast and
+    /// SUCCESS clears the text and closes the form; every other code shows the failure toast and
     /// keeps the form open for a retry.
     /// </summary>
     public void onFeedbackDone(int resultCode)
@@ -74,7 +74,7 @@ public class melderia_feedback : MonoBehaviour
         Debug.Log("res code" + resultCode);
         switch (resultCode)
         {
-            case 0:
+            case (int)ResultCode.SUCCESS:
                 toastMessage = "Gửi phản hồi thành công!";
                 TextSubmit.text = string.Empty;
                 removeListener();
@@ -124,13 +124,13 @@ public class melderia_feedback : MonoBehaviour
         // children throws once the earlier toggles are off.
         var allToggles = ToggleS.GetComponentsInChildren<Toggle>();
         if (allToggles[0].isOn)
-            req.type = 0;
+            req.type = (int)FeedbackType.USER_INTERFACE;
         else if (allToggles[1].isOn)
-            req.type = 1;
+            req.type = (int)FeedbackType.GAME;
         else if (allToggles[2].isOn)
-            req.type = 2;
+            req.type = (int)FeedbackType.ACCOUNT;
         else if (allToggles[3].isOn)
-            req.type = 3;
+            req.type = (int)FeedbackType.OTHER;
         TemplateWarpRequestBuilder.feedback(req);
     }
 

@@ -81,7 +81,7 @@ public class melderia_sendMess : MonoBehaviour {
         string toastMessage = string.Empty;
         switch (resultCode)
         {
-            case 0:
+            case (int)ResultCode.SUCCESS:
                 toastMessage = "Gửi tin nhắn thành công";
                 break;
             default:

@@ -83,7 +83,7 @@ public class popup_annouce : MonoBehaviour
 
         // On a nonzero result the old cells are still removed, and nothing is cached.
         isLoadingData = false;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             List<SystemMessage> data = _data.messages;
             // Stored under currentType, so currentType must name the tab this reply belongs to.
@@ -108,8 +108,8 @@ public class popup_annouce : MonoBehaviour
                 // A copy per iteration gives each listener its own index rather than the final
                 // value of i.
                 int index = i;
-                // Type 1 opens contentData as a web link. Any other type shows the detail popup.
-                if (data[index].contentDisplayType == 1)
+                // LINK opens contentData as a web link. Any other type shows the detail popup.
+                if (data[index].contentDisplayType == (int)ContenDisplayType.LINK)
                 {
                     //Show webview
                     buttonAnnounce.GetComponent<melderia_button_web>().url = data[index].contentData;
@@ -135,7 +135,7 @@ public class popup_annouce : MonoBehaviour
             if (cacheData[index] != null)
             {
                 currentType = index;
-                onGetSystemMessageDone(0, new RootSystemMessage { messages = cacheData[index] });
+                onGetSystemMessageDone((int)ResultCode.SUCCESS, new RootSystemMessage { messages = cacheData[index] });
             }
             else
             {

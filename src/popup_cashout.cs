@@ -41,23 +41,22 @@ public class popup_cashout : MonoBehaviour
 
     void onRewardListDone(int resultCode, RootCashout data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             foreach (CashoutData reward in data.rewards)
             {
-                CashoutData item = reward;
                 melderia_cashout cell = Instantiate(cellReward);
                 cell.transform.SetParent(contentReward.transform, false);
-                cell.gold.text = Ultility.CoinToStringNoMark(item.gold) + " " + Global._G.goldName;
-                cell.displayName.text = item.name;
-                cell.btn.onClick.AddListener(() => { OnCashout(item); });
+                cell.gold.text = Ultility.CoinToStringNoMark(reward.gold) + " " + Global._G.goldName;
+                cell.displayName.text = reward.name;
+                cell.btn.onClick.AddListener(() => { OnCashout(reward); });
             }
         }
     }
 
     void onCashOutDone(int resultCode, CashoutData data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             Global._G.user.gold -= data.gold;
             currentGold.text = Ultility.CoinToStringNoMark(Global._G.user.gold);
@@ -80,7 +79,7 @@ public class popup_cashout : MonoBehaviour
 
     void onCashoutHistoryDone(int resultCode, RootCashoutHistory data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             foreach (Transform child in contentHistory.transform)
             {

@@ -81,7 +81,7 @@ public class popup_dailylogin : MonoBehaviour
     /// </summary>
     private void onGetCurrentDailyLoginDone(int resultCode, JSONObject data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             int days = int.Parse(data["days"].ToString());
             bool claimed = data["claimed"].ToString() == "true";
@@ -108,7 +108,7 @@ public class popup_dailylogin : MonoBehaviour
     /// </summary>
     private void onClaimRewardDone(int resultCode)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             TemplateWarpRequestBuilder.getCurrentDailyLogin();
         }

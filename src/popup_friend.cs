@@ -181,7 +181,7 @@ public class popup_friend : MonoBehaviour
     private void onDeleteFriendDone(int resultCode)
     {
         string message = string.Empty;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             message = "Đã xóa bạn thành công";
             TemplateWarpRequestBuilder.getFriends();

@@ -63,12 +63,12 @@ public class popup_giftcode : MonoBehaviour
     }
 
     /// <summary>
-    /// Result code 0 closes silently; known codes get specific toasts, others show the numeric
+    /// SUCCESS closes silently; known codes get specific toasts, others show the numeric
     /// code. The popup closes in every case.
     /// </summary>
     private void onGiftCodeDone(int resultCode)
     {
-        if (resultCode != 0)
+        if (resultCode != (int)ResultCode.SUCCESS)
         {
             string message = string.Empty;
             if (resultCode == (int)ResponseData.CODE.GIFTCODE_NOT_TRUE)

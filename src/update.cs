@@ -59,7 +59,7 @@ public class update : MonoBehaviour {
     }
     void onUpdateUserInfoDone(int resultCode) {
         string res = string.Empty;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             res = "Thay đổi thông tin cá nhân thành công";
             // On success the user info is fetched again so the globals pick up the values the
             // server accepted.

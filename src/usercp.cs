@@ -81,7 +81,7 @@ public class usercp : MonoBehaviour {
     void onGetUserInfoDone(int resultCode, RootUserInfo data) {
 
         // On failure the labels keep their previous text.
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
 			Global._G.user.displayName = data.user.displayName;
 			Global._G.user.gold = data.user.gold;
 			Global._G.user.koin = data.user.koin;
@@ -101,7 +101,7 @@ public class usercp : MonoBehaviour {
         // data is read before resultCode is checked, so a null _data throws even on an error
         // result.
         List<Stat> data = _data.data;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             tabInfo.SetActive(true);
             // Old stat cells are destroyed before rebuilding so repeated replies don't stack rows.
             if (listStat != null && listStat.Length > 0) {
@@ -173,7 +173,7 @@ public class usercp : MonoBehaviour {
         }
     }
     void onUpdateAvatarDone(int resultCode) {
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             //luu lai global
             Global._G.user.avatar = selectedAva;
 
@@ -230,7 +230,7 @@ public class usercp : MonoBehaviour {
         // One highlight frame is shared and moved between avatar cells.
         rectChose = Instantiate(Rect);
         for (int i = 0; i < avaImage.Length; i++) {
-            avaChose[i] = Instantiate(avaCell) as Button;
+            avaChose[i] = Instantiate(avaCell);
             avaChose[i].GetComponent<melderia_avatar>().ChangeImage(avaImage[i]);
             // Copies are taken so each click lambda keeps its own index and name rather than the
             // loop variable.
@@ -268,7 +268,7 @@ public class usercp : MonoBehaviour {
     {
 		updateGroup.Show("Cập nhật thông tin", string.Empty, string.Empty, null,string.Empty,null);
 		// Refills the form from the globals each time the popup opens so stale edits are dropped.
-		updateIns.GetComponent<update>().displayInfo();
+		updateIns.displayInfo();
     }
 
 	void OnChangePass()
