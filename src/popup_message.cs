@@ -114,16 +114,16 @@ public class popup_message : MonoBehaviour
         {
             for (int i = 0; i < allMessages.Count; i++)
             {
-                // Only type 1 messages carry a claimable reward; one or more enables the claim-all
+                // Only CLAIMABLE messages carry a reward; one or more enables the claim-all
                 // button.
-                if (allMessages[i].type == 1)
+                if (allMessages[i].type == (int)MessageType.CLAIMABLE)
                 {
                     ClaimAbleMessageCt = ClaimAbleMessageCt + 1;
                 }
             }
         }
         btnReceiveAll.gameObject.SetActive(ClaimAbleMessageCt >= 1 ? true : false);
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             if (listMess != null && listMess.Length > 0)
             {
@@ -160,10 +160,10 @@ public class popup_message : MonoBehaviour
                 }
 
                 listMess[i].transform.SetParent(content.transform, false);
-                string Message = string.Empty;
-                if (allMessages[i].type == 0)
+                string messageText = string.Empty;
+                if (allMessages[i].type == (int)MessageType.NORMAL)
                 {
-                    Message = "Người gửi : ";
+                    messageText = "Người gửi : ";
                     string senderName = string.Empty;
                     string totalSenderName = allMessages[i].senderName;
                     // Names over 30 characters are cut to 28 plus "+"; shorter names get a " - "
@@ -180,7 +180,7 @@ public class popup_message : MonoBehaviour
                     
                     if (allMessages[i].title == null)
                     {
-                        Message = Message + "(Unknown Message)";
+                        messageText = messageText + "(Unknown Message)";
                     }
                     else
                     {
@@ -198,36 +198,36 @@ public class popup_message : MonoBehaviour
                     }
 
 
-                    Message = Message + senderName + title;
+                    messageText = messageText + senderName + title;
                     listMess[i].GetComponent<melderia_message>().SetIcon(avatar,ImageSheet.instance.avaDics);
                     int id = allMessages[i].id;
                     int senderId = allMessages[i].senderId;
                     listMess[i].GetComponent<melderia_message>().readMess.onClick.AddListener(() => { ReadMessage(1, id, senderId); });
                 }
-                else if (allMessages[i].type == 1)
+                else if (allMessages[i].type == (int)MessageType.CLAIMABLE)
                 {
                     // Only unclaimed (status 0) reward messages get a claim listener and text;
                     // claimed ones show only the date.
                     if (allMessages[i].status == 0)
                     {
                         listMess[i].GetComponent<melderia_message>().SetIcon("icon_claim_message", ImageSheet.instance.iconDics);
-                        Message = allMessages[i].title + " - " + allMessages[i].content;
+                        messageText = allMessages[i].title + " - " + allMessages[i].content;
                         // Combined title and content over 67 characters are cut to 63 plus "+".
-                        if (Message.Length > 67)
+                        if (messageText.Length > 67)
                         {
-                            Message = Message.Substring(0, 63) + "+";
+                            messageText = messageText.Substring(0, 63) + "+";
                         }
 
                         int id = allMessages[i].id;
                         int value = allMessages[i].value;
-                        listMess[i].GetComponent<melderia_message>().readMess.onClick.AddListener(() => { ClaimMessage(1, id, value); });
+                        listMess[i].GetComponent<melderia_message>().readMess.onClick.AddListener(() => { ClaimMessage((int)ClaimType.MESSAGE, id, value); });
                     }
 
                 }
                 string sendDate = "Ngày gửi: ";
                 string converDate = allMessages[i].createdDate;
                 sendDate = sendDate + converDate;
-                listMess[i].GetComponent<melderia_message>().SetText(Message, sendDate);
+                listMess[i].GetComponent<melderia_message>().SetText(messageText, sendDate);
             }
 
         }
@@ -240,7 +240,7 @@ public class popup_message : MonoBehaviour
     private void onReadMessageDone(int resultCode, RootMessage rootMessage)
     {
         Message message = rootMessage.message;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             string conent = "Tiêu đề: " + message.title + "\n";
             conent = conent + "Nội dung: " + message.content;
@@ -266,7 +266,7 @@ public class popup_message : MonoBehaviour
     {
         TemplateWarpRequestBuilder.getUserMessageCount();
         string message = string.Empty;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             message = "Đã xóa tin nhắn thành công";
         }
@@ -284,7 +284,7 @@ public class popup_message : MonoBehaviour
     private void onClaimRewardDone(int resultCode)
     {
         string message = string.Empty;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             TemplateWarpRequestBuilder.getUserMessageCount();
             // Zero marks a claim-all, set in ClaimAllMessage, so no single amount is shown.
@@ -385,9 +385,8 @@ public class popup_message : MonoBehaviour
     private void ClaimMessage(int _type, int id, int value)
     {
         messageClaimValue = value;
-        int type = _type;
         var pRequest = new claimRequest();
-        pRequest.type = type;
+        pRequest.type = _type;
         pRequest.value = id.ToString();
         TemplateWarpRequestBuilder.claimReward(pRequest);
     }
@@ -395,9 +394,8 @@ public class popup_message : MonoBehaviour
     private void ClaimAllMessage()
     {
         messageClaimValue = 0;
-        int type = 1;
         var pRequest = new claimRequest();
-        pRequest.type = type;
+        pRequest.type = (int)ClaimType.MESSAGE;
         // "all" in place of a message id asks the server to claim every reward at once.
         pRequest.value = "all";
         TemplateWarpRequestBuilder.claimReward(pRequest);

@@ -136,7 +136,7 @@ public class popup_topup : MonoBehaviour
             {
                 // Typed amounts above the player's gold are capped at the current balance. The
                 // comparison is done in decimal before the int parse.
-                if(decimal.Parse(tfValue.text) > (decimal)Global._G.user.gold)
+                if(decimal.Parse(tfValue.text) > Global._G.user.gold)
                 {
                     tfValue.text = Global._G.user.gold.ToString();
                 }
@@ -159,7 +159,7 @@ public class popup_topup : MonoBehaviour
             // loaded.
             if (tfValueExchange.text.Trim().Length > 0 && tfValueExchange.isFocused && exchangeLoadDone)
             {
-                if (decimal.Parse(tfValueExchange.text) > (decimal)Global._G.user.gold)
+                if (decimal.Parse(tfValueExchange.text) > Global._G.user.gold)
                 {
                     tfValueExchange.text = Global._G.user.gold.ToString();
                 }
@@ -207,7 +207,7 @@ public class popup_topup : MonoBehaviour
     {
         List<ValueTopup> values = data.value;
         
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             // Only entries of type "card" are listed. Each entry adds two cells, the money amount
             // then the gold received, so the grid reads in pairs.
@@ -233,7 +233,7 @@ public class popup_topup : MonoBehaviour
     void onCardTopupDone(int resultCode)
     {
         string status = string.Empty;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             status = "Đang tiến hành giao dịch, vui lòng chờ trong giây lát";
         }
@@ -248,7 +248,7 @@ public class popup_topup : MonoBehaviour
     void onGetConfigDone(int resultCode, RootConfig _data)
     {
         DataConfig data = _data.data;
-        if (_data.type == 2)
+        if (_data.type == (int)ConfigType.TRANSFER_GOLD)
         {
             transferLoadDone = true;
             if (data.min != 0)
@@ -257,7 +257,7 @@ public class popup_topup : MonoBehaviour
             }
             if (data.rate != 0)
             {
-                // This stores the fee fraction, not the payout fraction. Line 140 uses 1 -
+                // This stores the fee fraction, not the payout fraction. Update uses 1 -
                 // rateTransfer as the share the receiver gets. For example, with data.rate 0.5 the
                 // fee is 0.5, the label shows 50%, and sending 1000 yields 500. A rate of 0 keeps
                 // the default of 1, which means the receiver gets nothing.
@@ -271,7 +271,7 @@ public class popup_topup : MonoBehaviour
             content += "- Các giao dịch chuyển nhầm tài khoản được tính hợp lệ và không được hoàn trả\n";
             labelContent.text = content;
         }
-        else if (_data.type == 0)
+        else if (_data.type == (int)ConfigType.RATE_GOLD_KOIN)
         {
             exchangeLoadDone = true;
             // Unlike the transfer rate, this is applied directly as chips per gold. With a rate of
@@ -285,7 +285,7 @@ public class popup_topup : MonoBehaviour
 
     void onGetUserInfoDone(int resultCode, RootUserInfo data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             labelDisplayName.text = "Tên tài khoản: ";
 
@@ -313,7 +313,7 @@ public class popup_topup : MonoBehaviour
 
     void onTransferGoldDone(int resultCode, UserData data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             // The server's returned balance replaces the local one. Both the transfer and exchange
             // tabs show it, so both labels are refreshed, along with the lobby if it is open.
@@ -362,7 +362,7 @@ public class popup_topup : MonoBehaviour
     void onConvertGoldToCoinDone(int resultCode, UserData data)
     {
         string status;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             Global._G.user.gold = data.gold;
             Global._G.user.koin = data.koin;
@@ -404,7 +404,7 @@ public class popup_topup : MonoBehaviour
 
         JSONObject config = new JSONObject(_data["data"].ToString());
 
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             dealerConfigDone = true;
             JSONObject dealerList = new JSONObject(config["agency"].ToString());
@@ -446,8 +446,6 @@ public class popup_topup : MonoBehaviour
                 listDealer = new GameObject[dealer_count];
                 for (int i = 0; i < dealer_count; i++)
                 {
-                    // A per-iteration copy, so each closure sees its own row number.
-                    int end = i;
                     listDealer[i] = Instantiate(cellDealer);
                     listDealer[i].transform.SetParent(this.contentDealer.transform, false);
                     Text[] dealerText = listDealer[i].GetComponentsInChildren<Text>();
@@ -456,7 +454,7 @@ public class popup_topup : MonoBehaviour
                     // The cell's Text children are used in this order: row number, name, phone,
                     // address. The button children are the transfer shortcut and then the web
                     // link.
-                    dealerText[0].text = ((int)(end + 1)).ToString();
+                    dealerText[0].text = (i + 1).ToString();
                     // ToString on a JSON string value keeps its surrounding quotes, so they are
                     // trimmed off for display.
                     dealerText[1].text = currAgent["name"].ToString().Trim(new char[]{'"'});
@@ -484,7 +482,7 @@ public class popup_topup : MonoBehaviour
 
     void onIAPTopupDone(int resultCode)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
         }
         else
@@ -494,7 +492,7 @@ public class popup_topup : MonoBehaviour
     }
     void onCardProviderConfigDone(int resultCode, RootCardProvider data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             
         }
@@ -531,7 +529,7 @@ public class popup_topup : MonoBehaviour
                 currentGold.text = Ultility.CoinToStringNoMark(Global._G.user.gold);
                 TemplateWarpRequestBuilder.getConfig(new configRequest()
                 {
-                    type = 2
+                    type = (int)ConfigType.TRANSFER_GOLD
                 });
             }
         }
@@ -542,7 +540,7 @@ public class popup_topup : MonoBehaviour
                 currentGoldExchange.text = Ultility.CoinToStringNoMark(Global._G.user.gold);
                 TemplateWarpRequestBuilder.getConfig(new configRequest()
                 {
-                    type = 0
+                    type = (int)ConfigType.RATE_GOLD_KOIN
                 });
             }
         }
