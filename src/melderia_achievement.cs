@@ -109,17 +109,17 @@ public class melderia_achievement : MonoBehaviour
         // chip group's original y.
         if (count == 1)
         {
-            Vector3 tempPosDeMe = chipGroup.transform.position;
-            tempPosDeMe.y = tempPosDeMe.y - 0.25f;
-            Vector3 tempPosDeMeGold = chipGroup.transform.position;
-            tempPosDeMeGold.y = tempPosDeMeGold.y + 0.25f;
+            Vector3 chipGroupPos = chipGroup.transform.position;
+            chipGroupPos.y = chipGroupPos.y - 0.25f;
+            Vector3 goldGroupPos = chipGroup.transform.position;
+            goldGroupPos.y = goldGroupPos.y + 0.25f;
             if (_chip != 0)
             {
-                chipGroup.transform.position = tempPosDeMe;
+                chipGroup.transform.position = chipGroupPos;
             }
             if (_gold != 0)
             {
-                goldGroup.transform.position = tempPosDeMeGold;
+                goldGroup.transform.position = goldGroupPos;
             }
 
         }

@@ -140,7 +140,7 @@ public class popup_userInfo : MonoBehaviour {
 
 	void onAddFriendsDone(int resultCode) {
         string noti = string.Empty;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             noti = "Kết bạn thành công";
         } else {
             noti = "Kết bạn thất bại, Mã lỗi " + resultCode;
@@ -151,7 +151,7 @@ public class popup_userInfo : MonoBehaviour {
 
     void onDeleteFriendDone(int resultCode) {
         string noti = string.Empty;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             noti = "Xóa bạn thành công";
         } else {
             noti = "Xóa bạn thất bại (" + resultCode + ")";
@@ -164,7 +164,7 @@ public class popup_userInfo : MonoBehaviour {
         // This reads _data.data before checking the result code, so a null payload throws even on
         // failure.
         List<Stat> data = _data.data;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             isGetUserStat = true;
             if (listStat != null && listStat.Length > 0) {
                 RectTransform rt = contentStat.GetComponent(typeof(RectTransform)) as RectTransform;
@@ -184,7 +184,7 @@ public class popup_userInfo : MonoBehaviour {
 
             // Each row holds the thresholds for one stat icon, ascending; row k pairs with
             // archs[k] and with sprite keys prefixed "k+1_".
-            int[][] ListPath = {
+            int[][] levels = {
                     new int[]{ 0, 5, 50, 500, 5000, 10000 },
                     new int[]{ 0, 5, 25, 250, 2500, 5000 },
                     new int[]{ 0, 1, 5, 10, 100, 500 }};
@@ -193,7 +193,7 @@ public class popup_userInfo : MonoBehaviour {
             // follows the sorted order rather than the order the server sent.
             data.Sort((x, y) => y.level.CompareTo(x.level));
             for (int i = 0; i < data.Count; i++) {
-                listStat[i] = Instantiate(cellStat) as GameObject;
+                listStat[i] = Instantiate(cellStat);
                 string lobbyIcon = "TLMNDL";
                 for (int j = 0; j < Global._G.listLobby.lobbies.Count; j++) {
                     if (Global._G.listLobby.lobbies[j].id == data[i].zoneId) {
@@ -216,14 +216,14 @@ public class popup_userInfo : MonoBehaviour {
                     for (int k = 0; k < 3 && k < list.Count; k++)
                     {
                         index = 1;
-                        for (int j = 0; j < ListPath[k].Length; j++)
+                        for (int j = 0; j < levels[k].Length; j++)
                         {
                             // The tier index is one past the highest threshold reached. With
                             // thresholds 0, 5, 50, 500, 5000, 10000 and actual 60, thresholds 0, 5
                             // and 50 are met, so the index is 3 and the sprite key is "1_3". Any
                             // actual of zero or more gives at least 1; a negative actual leaves
                             // the default of 1.
-                            if (list[k].actual >= ListPath[k][j]) index = j + 1;
+                            if (list[k].actual >= levels[k][j]) index = j + 1;
                         }
                         if (k == 0)
                         {
@@ -278,7 +278,7 @@ public class popup_userInfo : MonoBehaviour {
             resultCode = 4;
         }
 
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             isGetUserAchi = true;
             if (listAchieve != null) {
                 RectTransform rt = contentAchi.GetComponent(typeof(RectTransform)) as RectTransform;
@@ -298,8 +298,8 @@ public class popup_userInfo : MonoBehaviour {
             // in the ratio.
             data.Sort((x, y) => ((float)y.actual / y.target).CompareTo((float)x.actual / x.target));
             for (int i = 0; i < data.Count; i++) {
-                listAchieve[i] = Instantiate(cellAchieve) as GameObject;
-                string desc = data[i].desc.ToString();
+                listAchieve[i] = Instantiate(cellAchieve);
+                string desc = data[i].desc;
                 listAchieve[i].GetComponent<melderia_achievement>().SetText(desc);
                 listAchieve[i].GetComponent<melderia_achievement>().SetMoney(data[i].gold, data[i].koin);
                 float actual = data[i].actual;
@@ -332,7 +332,7 @@ public class popup_userInfo : MonoBehaviour {
 
     void onGetAchievementBonusDone(int resultCode, Reward data) {
         string noti = string.Empty;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             // The reward shown and added to the balance prefers the server's amounts and falls
             // back to the amounts stored when the claim was sent. A positive server value wins;
             // zero or negative falls back.
@@ -359,9 +359,9 @@ public class popup_userInfo : MonoBehaviour {
             }
 
             TemplateWarpRequestBuilder.getUserMessageCount();
-        } else if (resultCode == 26) {
+        } else if (resultCode == (int)ResponseData.CODE.REWARD_FAIL) {
             noti = "Nhận thưởng thất bại";
-        } else if (resultCode == 27) {
+        } else if (resultCode == (int)ResponseData.CODE.REWARD_TAKEN) {
             noti = "Bạn đã nhận thưởng";
         }
 
@@ -396,7 +396,7 @@ public class popup_userInfo : MonoBehaviour {
         } else {
             resultCode = 4;
         }
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             // This clears the quest content but tracks the cells in listAchieve, the same array
             // the achievement tab uses, so either tab's refresh discards the other's array
             // reference.
@@ -415,8 +415,8 @@ public class popup_userInfo : MonoBehaviour {
 
             data.Sort((x, y) => ((float)y.actual / y.target).CompareTo((float)x.actual / x.target));
             for (int i = 0; i < data.Count; i++) {
-                listAchieve[i] = Instantiate(cellAchieve) as GameObject;
-                string desc = data[i].desc.ToString();
+                listAchieve[i] = Instantiate(cellAchieve);
+                string desc = data[i].desc;
                 listAchieve[i].GetComponent<melderia_achievement>().SetText(desc);
                 listAchieve[i].GetComponent<melderia_achievement>().SetMoney(data[i].gold, data[i].koin);
                 float actual = data[i].actual;
@@ -453,7 +453,7 @@ public class popup_userInfo : MonoBehaviour {
 
     void onGetDailyBonusDone(int resultCode, Reward data) {
         string noti = string.Empty;
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             int chip = data.koin > 0 ? data.koin : rewardChip;
             int gold = data.gold > 0 ? data.gold : rewardGold;
 
@@ -475,9 +475,9 @@ public class popup_userInfo : MonoBehaviour {
             }
 
             TemplateWarpRequestBuilder.getUserMessageCount();
-        } else if (resultCode == 26) {
+        } else if (resultCode == (int)ResponseData.CODE.REWARD_FAIL) {
             noti = "Nhận thưởng thất bại";
-        } else if (resultCode == 27) {
+        } else if (resultCode == (int)ResponseData.CODE.REWARD_TAKEN) {
             noti = "Bạn đã nhận thưởng";
         }
 
@@ -486,7 +486,7 @@ public class popup_userInfo : MonoBehaviour {
     }
 
     void onChangeOwnerDone(int resultCode) {
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             UIHelper.Toast("Chuyển chủ phòng thành công");
         } else {
             UIHelper.Toast("Chuyển chủ phòng thất bại");
@@ -497,7 +497,7 @@ public class popup_userInfo : MonoBehaviour {
     void onGetUserInfoDone(int resultCode, RootUserInfo data) {
         // Global balances and profile fields are only overwritten when the popup is showing the
         // local player; for someone else's profile the response is ignored.
-        if (resultCode == 0 && userInfo.user.id == Global._G.user.id) {
+        if (resultCode == (int)ResultCode.SUCCESS && userInfo.user.id == Global._G.user.id) {
             Global._G.user.displayName = data.user.displayName;
             Global._G.user.gold = data.user.gold;
             Global._G.user.koin = data.user.koin;
@@ -512,10 +512,10 @@ public class popup_userInfo : MonoBehaviour {
     /// <summary>
     /// The join sequence runs in three steps: a sub-game result triggers the lobby join, a lobby
     /// join triggers the subscription, and a subscription moves to the room list and hides this
-    /// popup. Each step proceeds only on result code 0.
+    /// popup. Each step proceeds only on SUCCESS.
     /// </summary>
     void onSubGameDone(int resultCode) {
-        if (resultCode == 0) {
+        if (resultCode == (int)ResultCode.SUCCESS) {
             TemplateWarpRequestBuilder.joinLobby(new lobbyRequest()
             {
                 lobbyId = Global._G.lobbyId,
@@ -525,7 +525,7 @@ public class popup_userInfo : MonoBehaviour {
 
     public void onJoinLobbyDone(int resultCode)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             TemplateWarpRequestBuilder.subscribeLobby(new lobbyRequest()
             {
@@ -536,7 +536,7 @@ public class popup_userInfo : MonoBehaviour {
 
     public void onSubscribeLobbyDone(int resultCode, RootRoom data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             Global._G.goChosser = true;
             Global._G.rootRoom = data;
@@ -698,10 +698,9 @@ public class popup_userInfo : MonoBehaviour {
             Global._G.lobbyId = data.zoneId;
             Global._G.lobbyName = string.Empty;
             for (int j = 0; j < Global._G.listLobby.lobbies.Count; j++) {
-                int index = j;
                 if (Global._G.listLobby.lobbies[j].id == Global._G.lobbyId) {
-                    Global._G.lobbyName = Global._G.listLobby.lobbies[index].name;
-                    Global._G.gameId = Global._G.listLobby.lobbies[index].gameId;
+                    Global._G.lobbyName = Global._G.listLobby.lobbies[j].name;
+                    Global._G.gameId = Global._G.listLobby.lobbies[j].gameId;
                 }
             }
 
@@ -734,10 +733,9 @@ public class popup_userInfo : MonoBehaviour {
                 Global._G.lobbyId = data.zoneId;
                 Global._G.lobbyName = string.Empty;
                 for (int j = 0; j < Global._G.listLobby.lobbies.Count; j++) {
-                    int index = j;
                     if (Global._G.listLobby.lobbies[j].id == Global._G.lobbyId) {
-                        Global._G.lobbyName = Global._G.listLobby.lobbies[index].name;
-                        Global._G.gameId = Global._G.listLobby.lobbies[index].gameId;
+                        Global._G.lobbyName = Global._G.listLobby.lobbies[j].name;
+                        Global._G.gameId = Global._G.listLobby.lobbies[j].gameId;
                     }
                 }
 

@@ -41,7 +41,7 @@ public class topUser : MonoBehaviour
     {
         // Game zone ids for the per-game tabs: tab index i uses listGameId[i - 2], so the 12 ids
         // cover tabs 2 to 13 of the 14 titles.
-        listGameId = new int[] { 7, 25, 9, 26, 16, 27, 11, 17, 15, 13, 19, 20 };
+        listGameId = new int[] { (int)GameId.TLMNDL, (int)GameId.TLMNDL_SOLO, (int)GameId.PHOM, (int)GameId.PHOM_SOLO, (int)GameId.SAM, (int)GameId.SAM_SOLO, (int)GameId.BACAY, (int)GameId.BACAY_GA, (int)GameId.LIENG, (int)GameId.MAUBINH, (int)GameId.XOCDIA, (int)GameId.BAUCUA };
         listTitle = new string[] { "TOP ĐẠI GIA", "TOP CAO THỦ", "TOP TLMN", "TOP TLMN SOLO", 
                                    "TOP PHỎM", "TOP PHỎM SOLO", "TOP SÂM", "TOP SÂM SOLO", 
 								   "TOP 3 CÂY", "TOP 3 CÂY GÀ", "TOP LIÊNG", "TOP MẬU BINH", 
@@ -94,7 +94,7 @@ public class topUser : MonoBehaviour
     #region response warp
     void onGetUserInfoDone(int resultCode, RootUserInfo data)
     {
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             popupUserInfo.displayInfo(data);
             popupUserInfo.displayType(false, false);
@@ -104,7 +104,7 @@ public class topUser : MonoBehaviour
     void onTopUserDone(int resultCode, RootTopUser data)
     {
         isLoadingData = false;
-        if (resultCode == 0)
+        if (resultCode == (int)ResultCode.SUCCESS)
         {
             // The reply is stored under currentTab. This works because tabHandle refuses tab
             // switches while isLoadingData is set.
@@ -154,9 +154,7 @@ public class topUser : MonoBehaviour
 			
 			listTabTitle[i].transform.SetParent(contentTitle.transform, false);
 
-            Button titleCopy = listTabTitle[index];
-
-            titleCopy.onClick.AddListener (delegate {
+            listTabTitle[i].onClick.AddListener (delegate {
                 tabHandle (index);
             });
             
@@ -275,9 +273,7 @@ public class topUser : MonoBehaviour
 
             listTabCell[i].transform.SetParent(contentTopUser.transform,false);
 
-            Button cellCopy = listTabCell[_index];
-
-            cellCopy.onClick.AddListener (delegate {
+            listTabCell[i].onClick.AddListener (delegate {
                 GetUserInfo( data.topUsers[_index].id);
             });
 
@@ -365,9 +361,7 @@ public class topUser : MonoBehaviour
 
 						if (achievementList.Count >= ii +1 && achievementList[ii] != null) {
 
-                            Button achievementCopy = listTabCell[i].GetComponent<melderia_topuser>().achievement[ii];
-
-							achievementCopy.onClick.AddListener (delegate {
+							listTabCell[i].GetComponent<melderia_topuser>().achievement[ii].onClick.AddListener (delegate {
 							    initToastAchievement(achievementList[achievementIndex].type, typeAchievementCopy);
 							});
 						}
@@ -442,8 +436,8 @@ public class topUser : MonoBehaviour
             }
             else
             {
-                // Scaled from the width saved at 271, because this bar may already have been
-                // shrunk by an earlier tab.
+                // Scaled from the width saved in currentSizeTab2, because this bar may already have
+                // been shrunk by an earlier tab.
                 currentLevel2.sizeDelta = new Vector2(currentSizeTab2 * per, currentLevel2.sizeDelta.y);
                 myPosition.GetComponent<melderia_topuser>().levelBar.SetActive(true);
             }
@@ -454,9 +448,8 @@ public class topUser : MonoBehaviour
             // achievement data does not keep badges from the previous tab.
             for (int i = 0; i < 3; i++)
             {
-                int index2 = i;
                 Image achi = myPosition.GetComponent<melderia_topuser>().achievement[i].image;
-                achi.sprite = ImageSheet.instance.otherDics[(index2 + 1) + "_" + 1];
+                achi.sprite = ImageSheet.instance.otherDics[(i + 1) + "_" + 1];
                 myPosition.GetComponent<melderia_topuser>().achievement[i].onClick.RemoveAllListeners();
             }
 
@@ -502,9 +495,7 @@ public class topUser : MonoBehaviour
 
                     if (achievementList.Count >= ii + 1 && achievementList[ii] != null)
                     {
-                        Button achievementCopy = myPosition.GetComponent<melderia_topuser>().achievement[ii];
-                        
-						achievementCopy.onClick.AddListener (delegate {
+						myPosition.GetComponent<melderia_topuser>().achievement[ii].onClick.AddListener (delegate {
 							initToastAchievement(achievementList[achievementIndex].type, typeAchievementCopy);
 						});
 
